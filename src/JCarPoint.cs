@@ -1,0 +1,16 @@
+using UnityEngine;
+
+
+
+/// <summary>
+/// One recorded car sample: transform, velocity and driving inputs.
+/// </summary>
+public struct JCarPoint
+{
+	public Vector3    	pos;
+	public Quaternion 	rot;
+	public Vector3    	vel;
+	public float      	accel;		
+	public float      	steer;
+	public int        	gear;
+}
