@@ -1793,9 +1793,9 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
                     for (int nAdd = 0; nAdd < g_nTotalCar; nAdd++)
                     {
-                        CarAI fCPU = gobjs_Car[nAdd].GetComponent<CarAI>();
+                        CarAI fCPU_Start = gobjs_Car[nAdd].GetComponent<CarAI>();
 
-                        fCPU.RunStart(1);
+                        fCPU_Start.RunStart(1);
 
 
 
