@@ -170,6 +170,7 @@ public class CarAI : MonoBehaviour
         }
         g_v3NexTargetPos = g_v3pos;
         g_v3Pos_Next = g_v3pos;
+        g_v3Pos_Curr = g_v3pos;
         g_v3_Forward = g_v3NexTargetPos;
         g_Race_fAccDistance = Vector3.Magnitude(g_v3Pos_Next - transform.position) * -1;
 

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Drives the car body from the inputs CarAI sets: g_fAccel (-1..1) speeds the car up along its
-/// forward toward that share of the top speed, or slows it, and g_fSteer (-1..1) turns it.
+/// forward toward that share of the top speed, or slows it, and g_fSteer (-1..1) turns it. The
+/// throttle is a pedal held for the frame it is set: when nothing sets it, the car coasts to a stop.
 /// </summary>
 public class JControlledCar : MonoBehaviour
 {
@@ -30,5 +31,6 @@ public class JControlledCar : MonoBehaviour
 
 		transform.Rotate(new Vector3(0, Mathf.Clamp(g_fSteer, -1, 1) * g_fTurnRate * Time.deltaTime, 0));
 		rigidbody.velocity = transform.forward * g_fSpeed;
+		g_fAccel = 0;
 	}
 }
