@@ -123,6 +123,7 @@ public class gDat_Battle : MonoBehaviour {
 		if(g_nGameMode == 3)
 		{
 			int nn,nAry;
+			g_fLen_Track = 0;
 			for(nn=0;nn<lis_WayPoint.Count -1;nn++)
 			{
 				Vector3 tmpV;
