@@ -71,6 +71,7 @@ public static class Levels
 		{
 			GameObject go = Make("Hit000", typeof(Renderer), typeof(AudioSource), typeof(Hit000), typeof(SndControl));
 			go.audio.clip = Snd("snd/cr0");
+			go.audio.playOnAwake = false;
 			return go;
 		});
 		GameObject spark = Engine.Prefab("PreFab/Effect_Spark", () => Make("Effect_Spark", typeof(Renderer), typeof(followObj)));

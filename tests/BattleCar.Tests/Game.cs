@@ -16,6 +16,9 @@ public abstract class Game : IDisposable
 	{
 		Directory.CreateDirectory(m_strSave);
 		UnityEngine.Random.seed = 7;
+		// The settings the game keeps in statics start as a new run of the game has them.
+		gDat_Battle.g_nSet_View = 0; gDat_Battle.g_nSet_SW_Snd = 1; gDat_Battle.g_fLen_Track = 0;
+		CreateTraps.g_b_Allow = false; camfollow.CamFOV = 60;
 		Levels.Start(level, m_strSave);
 	}
 

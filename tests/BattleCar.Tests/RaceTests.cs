@@ -10,18 +10,13 @@ public abstract class RaceGame : Game
 {
 	protected List<Vector3[]> m_lisWay;
 
-	protected void StartRace(int track, string rtSave = "")
-	{
-		Directory(track, rtSave);
-		Start(track + 2);
-	}
-
-	void Directory(int track, string rtSave)
+	protected void StartRace(int track, string rtSave = "", string save = "101=1\n")
 	{
 		System.IO.Directory.CreateDirectory(m_strSave);
-		System.IO.File.WriteAllText(System.IO.Path.Combine(m_strSave, "BattleCar.DAT"), "101=1\n");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(m_strSave, "BattleCar.DAT"), save);
 		System.IO.File.WriteAllText(System.IO.Path.Combine(m_strSave, "BattleCar_RT.DAT"), rtSave);
 		m_lisWay = Levels.Waypoints(track);
+		Start(track + 2);
 	}
 
 	protected CarAI Player { get { return All<CarAI>().First(c => c.g_bPlayerControl); } }
