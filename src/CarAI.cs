@@ -312,6 +312,7 @@ public class CarAI : MonoBehaviour
     public void RunStart(int _stage)
     {
         g_nRunStage = _stage;
+        foreach (dust scp_Dust in GetComponentsInChildren(typeof(dust))) scp_Dust.RunStart(_stage);
         if(_stage==1)
         {
             rigidbody.isKinematic = false;
