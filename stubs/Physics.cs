@@ -36,7 +36,6 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
 	}
 
 	public class Collision
@@ -45,12 +44,11 @@ namespace UnityEngine
 		public ContactPoint[] contacts;
 		public GameObject gameObject { get { return rigidbody ? rigidbody.gameObject : collider.gameObject; } }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
 		public Collider collider;
 	}
@@ -92,8 +90,8 @@ namespace UnityEngine
 					if (n == Vector3.zero) n = Vector3.up;
 					Vector3 point = pa + n * a.radius;
 					string msg = enter ? "OnCollisionEnter" : "OnCollisionStay";
-					Notify(a, msg, new Collision { collider = b, contacts = new[] { new ContactPoint { point = point, normal = -n, thisCollider = a, otherCollider = b } } });
-					Notify(b, msg, new Collision { collider = a, contacts = new[] { new ContactPoint { point = point, normal = n, thisCollider = b, otherCollider = a } } });
+					Notify(a, msg, new Collision { collider = b, contacts = new[] { new ContactPoint { point = point, normal = -n } } });
+					Notify(b, msg, new Collision { collider = a, contacts = new[] { new ContactPoint { point = point, normal = n } } });
 				}
 			s_setTouching = touching;
 		}
@@ -131,7 +129,6 @@ namespace UnityEngine
 				if (t < 0 || t > distance || t >= hitInfo.distance) continue;
 				hitInfo.distance = t;
 				hitInfo.point = ray.origin + dir * t;
-				hitInfo.normal = Vector3.Normalize(hitInfo.point - c.WorldCenter);
 				hitInfo.collider = c;
 			}
 			return hitInfo.collider != null;

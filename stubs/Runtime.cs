@@ -13,8 +13,6 @@ namespace UnityEngine
 		internal const float c_fFrame = 1f / 30f;
 		public static float timeScale = 1;
 		public static float deltaTime = c_fFrame;
-		public static float time;
-		public static int frameCount;
 	}
 
 	public static class Screen
@@ -28,7 +26,7 @@ namespace UnityEngine
 		public const int NeverSleep = -1, SystemSetting = -2;
 	}
 
-	public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, Android, IPhonePlayer }
+	public enum RuntimePlatform { LinuxPlayer, Android }
 
 	public static class Application
 	{
@@ -40,7 +38,7 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { Engine.s_nLoadLevel = index; }
 	}
 
-	public enum KeyCode { None, A, D, E, Q, S, W, Escape, Menu }
+	public enum KeyCode { A, D, E, Q, S, W, Escape, Menu }
 
 	public static class Input
 	{
@@ -67,11 +65,6 @@ namespace UnityEngine
 		public static int seed { set { s_rand = new System.Random(value); } }
 		public static int Range(int min, int max) { return max <= min ? min : s_rand.Next(min, max); }
 		public static float Range(float min, float max) { return min + (float)s_rand.NextDouble() * (max - min); }
-	}
-
-	public static class Debug
-	{
-		public static void Log(object message) { Console.WriteLine(message); }
 	}
 
 	public static class Resources
@@ -134,7 +127,6 @@ namespace UnityEngine
 	public class GUIContent
 	{
 		public string text = "";
-		public Texture image;
 	}
 
 	public class Renderer : Component

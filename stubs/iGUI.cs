@@ -94,10 +94,7 @@ namespace iGUI
 	public class iGUIButton : iGUIElement { }
 	public class iGUILabel : iGUIElement { }
 	public class iGUIContainer : iGUIElement { }
-	public class iGUISwitch : iGUIElement
-	{
-		public bool value;
-	}
+	public class iGUISwitch : iGUIElement { }
 	public class iGUIProgressBar : iGUIElement
 	{
 		public float value;
