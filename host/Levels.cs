@@ -205,7 +205,7 @@ public static class Levels
 		MonoBehaviour code = (MonoBehaviour)screen.AddComponent("iGUICode_Scence" + sceneID);
 		code.GetType().GetField("bgmMusic").SetValue(code, bgm.audio);
 		iGUIRoot.Build(code, e => s_aryResults.Contains(e) ? "container2" : s_aryPause.Contains(e) ? "container3" : null);
-		Layout(code);
+		Layout();
 	}
 
 	static void Dressing(Vector3 edge)
@@ -224,7 +224,7 @@ public static class Levels
 		Make("Arrow", typeof(Renderer), typeof(testdir)).transform.position = edge + new Vector3(0, 1, 2);
 	}
 
-	static void Layout(MonoBehaviour code)
+	static void Layout()
 	{
 		foreach (string hidden in s_aryHidden) iGUIRoot.Element(hidden).setEnabled(false);
 		iGUIRoot.Element("root1").positionAndSize = iGUIRoot.Element("container1").positionAndSize =

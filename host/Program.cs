@@ -37,9 +37,9 @@ public static class Program
 			case "hold": Input.SetKey(Parse(arg), true); return true;
 			case "release": Input.SetKey(Parse(arg), false); return true;
 			case "tilt": Input.acceleration = new Vector3(float.Parse(arg, CultureInfo.InvariantCulture), 0, 0); return true;
-			case "down": return Touch(arg, "ClickDown");
-			case "up": return Touch(arg, "ClickUp");
-			case "click": return Touch(arg, "ClickDown") | Touch(arg, "Click") | Touch(arg, "ClickUp");
+			case "down": Touch(arg, "ClickDown"); return true;
+			case "up": Touch(arg, "ClickUp"); return true;
+			case "click": Touch(arg, "ClickDown", "Click", "ClickUp"); return true;
 			case "load": Application.LoadLevel(int.Parse(arg)); Levels.Run(1); return true;
 			case "show": Console.Write(Levels.Show()); return true;
 		}
@@ -48,11 +48,10 @@ public static class Program
 
 	static KeyCode Parse(string key) { return (KeyCode)Enum.Parse(typeof(KeyCode), key, true); }
 
-	static bool Touch(string name, string phase)
+	static void Touch(string name, params string[] phases)
 	{
 		iGUIElement e = iGUIRoot.Element(name);
-		if (e == null) { Console.WriteLine("no element " + name); return true; }
-		e.Touch(phase);
-		return true;
+		if (e == null) Console.WriteLine("no element " + name);
+		else foreach (string phase in phases) e.Touch(phase);
 	}
 }

@@ -102,7 +102,7 @@ namespace UnityEngine
 		{
 			Vector3 d0 = b0 - a0, dv = (b1 - a1) - d0;
 			float t = dv.sqrMagnitude < 1e-10f ? 1 : Mathf.Clamp01(-Vector3.Dot(d0, dv) / dv.sqrMagnitude);
-			if ((d0 + dv * 1).sqrMagnitude <= dist * dist) t = 1;
+			if ((d0 + dv).sqrMagnitude <= dist * dist) t = 1;
 			pa = a0 + (a1 - a0) * t;
 			pb = b0 + (b1 - b0) * t;
 			return (pb - pa).sqrMagnitude <= dist * dist;

@@ -160,11 +160,5 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-
-		internal override void CopyTo(Component clone, Func<object, object> remap)
-		{
-			base.CopyTo(clone, remap);
-			((AudioSource)clone).isPlaying = false;
-		}
 	}
 }
