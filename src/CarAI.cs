@@ -85,13 +85,13 @@ public class CarAI : MonoBehaviour
         initialAngles = transform.eulerAngles;
         curAngles = Vector3.zero;
 
-        GameObject aM = GameObject.FindWithTag("RoadSet_1");
-
         // A point 1/500 of forward ahead of the car.
         Vector3 bV = transform.position + transform.forward / 500;
-        g_v3pos = aM.transform.position;
-        g_v3Diff = aM.transform.position - bV;
+        g_v3pos = g_bUseXMLWayPoint ? gDat_Battle.lis_WayPoint[0].v3Centre : GameObject.FindWithTag("RoadSet_1").transform.position;
+        g_v3Diff = g_v3pos - bV;
         
+        g_v3NexTargetPos = g_v3pos;
+        g_v3Pos_Curr = g_v3pos;
         g_v3Pos_Next = g_v3pos;
         g_Race_fAccDistance = Vector3.Magnitude(g_v3Pos_Next - transform.position) * -1;
 
@@ -616,9 +616,9 @@ public class CarAI : MonoBehaviour
         {
             Rand_GetItem();
         }
-        // Any ID below nColliderID + 5 passes, so up to four skipped blocks still count. Non-SB
-        // triggers leave nNextID at 0 and pass too; the name test below keeps them out.
-        if (nNextID < (nColliderID + 5))
+        // The block ahead passes, and so do up to four skipped blocks; a block already passed does
+        // not. Non-SB triggers leave nNextID at 0; the name test below keeps them out.
+        if (nNextID >= nColliderID && nNextID < (nColliderID + 5))
         {
             bContinuousCk = true;
         }

@@ -89,10 +89,10 @@ public class gDat_Battle : MonoBehaviour {
 			
 			//---------------------
 			ow.v3Right_Dir = (ow.v3Left - ow.v3Centre)/5;
-			ow.fLen_Right  = Vector3.Magnitude(ow.v3Left_Dir);
+			ow.fLen_Right  = Vector3.Magnitude(ow.v3Right_Dir);
 
 			ow.v3Left_Dir  = (ow.v3Right - ow.v3Centre)/5;
-			ow.fLen_Left   = Vector3.Magnitude(ow.v3Right_Dir);
+			ow.fLen_Left   = Vector3.Magnitude(ow.v3Left_Dir);
 
 			lis_WayPoint.Add(ow);	
 		});

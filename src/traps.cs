@@ -85,7 +85,9 @@ public class traps : MonoBehaviour {
 			Vector3 pos = contact.point + new Vector3(0,0,0);
 			GameObject   gobj      = Instantiate(gobj_Hit000, pos, q) as GameObject;
 
-			g_b_ReqDestroy = true;
+			// A bullet hit with life left only explodes; the trap stays.
+			if(g_nLife < 0)
+				g_b_ReqDestroy = true;
 		}
 		
 	}

@@ -30,11 +30,19 @@ public class HazardTests : RaceGame
 		Assert.NotEmpty(All<Hit000>());
 
 		Drive(60);
+		// Stopped by the brake, the gun takes the trap's three lives, and the fourth hit destroys it.
+		El("button8").Touch("ClickDown");
+		Drive(30);
 		trap = TrapAhead(player, 12);
-		El("button11").Touch("ClickDown");
-		Drive(10);
+		for (int shot = 1; shot <= 4; shot++)
+		{
+			Assert.True(trap, "before shot " + shot);
+			El("button11").Touch("ClickDown");
+			Drive(10);
+		}
 		Assert.False(trap);
 		Assert.Equal(400, player.g_nLife);
+		El("button9").Touch("ClickDown");
 
 		// Steered into the post at the outer edge of the waypoint ahead.
 		Vector3 post = m_lisWay[player.nColliderID % m_lisWay.Count][1];

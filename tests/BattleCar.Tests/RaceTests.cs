@@ -108,7 +108,13 @@ public class RaceRuleTests : RaceGame
 		Trigger(car, "SB_000");
 		// The first block adds nothing to the distance run: the car has not yet passed a waypoint.
 		Assert.InRange(car.g_Race_fAccDistance - before, -0.01f, 0.01f);
-		for (int k = 1; k < m_lisWay.Count; k++) Trigger(car, "SB_" + k.ToString("000"));
+		Trigger(car, "SB_001");
+		// A block passed already, entered again as the car is pushed back, adds nothing.
+		float passed = car.g_Race_fAccDistance;
+		Trigger(car, "SB_000");
+		Assert.Equal(passed, car.g_Race_fAccDistance);
+		Assert.Equal(3, car.nColliderID);
+		for (int k = 2; k < m_lisWay.Count; k++) Trigger(car, "SB_" + k.ToString("000"));
 		Assert.Equal(1, car.nColliderID);
 		Assert.Equal(1, car.g_nCircle);
 		Trigger(car, "SB_000");
@@ -118,6 +124,7 @@ public class RaceRuleTests : RaceGame
 		Trigger(car, "SB_000");
 		Assert.False(car.g_bRun);
 		Assert.Equal(2, car.g_nCircle);
+		Assert.All(gDat_Battle.lis_WayPoint, w => Assert.Equal(w.v3Right_Dir.magnitude, w.fLen_Right, 3));
 	}
 
 	[Fact]
