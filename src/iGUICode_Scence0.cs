@@ -2469,17 +2469,18 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			}
 			
 			image27.setEnabled(true);
+			image28.setEnabled(true);
 			
 			// The texture is picked by rank, and rank 4 or worse is handled separately below.
 			switch (g_nPlayer_Rank) {
 			
 			case 1:
-				image27.image = Resources.Load("game/over_ui_ordinary") as Texture;
+				image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 				image28.image = Resources.Load("track/rank_1") as Texture;	
 				break;
 			
 			case 2:
-				image27.image = Resources.Load("game/over_ui_perfect") as Texture;
+				image27.image = Resources.Load("game/over_ui_ordinary") as Texture;
 				image28.image = Resources.Load("track/rank_2") as Texture;	
 				break;
 			

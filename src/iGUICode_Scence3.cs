@@ -2062,14 +2062,15 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			}
 		   				
 			image27.setEnabled(true);
+			image28.setEnabled(true);
 			switch(g_nPlayer_Rank)
 			{
 			case 1:
-				image27.image = Resources.Load("game/over_ui_ordinary") as Texture;	
+				image27.image = Resources.Load("game/over_ui_perfect") as Texture;	
 				image28.image = Resources.Load("track/rank_1") as Texture;
 				break;
 			case 2:
-				image27.image = Resources.Load("game/over_ui_perfect") as Texture;
+				image27.image = Resources.Load("game/over_ui_ordinary") as Texture;
 				image28.image = Resources.Load("track/rank_2") as Texture;
 				break;
 			case 3:

@@ -1983,17 +1983,17 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}		
 			
 			image27.setEnabled(true);
+			image28.setEnabled(true);
 			
 			
-			// Ranks 1 to 3 share the same image pair. The banner image picked for each rank does
-			// not follow the rank order.
+			// Ranks 1 to 3 each get a banner and a rank badge.
 			switch(g_nPlayer_Rank){
 			case 1:
-				image27.image = Resources.Load("game/over_ui_ordinary") as Texture;
+				image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 				image28.image = Resources.Load("track/rank_1") as Texture;
 				break;
 			case 2:
-				image27.image = Resources.Load("game/over_ui_perfect") as Texture;
+				image27.image = Resources.Load("game/over_ui_ordinary") as Texture;
 				image28.image = Resources.Load("track/rank_2") as Texture;
 				break;
 			case 3:

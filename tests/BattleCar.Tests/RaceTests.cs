@@ -80,6 +80,8 @@ public class RaceTests : RaceGame
 		string saved = Saved("BattleCar.DAT");
 		Assert.Equal(rank, Tag(saved, "SR" + track));
 		Assert.True(rank <= 3, "rank " + rank);
+		Assert.Equal(new[] { "over_ui_perfect", "over_ui_ordinary", "over_ui_good" }[rank - 1], ((iGUIImage)El("image27")).image.name);
+		Assert.True(Visible("image28"));
 		int prize = int.Parse(XML_DB.g_lis_Scene[track].PrizeType0.Split('_')[rank - 1]);
 		Assert.Equal(prize, Tag(saved, "1"));
 		Assert.Equal(track < 7 ? 0 : -1, Tag(saved, "SL" + (track + 1)));
