@@ -642,7 +642,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		// The next scene's build index is its scene id plus 3, counting from the current scene (id
 		// + 1 + 3 - 1 = nIndex). The scene loads only when its SL flag is 0 (unlocked). Otherwise
 		// play returns to level 1 with the current progress stored in PlayerPrefs.
-		if (gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count && nSL == 0) {
+		if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nSL == 0) {
 		
 			Application.LoadLevel(nIndex);
 		
@@ -2330,7 +2330,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 					image27.image = Resources.Load("game/over_ui_good") as Texture;
 				}
 				
-				image34.setEnabled(true);
+				image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
 				
 			} else {
 				

@@ -511,7 +511,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
         }
         // Goes straight to the next track only when its "SL" flag is 0, meaning unlocked. A
         // missing flag counts as locked and leads back to track select.
-        if (gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count && _nState == 0)
+        if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && _nState == 0)
         {
             Application.LoadLevel(_nNextScene);     
             return;
@@ -1655,7 +1655,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
                     image27.image = Resources.Load("game/over_ui_good") as Texture;
                 }
                 
-                image34.setEnabled(true);
+                image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
             }
             else
             {

@@ -531,7 +531,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 			nUnlock = ES2.Load<int>("BattleCar.DAT?tag=" + strDataTag);
 		}
 		
-		if (gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count && nUnlock==0)
+		if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nUnlock==0)
 		{
 			Application.LoadLevel(nEttTest);
 		}
@@ -1933,7 +1933,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 					image27.image = Resources.Load("game/over_ui_good") as Texture;
 				}
 				
-				image34.setEnabled (true); 
+				image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1); 
 			}
 			else
 			{

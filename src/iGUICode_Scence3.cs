@@ -547,7 +547,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 
         // The next scene is loaded only if it has been opened (tag value 0). Otherwise the game
         // returns to level 1 with the current items and score.
-        if(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count && nRec == 0)
+        if(gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nRec == 0)
         	Application.LoadLevel(nSceneID);
         else
         {
@@ -1952,7 +1952,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		        	image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 		        else
 		        	image27.image = Resources.Load("game/over_ui_good") as Texture;
-		        image34.setEnabled(true);
+		        image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
 		    }
 		    else
 		    {

@@ -576,7 +576,7 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			nSL			   = ES2.Load<int>("BattleCar.DAT?tag="+strSL);
 		}
 				
-		if(gDat_Battle.g_s_nSceneID<XML_DB.g_lis_Scene.Count && nSL==0) {
+		if(gDat_Battle.g_s_nSceneID+1<XML_DB.g_lis_Scene.Count && nSL==0) {
 			Application.LoadLevel(nTrackID);
 		}
 		else {
@@ -1788,7 +1788,7 @@ public class iGUICode_Scence4 : MonoBehaviour {
 					image27.image 			= Resources.Load("game/over_ui_good") as Texture;
 				}
 				
-				image34.setEnabled(true);
+				image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
 			}
 			else {
 				image27.image 			= Resources.Load("game/over_ui_failure") as Texture;

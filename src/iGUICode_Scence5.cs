@@ -558,7 +558,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			nLockStatus=ES2.Load<int>("BattleCar.DAT?tag="+strSceneName);
 		}		
 
-		if(gDat_Battle.g_s_nSceneID<XML_DB.g_lis_Scene.Count && nLockStatus==0){
+		if(gDat_Battle.g_s_nSceneID+1<XML_DB.g_lis_Scene.Count && nLockStatus==0){
 			Application.LoadLevel(nSceneNext);
 		}
 		else{
@@ -1877,7 +1877,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 					image27.image = Resources.Load("game/over_ui_good") as Texture;
 				}
 				
-				image34.setEnabled(true);
+				image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
 			}
 			else{
 				image27.image = Resources.Load("game/over_ui_failure") as Texture;

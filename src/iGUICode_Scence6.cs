@@ -488,7 +488,7 @@ float g_fMapWidth=100.0f;
 			nLockFlag=ES2.Load<int>("BattleCar.DAT?tag="+datName);
 		}
 		
-		if(gDat_Battle.g_s_nSceneID<XML_DB.g_lis_Scene.Count&&nLockFlag==0)
+		if(gDat_Battle.g_s_nSceneID+1<XML_DB.g_lis_Scene.Count&&nLockFlag==0)
 		{
 			Application.LoadLevel(ImageListID_T);
 		}
@@ -2064,7 +2064,7 @@ if(g_nGameMode==1)
 					image27.image=Resources.Load("game/over_ui_good") as Texture;
 				}
 				
-				image34.setEnabled(true);
+				image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
 			}
 			else
 			{

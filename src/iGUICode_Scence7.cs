@@ -692,7 +692,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
         // The next race loads directly only when its SL flag reads 0 (unlocked). Otherwise, state
         // is handed over through PlayerPrefs and track select (scene 1) is loaded.
-        if (gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count && nAddValue == 0)
+        if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nAddValue == 0)
         {
             Application.LoadLevel(nSceneID_Next);
         }
@@ -2208,7 +2208,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 {
                     image27.image = Resources.Load("game/over_ui_good") as Texture;
                 }
-                image34.setEnabled(true);
+                image34.setEnabled(gDat_Battle.g_s_nSceneID < XML_DB.g_lis_Scene.Count - 1);
             }
             else
             {

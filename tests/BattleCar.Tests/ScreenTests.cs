@@ -156,6 +156,23 @@ public class ResultsTests : RaceGame
 	}
 }
 
+public class LastTrackTests : RaceGame
+{
+	[Fact]
+	public void LastTrack_OffersNoNextTrack()
+	{
+		StartRace(7, "200=2\n", "101=1\nSL7=0\n");
+		Drive(150);
+		Player.g_bRun = false;
+		Drive(10);
+		Assert.True(Visible("container2"));
+		Assert.False(Visible("image34"));
+		All<iGUICode_Scence7>().Single().image34_Click(null);
+		Drive(1);
+		Assert.Equal(1, Application.loadedLevel);
+	}
+}
+
 public class HudTests : RaceGame
 {
 	[Fact]
