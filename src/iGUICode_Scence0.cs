@@ -430,7 +430,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			button8.setScale(1);
 		
 			pos2.x -= (Screen.width / 64);
-			pos2.y += (Screen.height / 5);
+			pos2.y += (Screen.height / 4);
 			
 			button9.setPosition(pos2);
 			button9.setOpacity(1.0f);
@@ -1735,9 +1735,6 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				
 			}
 			
-			if (g_nPlayerControlType == 1) {
-				Touch_Disp_Update ();
-			}			
 		}
 
 		// The hint images fade by 0.04 per frame from 1.5. That is about 38 frames, or roughly

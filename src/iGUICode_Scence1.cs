@@ -354,7 +354,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
            button8.setOpacity(1.0f);
            button8.setScale(1.0f);
            _pos1.x -= Screen.width / 64;
-           _pos1.y += Screen.height / 5;
+           _pos1.y += Screen.height / 4;
            button9.setPosition(_pos1);
            button9.setOpacity(1.0f);
            button9.setScale(1.0f);
@@ -1211,8 +1211,6 @@ public class iGUICode_Scence1 : MonoBehaviour {
                g_nTg_Dist = int.Parse(_aTrackPrizeType[0]);
                g_nTg_Award = int.Parse(_aTrackPrizeType[1]);
            }
-           if(g_nPlayerControlType==1)
-           {Touch_Disp_Update();}
 
 
        }

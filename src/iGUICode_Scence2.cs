@@ -351,7 +351,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 			button8.setOpacity(1);
 			button8.setScale(1);
 			vPos2.x -= Screen.width/64;
-			vPos2.y += Screen.height/5;
+			vPos2.y += Screen.height/4;
 			button9.setPosition(vPos2);
 			button9.setOpacity(1);
 			button9.setScale(1);
@@ -1444,10 +1444,6 @@ public class iGUICode_Scence2 : MonoBehaviour
 				g_nTg_Award = int.Parse(strItems[1]);
 			}
 			
-			if (g_nPlayerControlType == 1)
-			{
-				Touch_Disp_Update();
-			}
 		}
 		
 		//////////////////////////

@@ -364,7 +364,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			button8.setScale(1.0f);
 			
 			_pos1.x -= (Screen.width/64);
-			_pos1.y += Screen.height/5;
+			_pos1.y += Screen.height/4;
 			button9.setPosition(_pos1);	
 			button9.setOpacity(1.0f);
 			button9.setScale(1.0f);
@@ -1464,10 +1464,6 @@ public class iGUICode_Scence3 : MonoBehaviour {
                 g_nTg_Award = int.Parse(strCarID[1]);
 			}
 			
-			if(g_nPlayerControlType == 1)
-			{
-				Touch_Disp_Update();
-			}	
 		}
 		
 		// The hint fades by 0.04 per frame from 1.5, about 38 frames. Steering is held at 0 while

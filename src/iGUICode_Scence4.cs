@@ -394,7 +394,7 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			button8.setScale(1.0f);
 			
 			pos9.x						   -= (Screen.width/64);
-			pos9.y							+= (Screen.height/5);
+			pos9.y							+= (Screen.height/4);
 									
 			button9.setPosition(pos9);		
 			button9.setOpacity(1.0f);
@@ -1370,9 +1370,6 @@ public class iGUICode_Scence4 : MonoBehaviour {
 				g_nTg_Award	= int.Parse(strPrize[1]);
 			}
 						
-			if(g_nPlayerControlType==1) {
-				Touch_Disp_Update();
-			}
 				
 		}
 		if(g_fEduOpt>0) {

@@ -312,7 +312,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 	/// <summary>
 	/// Tilt mode (1) enlarges and dims the brake buttons, moves them up by a quarter of the screen
 	/// height, and hides the arrow images. Touch mode (0) restores them. Each call shifts button9
-	/// from its current spot, so repeated toggles move it each time.
+	/// from its current spot, a quarter up in tilt mode and back down in touch mode.
 	/// </summary>
 	private void Touch_Disp_Update(){
 
@@ -368,7 +368,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			button8.setScale(1.0f);		
 			
 			v2a.x=v2a.x-Screen.width/64;
-			v2a.y=v2a.y+Screen.height/5;
+			v2a.y=v2a.y+Screen.height/4;
 			button9.setPosition(v2a);	
 			button9.setOpacity(1);	
 			button9.setScale(1.0f);				
@@ -1426,9 +1426,6 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}
 
 
-			if(g_nPlayerControlType==1){
-				Touch_Disp_Update();	
-			}
 			
 		}
 		// The tutorial hint fades by 0.04 per frame. Starting from 1.5, that is about 38 frames.

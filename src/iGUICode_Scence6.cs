@@ -299,7 +299,7 @@ float g_fMapWidth=100.0f;
 			button8.setScale(1.0f);
 			
 			pos_R.x=pos_R.x-Screen.width/64;
-			pos_R.y=pos_R.y+Screen.height/5;
+			pos_R.y=pos_R.y+Screen.height/4;
 			
 			button9.setOpacity(1.0f);
 			button9.setPosition(pos_R);
@@ -1505,8 +1505,6 @@ if(g_nGameMode==1)
 				g_nTg_Award=(int)(int.Parse(PrizeValues[1]));
 			}
 			
-			if(g_nPlayerControlType==1)
-				Touch_Disp_Update();
 		}
 		
 		// The control hint fades out by 0.04 per frame, starting from 1.5. That is about 38

@@ -483,7 +483,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
 
             pt2.x -= Screen.width / 64;
-            pt2.y += Screen.height / 5;
+            pt2.y += Screen.height / 4;
 
             button9.setPosition(pt2);
             button9.setOpacity(1.0f);
@@ -1667,10 +1667,6 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 g_nTg_Award = int.Parse(stringObjName_Prize2[1]);
             }
 
-            if (g_nPlayerControlType == 1)
-            {
-                Touch_Disp_Update();
-            }
         }
 
         // Start hint fade. From 1.5, it loses 0.04 per frame and reaches 0 after 38 frames. While

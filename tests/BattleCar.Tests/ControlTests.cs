@@ -45,6 +45,19 @@ public class ControlTests : RaceGame
 	}
 
 	[Fact]
+	public void TiltStart_MovesTheBrakeButtonsOnce_AndTwoSwitchesPutThemBack()
+	{
+		StartRace(0);
+		float left = El("button8").getAbsoluteRect().y, right = El("button9").getAbsoluteRect().y;
+		Drive(2);
+		Assert.Equal(left - Screen.height / 4, El("button8").getAbsoluteRect().y);
+		Assert.Equal(right - Screen.height / 4, El("button9").getAbsoluteRect().y);
+		El("image37").Touch("Click");
+		El("image37").Touch("Click");
+		Assert.Equal(right - Screen.height / 4, El("button9").getAbsoluteRect().y);
+	}
+
+	[Fact]
 	public void Controls_AreIgnoredWhileThePauseMenuIsOpen()
 	{
 		StartRace(0, "", "");
