@@ -2247,10 +2247,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 
 			}
 			
-			ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");
-			ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");
-			ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");
-			ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");
+			ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");
+			ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");
+			ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");
+			ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 			
 		}
 		
@@ -2336,10 +2336,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				image34.setEnabled(false);
 			}
 			
-			ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");
-			ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");
-			ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");
-			ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");
+			ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");
+			ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");
+			ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");
+			ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 			
 		}
 		ei = gobjs_Car[0].GetComponent<CarAI>();
@@ -2458,10 +2458,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				
 				// Item counts are saved only on a podium finish in race mode. Chase and distance
 				// modes save them whatever the result.
-				ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");
-				ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");
-				ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");
-				ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");
+				ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");
+				ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");
+				ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");
+				ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 				
 			}
 			

@@ -1597,11 +1597,11 @@ public class iGUICode_Scence1 : MonoBehaviour {
                 image34.setEnabled(false);
             }
          
-            ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
+            ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
 
-            ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-            ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-            ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+            ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+            ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+            ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
         }
         if (_car_ai.g_bRun == false && container2.enabled == false && g_nGameMode == 2)
         {
@@ -1661,10 +1661,10 @@ public class iGUICode_Scence1 : MonoBehaviour {
                 image34.setEnabled(false);
             }
             
-            ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-            ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-            ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-            ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+            ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+            ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+            ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+            ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
         }
 
         if (_car_ai.g_bRun == false && container2.enabled==false && g_nGameMode==1)
@@ -1753,10 +1753,10 @@ public class iGUICode_Scence1 : MonoBehaviour {
             
                // In race mode the item counts are saved only on a podium finish. The other two
                // modes save them on every result.
-               ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-               ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-               ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-               ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+               ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+               ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+               ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+               ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
            }
            image27.setEnabled(true);
            image28.setEnabled(true);

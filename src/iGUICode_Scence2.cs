@@ -1867,10 +1867,10 @@ public class iGUICode_Scence2 : MonoBehaviour
 			}
 			
 			// save 
-			ES2.Save (g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-			ES2.Save (g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-			ES2.Save (g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-			ES2.Save (g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+			ES2.Save (g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+			ES2.Save (g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+			ES2.Save (g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+			ES2.Save (g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 		}
 		if (carScriptEttr.g_bRun==false && container2.enabled==false && g_nGameMode == 2)
 		{
@@ -1939,10 +1939,10 @@ public class iGUICode_Scence2 : MonoBehaviour
 			}
 			
 			// save 
-			ES2.Save (g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-			ES2.Save (g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-			ES2.Save (g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-			ES2.Save (g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+			ES2.Save (g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+			ES2.Save (g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+			ES2.Save (g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+			ES2.Save (g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 		}
 		// Race mode finish. Final rank counts the CPU cars with a larger accumulated race time
 		// than the player. A car whose timer stopped earlier (finished first) or never ran ranks
@@ -2041,10 +2041,10 @@ public class iGUICode_Scence2 : MonoBehaviour
 				}
 				
 				// save 
-				ES2.Save (g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-				ES2.Save (g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-				ES2.Save (g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-				ES2.Save (g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+				ES2.Save (g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+				ES2.Save (g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+				ES2.Save (g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+				ES2.Save (g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 			}
 			
 			//////////

@@ -1890,10 +1890,10 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		    }
 						    		
 		   		// Item counts are saved after every drag result, win or lose.
-		   		ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");	
-		    	ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");	
-		    	ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");	
-		    	ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");		
+		   		ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");	
+		    	ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");	
+		    	ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");	
+		    	ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");		
         
         }
         
@@ -1956,10 +1956,10 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		    	image34.setEnabled(false);
 		    }
 
-		   	ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");	
-		    ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");	
-		    ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");	
-		    ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");		
+		   	ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");	
+		    ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");	
+		    ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");	
+		    ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");		
         
         }
         
@@ -2051,10 +2051,10 @@ public class iGUICode_Scence3 : MonoBehaviour {
 	     					ES2.Save(nRec,"BattleCar.DAT?tag="+strLabel);						    
 				        }						
 					}
-				ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");	
-		    	ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");	
-		    	ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");	
-		    	ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");	
+				ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");	
+		    	ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");	
+		    	ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");	
+		    	ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");	
 			}
 		   				
 			image27.setEnabled(true);

@@ -1730,10 +1730,10 @@ public class iGUICode_Scence4 : MonoBehaviour {
 				image34.setEnabled(false);
 			}
 			
-				ES2.Save( g_nRec_Item_Gun   ,  "BattleCar.DAT?tag=2");	
-				ES2.Save( g_nRec_Item_Speed ,  "BattleCar.DAT?tag=3");	
-				ES2.Save( g_nRec_Item_Missile, "BattleCar.DAT?tag=4");	
-				ES2.Save( g_nRec_Item_Mine  ,  "BattleCar.DAT?tag=5");				
+				ES2.Save( g_nRec_Item_Gun   ,  "BattleCar_RT.DAT?tag=2");	
+				ES2.Save( g_nRec_Item_Speed ,  "BattleCar_RT.DAT?tag=3");	
+				ES2.Save( g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");	
+				ES2.Save( g_nRec_Item_Mine  ,  "BattleCar_RT.DAT?tag=5");				
 		}
 			
 
@@ -1793,10 +1793,10 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			}	
 
 
-				ES2.Save( g_nRec_Item_Gun   ,  "BattleCar.DAT?tag=2");	
-				ES2.Save( g_nRec_Item_Speed ,  "BattleCar.DAT?tag=3");	
-				ES2.Save( g_nRec_Item_Missile, "BattleCar.DAT?tag=4");	
-				ES2.Save( g_nRec_Item_Mine  ,  "BattleCar.DAT?tag=5");	
+				ES2.Save( g_nRec_Item_Gun   ,  "BattleCar_RT.DAT?tag=2");	
+				ES2.Save( g_nRec_Item_Speed ,  "BattleCar_RT.DAT?tag=3");	
+				ES2.Save( g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");	
+				ES2.Save( g_nRec_Item_Mine  ,  "BattleCar_RT.DAT?tag=5");	
 		}
 			
 		
@@ -1874,10 +1874,10 @@ public class iGUICode_Scence4 : MonoBehaviour {
 					}
 				}
 				
-				ES2.Save( g_nRec_Item_Gun   ,  "BattleCar.DAT?tag=2");	
-				ES2.Save( g_nRec_Item_Speed ,  "BattleCar.DAT?tag=3");	
-				ES2.Save( g_nRec_Item_Missile, "BattleCar.DAT?tag=4");	
-				ES2.Save( g_nRec_Item_Mine  ,  "BattleCar.DAT?tag=5");	
+				ES2.Save( g_nRec_Item_Gun   ,  "BattleCar_RT.DAT?tag=2");	
+				ES2.Save( g_nRec_Item_Speed ,  "BattleCar_RT.DAT?tag=3");	
+				ES2.Save( g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");	
+				ES2.Save( g_nRec_Item_Mine  ,  "BattleCar_RT.DAT?tag=5");	
 			}
 			
 			image27.setEnabled(true);

@@ -1817,10 +1817,10 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}
 			
 			//save data 
-			ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");	
-			ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-			ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-			ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");		
+			ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");	
+			ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+			ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+			ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");		
 			
 		}
 		
@@ -1883,10 +1883,10 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}
 			
 			//save data 
-			ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");	
-			ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-			ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-			ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");		
+			ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");	
+			ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+			ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+			ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");		
 		}		
 		
 		if(c1a.g_bRun==false && container2.enabled==false && g_nGameMode==1){ // normal Race	
@@ -1972,10 +1972,10 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				}	
 				
 				//save data 
-				ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");	
-				ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-				ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-				ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");		
+				ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");	
+				ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+				ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+				ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");		
 				
 			}		
 			

@@ -1991,10 +1991,10 @@ if(g_nGameMode==1)
 			}
 			
 			// Item counts are saved on both success and failure in this mode.
-			ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");
-			ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");
-			ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");
-			ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");
+			ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");
+			ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");
+			ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");
+			ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 		}
 		
 		if(carAI.g_bRun==false&&container2.enabled==false&&g_nGameMode==2)
@@ -2071,10 +2071,10 @@ if(g_nGameMode==1)
 				image34.setEnabled(false);
 			}
 		
-			ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");
-			ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");
-			ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");
-			ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");
+			ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");
+			ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");
+			ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");
+			ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 			
 		}
 		
@@ -2182,10 +2182,10 @@ if(g_nGameMode==1)
 				
 				
 				// Items are saved only on a prize-winning finish in this mode.
-				ES2.Save(g_nRec_Item_Gun,"BattleCar.DAT?tag=2");
-				ES2.Save(g_nRec_Item_Speed,"BattleCar.DAT?tag=3");
-				ES2.Save(g_nRec_Item_Missile,"BattleCar.DAT?tag=4");
-				ES2.Save(g_nRec_Item_Mine,"BattleCar.DAT?tag=5");
+				ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");
+				ES2.Save(g_nRec_Item_Speed,"BattleCar_RT.DAT?tag=3");
+				ES2.Save(g_nRec_Item_Missile,"BattleCar_RT.DAT?tag=4");
+				ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 			}
 			
 			image27.setEnabled(true);

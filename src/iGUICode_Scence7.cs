@@ -2130,12 +2130,11 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
 
 
-            // Item stocks are saved under BattleCar.DAT tags 2-5. Start reads them back from
-            // BattleCar_RT.DAT.
-            ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-            ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-            ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-            ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+            // Item stocks are saved under BattleCar_RT.DAT tags 2-5, where Start reads them back.
+            ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+            ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+            ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+            ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 
 
 
@@ -2215,10 +2214,10 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
 
 
-            ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-            ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-            ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-            ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+            ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+            ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+            ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+            ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 
 
 
@@ -2318,10 +2317,10 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 }
 
 
-                ES2.Save(g_nRec_Item_Gun, "BattleCar.DAT?tag=2");
-                ES2.Save(g_nRec_Item_Speed, "BattleCar.DAT?tag=3");
-                ES2.Save(g_nRec_Item_Missile, "BattleCar.DAT?tag=4");
-                ES2.Save(g_nRec_Item_Mine, "BattleCar.DAT?tag=5");
+                ES2.Save(g_nRec_Item_Gun, "BattleCar_RT.DAT?tag=2");
+                ES2.Save(g_nRec_Item_Speed, "BattleCar_RT.DAT?tag=3");
+                ES2.Save(g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
+                ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 
             }
 

@@ -122,10 +122,13 @@ public class ResultsTests : RaceGame
 		Assert.False(Visible("container2"));
 		Assert.True(Visible("container1"));
 		Finish();
+		int speed = Player.g_nItem_Speed;
 		El("image34").Touch("Click");
-		Drive(1);
+		Drive(2);
 		Assert.Equal(3, Application.loadedLevel);
 		Assert.Equal(1, Tag(Saved("BattleCar_RT.DAT"), "201"));
+		// The next track starts with the items the last race left.
+		Assert.Equal(speed, Player.g_nItem_Speed);
 
 		m_lisWay = Levels.Waypoints(1);
 		Finish();
