@@ -1815,10 +1815,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		// Countdown timeline in seconds: the "3" shows at 1, "2" between 2 and 3, "1" between 3
 		// and 4, and the start between 4 and 5. The start image hides after 7. The stage values 0,
 		// 1, 2, 3, 8 and 9 keep each step to one run.
-		if (g_nBattleStart == 0 && g_nBattleStartCountDownStage < 9) {
+		if (g_nBattleStartCountDownStage < 9) {
 			
 			// Steering input is discarded until the race starts.
-			g_nPlayerMoveDir = 0;
+			if (g_nBattleStart == 0) g_nPlayerMoveDir = 0;
 			
 			g_fBattleStartCountDown = g_fBattleStartCountDown + Time.deltaTime;
 			if (g_fBattleStartCountDown >= 1 && g_nBattleStartCountDownStage == 0) {
@@ -1869,7 +1869,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 						script_CarAI.RunStart(1);
 			
-						// Setting g_nBattleStart ends the countdown branch and enables the FOV
+						// Setting g_nBattleStart ends the steering hold and enables the FOV
 						// flash effect below.
 						g_nBattleStart = 1;
 					}
@@ -1935,9 +1935,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		if (camfollow.CamFOV > 60.1f && g_nBattleStart == 1) {
 			
-			// While the camera FOV is widened past 60, image13 is shown every third frame.
-			// Otherwise both flash images stay hidden.
-			if (g_nGlobalRunCount % 3 == 0) {
+			// While the camera FOV is widened past 60, image13 and image14 take turns every third
+			// frame. Otherwise both flash images stay hidden.
+			if (g_nGlobalRunCount % 6 == 0) {
 				
 				image13.setEnabled(true);
 				image14.setEnabled(false);

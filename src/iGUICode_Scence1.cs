@@ -1272,8 +1272,8 @@ public class iGUICode_Scence1 : MonoBehaviour {
        // Start countdown, measured from scene load. At 1 s it shows "3", at 2-3 s "2", at 3-4 s
        // "1", and at 4-5 s the cars start. Image12 hides after 7 s. The stage number lets each
        // step fire only once, even though the time windows cover many frames.
-       if (g_nBattleStart == 0 && g_nBattleStartCountDownStage<9)
-       {   g_nPlayerMoveDir = 0;
+       if (g_nBattleStartCountDownStage<9)
+       {   if (g_nBattleStart == 0) g_nPlayerMoveDir = 0;
            g_fBattleStartCountDown += Time.deltaTime;
            if (g_fBattleStartCountDown >= 1.0f && g_nBattleStartCountDownStage==0)
            {         image11.setEnabled(true);       
@@ -1376,7 +1376,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
            // Counter 0, 3, 6 and so on: a value divisible by 3 always takes the first branch, so
            // the second branch (remainder 3 when divided by 6) is never reached. Only image13
            // flashes, on every third frame, while the field of view is widened during the race.
-           if ((g_nGlobalRunCount % 3) == 0)
+           if ((g_nGlobalRunCount % 6) == 0)
            {
                image13.setEnabled(true);
                image14.setEnabled(false);

@@ -1515,9 +1515,9 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		//////////////////////////
 		// 画面の開始時１
-		if (g_nBattleStart ==0 && g_nBattleStartCountDownStage<9)
+		if (g_nBattleStartCountDownStage<9)
 		{
-			g_nPlayerMoveDir = 0;
+			if (g_nBattleStart == 0) g_nPlayerMoveDir = 0;
 			g_fBattleStartCountDown+= Time.deltaTime;
 			if (g_fBattleStartCountDown>=1.0f && g_nBattleStartCountDownStage==0)
 			{
@@ -1613,7 +1613,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		// widened past 60 during the race.
 		if (camfollow.CamFOV>60.1f && g_nBattleStart==1)
 		{
-			if (g_nGlobalRunCount%3==0)
+			if (g_nGlobalRunCount%6==0)
 			{
 				image13.setEnabled (true);
 				image14.setEnabled (false);

@@ -1538,9 +1538,9 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		// The stage only moves 0, 1, 2, 3, 8, 9, so each step fires once. The bounds are strict,
 		// so a frame landing exactly on 2.0, 3.0 or 4.0 is skipped and the step fires on the next
 		// frame. Steering input is forced to 0 until the race starts.
-		if(g_nBattleStart == 0 && g_nBattleStartCountDownStage < 9)
+		if(g_nBattleStartCountDownStage < 9)
 		{
-			g_nPlayerMoveDir = 0;
+			if (g_nBattleStart == 0) g_nPlayerMoveDir = 0;
 			g_fBattleStartCountDown += Time.deltaTime;
 			if(g_fBattleStartCountDown >= 1.0f && g_nBattleStartCountDownStage == 0)
 			{
@@ -1647,7 +1647,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		// The flash images show only after the start while the FOV is above 60.1.
 		if(camfollow.CamFOV > 60.1f && g_nBattleStart == 1)
 		{
-			if(g_nGlobalRunCount%3 == 0)
+			if(g_nGlobalRunCount%6 == 0)
 			{
 				image13.setEnabled(true);
         		image14.setEnabled(false);		

@@ -1426,8 +1426,8 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		
 		// Countdown by elapsed time: "3" at 1 s, "2" at 2 s, "1" at 3 s, go at 4 s and cars start,
 		// then the go banner is hidden at 7 s (stage 9 ends the block).
-		if(g_nBattleStart==0 && g_nBattleStartCountDownStage<9) {
-			g_nPlayerMoveDir				= 0;
+		if(g_nBattleStartCountDownStage<9) {
+			if(g_nBattleStart==0) g_nPlayerMoveDir				= 0;
 			
 			g_fBattleStartCountDown			+=Time.deltaTime;
 			if(g_fBattleStartCountDown>=1 && g_nBattleStartCountDownStage==0) {
@@ -1520,7 +1520,7 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		CarAI  		thisCarAI 	= gobjs_Car[0].GetComponent<CarAI>();
 		
 		if(camfollow.CamFOV>60.1f && g_nBattleStart==1) {
-			if(g_nGlobalRunCount%3==0) {
+			if(g_nGlobalRunCount%6==0) {
 		    	image13.setEnabled (true);    
 		    	image14.setEnabled (false);    
 			}

@@ -1494,8 +1494,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		// The start sequence is keyed on seconds since the race was (re)started and on a stage
 		// number, so each step fires once: 3 at 1s, 2 in (2,3), 1 in (3,4), go in (4,5), and the
 		// go image hides after 7s. Stage 9 ends the sequence for good.
-		if(g_nBattleStart==0 && g_nBattleStartCountDownStage<9){
-			g_nPlayerMoveDir=0;
+		if(g_nBattleStartCountDownStage<9){
+			if(g_nBattleStart==0) g_nPlayerMoveDir=0;
 			g_fBattleStartCountDown=g_fBattleStartCountDown+Time.deltaTime;
 			
 			
@@ -1597,10 +1597,9 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
 		
 		// A FOV above 60 means the camera is in a speed-up zoom. The two overlays then blink, with
-		// image13 on frames that are multiples of 3 and image14 on odd multiples of 3, since %3
-		// wins first.
+		// image13 on even multiples of 3 and image14 on odd multiples of 3.
 		if(camfollow.CamFOV>60.1f && g_nBattleStart==1){
-			if(g_nGlobalRunCount%3==0){
+			if(g_nGlobalRunCount%6==0){
 				image13.setEnabled(true);
 				image14.setEnabled(false);
 			}

@@ -1591,9 +1591,9 @@ if(g_nGameMode==1)
 		// Countdown schedule in seconds since start or restart: "3" appears at 1, "2" in (2,3),
 		// "1" in (3,4), and cars are released in (4,5). The "go" image is hidden after 7. Each
 		// step also requires the previous stage value, so every step fires once and in order.
-		if(g_nBattleStart==0&&g_nBattleStartCountDownStage<9)
+		if(g_nBattleStartCountDownStage<9)
 		{
-			g_nPlayerMoveDir=0;
+			if(g_nBattleStart==0) g_nPlayerMoveDir=0;
 			
 			g_fBattleStartCountDown+=Time.deltaTime;
 			
@@ -1705,13 +1705,10 @@ if(g_nGameMode==1)
 		carAI = (CarAI)gobjs_Car[0].GetComponent("CarAI");
 		
 		// While the camera FOV is widened past 60.1 (during a boost), image13 shows on frames
-		// where the count is divisible by 3, except multiples of 6. Those multiples of 6 and
-		// frames whose remainder by 6 is 3 show image14. Because 3 divides 6, the first branch
-		// catches every multiple of 3, so frames with remainder 3 by 6 never reach the image14
-		// branch.
+		// whose count is a multiple of 6 and image14 on frames whose remainder by 6 is 3.
 		if(camfollow.CamFOV>60.1f&&g_nBattleStart==1)
 		{
-			if(g_nGlobalRunCount%3==0)
+			if(g_nGlobalRunCount%6==0)
 			{
 				image13.setEnabled(true);
 				image14.setEnabled(false);

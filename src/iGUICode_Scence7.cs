@@ -1737,9 +1737,9 @@ public class iGUICode_Scence7 : MonoBehaviour {
         // ("2"), 3 in the 3-4 s window ("1"), 8 in the 4-5 s window (race starts), then 9 after 7
         // s (GO image hidden). Each stage fires only from the stage before it, so every sound
         // plays once.
-        if (g_nBattleStart == 0 && g_nBattleStartCountDownStage < 9)
+        if (g_nBattleStartCountDownStage < 9)
         {
-            g_nPlayerMoveDir = 0;
+            if (g_nBattleStart == 0) g_nPlayerMoveDir = 0;
             g_fBattleStartCountDown += Time.deltaTime;
             if (g_fBattleStartCountDown >= 1 && g_nBattleStartCountDownStage == 0)
             {
@@ -1779,7 +1779,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
             else if (g_fBattleStartCountDown > 4 && g_fBattleStartCountDown < 5)
             {
                 // Cars are released, traps are enabled and music starts here, all at once.
-                // g_nBattleStart = 1 ends the countdown block and enables the boost flash further
+                // g_nBattleStart = 1 ends the steering hold and enables the boost flash further
                 // down.
                 if (g_nBattleStartCountDownStage == 3)
                 {
@@ -1856,7 +1856,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
         // value of 60.
         if (camfollow.CamFOV > 60.1f && g_nBattleStart == 1)
         {
-            if (g_nGlobalRunCount % 3 == 0)
+            if (g_nGlobalRunCount % 6 == 0)
             {
                 image13.setEnabled(true);
                 image14.setEnabled(false);
