@@ -1425,7 +1425,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
        }
         
 
-       label14.label.text=_car_ai.g_fRT_SteerAngle.ToString();
+       label14.label.text=gobjs_Car[0].GetComponent<CarAI>().g_fRT_SteerAngle.ToString();
        g_nRunCount++;
        // Everything below runs on every tenth frame only, which is about three times a second at
        // the 30 fps target set in Start.

@@ -1670,7 +1670,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 			}
 		}
 
-		label14.label.text = carScriptEttr.g_fRT_SteerAngle.ToString();
+		label14.label.text = gobjs_Car[0].GetComponent<CarAI>().g_fRT_SteerAngle.ToString();
 		
 		/////////////////////////////////
 		// UPDATE UI

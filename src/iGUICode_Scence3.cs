@@ -1702,7 +1702,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			}		
         }
 
-        label14.label.text = carAI.g_fRT_SteerAngle.ToString();
+        label14.label.text = gobjs_Car[0].GetComponent<CarAI>().g_fRT_SteerAngle.ToString();
         
 		// Everything below runs only on every 10th frame, including the finish checks. The results
 		// panel can therefore appear up to 10 frames after a car stops.

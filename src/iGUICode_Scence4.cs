@@ -1563,7 +1563,7 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			}
 		}
 
-		label14.label.text = thisCarAI.g_fRT_SteerAngle.ToString();
+		label14.label.text = gobjs_Car[0].GetComponent<CarAI>().g_fRT_SteerAngle.ToString();
 		// The rest of Update, including end-of-race handling, runs only every 10th frame.
 		g_nRunCount++;
 		if(g_nRunCount<10)

@@ -1643,9 +1643,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		}
 		
 		
-		// c1a here is the car left over from the earlier loop or the steering block. In touch mode
-		// that is car 0, but in tilt mode it is the last car in the list.
-		label14.label.text=c1a.g_fRT_SteerAngle.ToString();
+		label14.label.text=gobjs_Car[0].GetComponent<CarAI>().g_fRT_SteerAngle.ToString();
 
 		// Everything below this point runs only every 10th frame, about 3 times a second at the 30
 		// fps cap set in Start. That covers labels, rank, the CPU speed switch and the end-of-race

@@ -1765,7 +1765,7 @@ if(g_nGameMode==1)
 		
 		
 		
-		label14.label.text=carAI.g_fRT_SteerAngle.ToString();
+		label14.label.text=((CarAI)gobjs_Car[0].GetComponent("CarAI")).g_fRT_SteerAngle.ToString();
 		
 		
 		g_nRunCount+=1;
