@@ -864,6 +864,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 	/// This repeats the brake toggle without the open-menu check.
 	/// </summary>
 	private void Act_Brake_Left () {
+		if (g_nPopUpMenuStage == 1) return;
 		
 		if (g_bBrake == false) {
 			g_bBrake = true;

@@ -675,6 +675,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
    }
     void Act_Brake_Left()
    {   
+       if(g_nPopUpMenuStage==1) return;
        if(g_bBrake==false)
         {
            g_bBrake=true;

@@ -666,7 +666,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 	
 	/// <summary>
 	/// Brake is a toggle on key down, so key up does nothing. The scale values for on/off depend on
-	/// the control type. Act_Brake_Left duplicates this without the pause guard.
+	/// the control type. Act_Brake_Left duplicates this for button9.
 	/// </summary>
 	private void Act_Brake_KeyDown()
 	{
@@ -725,6 +725,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 	
 	private void Act_Brake_Left()
 	{
+		if (g_nPopUpMenuStage == 1)		return;
 		if (g_bBrake==false)
 		{
 			g_bBrake = true;

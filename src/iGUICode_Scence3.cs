@@ -750,6 +750,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 
     private void Act_Brake_Left()
     {    	
+		if(g_nPopUpMenuStage == 1) return;
 		if(g_bBrake == false)
 			g_bBrake = true; 
 		else

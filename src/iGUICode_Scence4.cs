@@ -761,9 +761,10 @@ public class iGUICode_Scence4 : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// Same toggle as Act_Brake_KeyDown, but it does not check the pause state.
+	/// Same toggle as Act_Brake_KeyDown, for button9.
 	/// </summary>
 	private	void	Act_Brake_Left() {
+		if(g_nPopUpMenuStage==1) return;
   		if(g_bBrake==false)		
   			g_bBrake	= true;
   		else

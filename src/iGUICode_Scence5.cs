@@ -739,10 +739,10 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		
 	}	
 	/// <summary>
-	/// This is the same toggle as Act_Brake_KeyDown without the pause check, so button9 still works
-	/// while the menu is open.
+	/// This is the same toggle as Act_Brake_KeyDown, for button9.
 	/// </summary>
 	private void Act_Brake_Left(){
+		if(g_nPopUpMenuStage==1) return;
 
 		if(g_bBrake==false){
 			g_bBrake=true;

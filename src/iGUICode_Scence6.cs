@@ -706,6 +706,7 @@ float g_fMapWidth=100.0f;
 	
 	void Act_Brake_Left()
 	{
+		if(g_nPopUpMenuStage==1) return;
 		if(g_bBrake==false)
 			g_bBrake=true;
 		else

@@ -900,10 +900,11 @@ public class iGUICode_Scence7 : MonoBehaviour {
     
 
     /// <summary>
-    /// Same toggle as Act_Brake_KeyDown, but it is not blocked while the pause menu is open.
+    /// Same toggle as Act_Brake_KeyDown, for button9.
     /// </summary>
     private void Act_Brake_Left()
     {
+        if (g_nPopUpMenuStage == 1) return;
 
         if (!g_bBrake)
         {
