@@ -810,6 +810,8 @@ public class iGUICode_Scence1 : MonoBehaviour {
        g_fBattleStartCountDown = 0.0f;
        g_nBattleStart = 0;
        g_nBattleStartCountDownStage = 0;
+       g_n_CPU_CAR_Speed = -1;
+       g_bBrake = false;
        
    }
    // Go again ( lose container box ) 

@@ -884,6 +884,8 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		g_fBattleStartCountDown=0;
 		g_nBattleStart=0;
 		g_nBattleStartCountDownStage=0;
+		g_n_CPU_CAR_Speed=-1;
+		g_bBrake=false;
 	}
 	
 	public	void	image35_Click(iGUI.iGUIImage caller) {

@@ -873,6 +873,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		g_fBattleStartCountDown=0;
 		g_nBattleStart=0;
 		g_nBattleStartCountDownStage=0;
+		g_n_CPU_CAR_Speed=-1;
+		g_bBrake=false;
 		
 	}
 	

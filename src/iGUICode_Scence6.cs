@@ -859,6 +859,8 @@ float g_fMapWidth=100.0f;
 		g_nBattleStart=0;
 		
 		g_nBattleStartCountDownStage=0;
+		g_n_CPU_CAR_Speed=-1;
+		g_bBrake=false;
 	}
 	
 	public void image35_Click (iGUI.iGUIImage caller)

@@ -1046,6 +1046,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
         g_fBattleStartCountDown = 0f;
         g_nBattleStart = 0;
         g_nBattleStartCountDownStage = 0;
+        g_n_CPU_CAR_Speed = -1;
+        g_bBrake = false;
         
     }
 
