@@ -1558,8 +1558,8 @@ public class iGUICode_Scence1 : MonoBehaviour {
                  _nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
             
              // Distance-mode score rises with track length and drops by 50 points per second of
-             // race time. A run can score below zero, which still counts as a best when no earlier
-             // best beats it.
+             // race time. A run can score below zero; it is saved as a best only above the stored
+             // best, or above 8 when none is stored.
              _car_ai.g_nScore = (int)(gDat_Battle.g_fLen_Track * 6 * 4 - _car_ai.g_fCircleTime * 50.0f);
              if (_nBestScore < _car_ai.g_nScore)
              {
