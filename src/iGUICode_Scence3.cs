@@ -1543,7 +1543,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		// frame. Steering input is forced to 0 until the race starts.
 		if(g_nBattleStartCountDownStage < 9)
 		{
-			if (g_nBattleStart == 0) g_nPlayerMoveDir = 0;
+			if(g_nBattleStart == 0) g_nPlayerMoveDir = 0;
 			g_fBattleStartCountDown += Time.deltaTime;
 			if(g_fBattleStartCountDown >= 1.0f && g_nBattleStartCountDownStage == 0)
 			{
