@@ -112,7 +112,9 @@ public class Shoot_Gun : MonoBehaviour {
 								g_nHitType = 2;
 							}
 							else
+							{
 								g_nHitType = 0;
+							}
 						}
 					}
 

@@ -1372,7 +1372,6 @@ public class iGUICode_Scence4 : MonoBehaviour {
 				g_nTg_Dist	= int.Parse(strPrize[0]);
 				g_nTg_Award	= int.Parse(strPrize[1]);
 			}
-						
 				
 		}
 		if(g_fEduOpt>0) {

@@ -1427,7 +1427,6 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				g_nTg_Award=int.Parse(strPrizeTemp[1]);
 			}
 
-
 			
 		}
 		// The tutorial hint fades by 0.04 per frame. Starting from 1.5, that is about 38 frames.
