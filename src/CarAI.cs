@@ -63,7 +63,7 @@ public class CarAI : MonoBehaviour
     public int g_nScore = 0;
     float g_fLastPosY = 0;
     bool g_bBrake = false;
-    private Vector3 g_v3NexTargetPos = new Vector3();
+    private Vector3 g_v3NextTargetPos = new Vector3();
     private Vector3 g_v3Slope = new Vector3();
     float g_f_Local_Speed = 0;
     private float g_fFovTarget = 60;
@@ -86,11 +86,11 @@ public class CarAI : MonoBehaviour
         curAngles = Vector3.zero;
 
         // A point 1/500 of forward ahead of the car.
-        Vector3 bV = transform.position + transform.forward / 500;
+        Vector3 v3Ahead = transform.position + transform.forward / 500;
         g_v3pos = g_bUseXMLWayPoint ? gDat_Battle.lis_WayPoint[0].v3Centre : GameObject.FindWithTag("RoadSet_1").transform.position;
-        g_v3Diff = g_v3pos - bV;
+        g_v3Diff = g_v3pos - v3Ahead;
         
-        g_v3NexTargetPos = g_v3pos;
+        g_v3NextTargetPos = g_v3pos;
         g_v3Pos_Curr = g_v3pos;
         g_v3Pos_Next = g_v3pos;
         g_Race_fAccDistance = Vector3.Magnitude(g_v3Pos_Next - transform.position) * -1;
@@ -127,9 +127,9 @@ public class CarAI : MonoBehaviour
     }
     void backLightShow(bool _bShow)
     {
-        blink bkScp = (blink)transform.Find("Light_0").GetComponent<blink>();
+        blink bkScp = transform.Find("Light_0").GetComponent<blink>();
         bkScp.VisAllow(_bShow);
-        bkScp = (blink)transform.Find("Light_1").GetComponent<blink>();
+        bkScp = transform.Find("Light_1").GetComponent<blink>();
         bkScp.VisAllow(_bShow);
     }
     void SndEffect_Play(int _ID)
@@ -151,13 +151,13 @@ public class CarAI : MonoBehaviour
         initialAngles = transform.eulerAngles;
         curAngles = Vector3.zero;
 
-        GameObject aM = null;
-        Vector3 bV = transform.position + transform.forward / 500;
+        GameObject gobj_RoadSet = null;
+        Vector3 v3Ahead = transform.position + transform.forward / 500;
         if(g_bUseXMLWayPoint == false)
         {
-            aM = GameObject.FindWithTag("RoadSet_1");
-            g_v3pos = aM.transform.position;
-            g_v3Diff = aM.transform.position - bV;
+            gobj_RoadSet = GameObject.FindWithTag("RoadSet_1");
+            g_v3pos = gobj_RoadSet.transform.position;
+            g_v3Diff = gobj_RoadSet.transform.position - v3Ahead;
         }
         else
         {
@@ -168,18 +168,17 @@ public class CarAI : MonoBehaviour
             int nDirFindInx = (gDat_Battle.lis_WayPoint.Count - 1);
             g_v3Pos_Next_Dir = gDat_Battle.lis_WayPoint[0].v3Centre - gDat_Battle.lis_WayPoint[nDirFindInx].v3Centre;
         }
-        g_v3NexTargetPos = g_v3pos;
+        g_v3NextTargetPos = g_v3pos;
         g_v3Pos_Next = g_v3pos;
         g_v3Pos_Curr = g_v3pos;
-        g_v3_Forward = g_v3NexTargetPos;
+        g_v3_Forward = g_v3NextTargetPos;
         g_Race_fAccDistance = Vector3.Magnitude(g_v3Pos_Next - transform.position) * -1;
 
         g_fLastAngleY = transform.eulerAngles.y;
-        Path_Slop_Update(1);
+        Path_Slope_Update(1);
         g_fLastPosY = transform.position.y;
         g_v3LastPos = transform.position;
         gcomp_JCtrl = GetComponentInChildren<JControlledCar>();
-        SndEffect_Crash = new AudioSource();
         SndEffect_Crash = (AudioSource)gameObject.AddComponent("AudioSource");
         AudioClip audioClip = (AudioClip)Resources.Load("snd/cr0", typeof(AudioClip));
         SndEffect_Crash.clip = audioClip;
@@ -196,12 +195,12 @@ public class CarAI : MonoBehaviour
         g_b_SpeedUp = true;
         g_n_SpeedUp_Count = 0;
 
-        blink bkScp = (blink)transform.Find("Light_0").GetComponent<blink>();
+        blink bkScp = transform.Find("Light_0").GetComponent<blink>();
         bkScp.BlinkStart(120, false);
-        bkScp = (blink)transform.Find("Light_1").GetComponent<blink>();
+        bkScp = transform.Find("Light_1").GetComponent<blink>();
         bkScp.BlinkStart(120, false);
     }
-    void Path_Slop_Update(int _nColliderID)
+    void Path_Slope_Update(int _nColliderID)
     {
         Vector3 v3Diff = Vector3.zero;
         Vector3 v3SlopeV = Vector3.zero;
@@ -269,9 +268,9 @@ public class CarAI : MonoBehaviour
                 {
                     g_nItem_Gun--;
                     spt_shoot_gun = GetComponentsInChildren(typeof(Shoot_Gun));
-                    foreach (Shoot_Gun M in spt_shoot_gun)
+                    foreach (Shoot_Gun scp_Gun in spt_shoot_gun)
                     {
-                        M.Fire_Start();
+                        scp_Gun.Fire_Start();
                     }
                 }
                 break;
@@ -354,7 +353,7 @@ public class CarAI : MonoBehaviour
         if (!g_bPlayerControl)
         {
             
-            Vector3 v3Hold = Vector3.Normalize(g_v3NexTargetPos - transform.position);
+            Vector3 v3Hold = Vector3.Normalize(g_v3NextTargetPos - transform.position);
             v3Hold.y = 0;
             Vector3 v3OurF = transform.forward;
             v3OurF.y = 0;
@@ -428,19 +427,11 @@ public class CarAI : MonoBehaviour
 
     void Avoid_StickWall_Speed_Up_Down()
     {
-        Vector3 v3Hold = Vector3.Normalize(g_v3Pos_Curr - transform.position);
-
         Vector3 v3OurF = transform.forward;
         v3OurF.y = 0;
-        Vector3 v3OurR = transform.right;
-        v3Hold.y = 0;
         float fAngleF = Vector3.Angle(v3OurF, g_v3Pos_Next_Dir); 
 
-        Vector3 LookVec;
-
-      
-        LookVec = g_v3NexTargetPos - transform.position;
-        v3OurF = transform.forward;
+        Vector3 LookVec = g_v3NextTargetPos - transform.position;
 
         Vector3 v3LookingPoint = Vector3.Lerp(transform.forward, g_v3Pos_Next_Dir, 0.3f);
         v3LookingPoint += transform.position;
@@ -663,11 +654,11 @@ public class CarAI : MonoBehaviour
                 }
                 
                 string strID = nColliderID.ToString();
-                GameObject aM = GameObject.FindWithTag("RoadSet_" + strID);
-                g_v3Pos_Next = aM.transform.position;
-                Vector3 bV = transform.position + transform.forward / 500;
-                g_v3pos = aM.transform.position;
-                g_v3Diff = aM.transform.position - bV;
+                GameObject gobj_RoadSet = GameObject.FindWithTag("RoadSet_" + strID);
+                g_v3Pos_Next = gobj_RoadSet.transform.position;
+                Vector3 v3Ahead = transform.position + transform.forward / 500;
+                g_v3pos = gobj_RoadSet.transform.position;
+                g_v3Diff = gobj_RoadSet.transform.position - v3Ahead;
             }
             else
             {
@@ -714,9 +705,8 @@ public class CarAI : MonoBehaviour
                 g_v3Pos_Next = v3Pos;
                 g_v3Pos_Next_L = v3L;
                 g_v3Pos_Next_R = v3R;
-                Vector3 bV = transform.position + transform.forward / 500;
-                Vector3 v3OffsetPos = new Vector3();
-                v3OffsetPos = Vector3.zero;
+                Vector3 v3Ahead = transform.position + transform.forward / 500;
+                Vector3 v3OffsetPos = Vector3.zero;
                 // CPU cars shift the target sideways by lane times side vector, so lane -2 adds
                 // twice the left vector and lane 0 keeps the centre.
                 if (!g_bPlayerControl)
@@ -735,11 +725,11 @@ public class CarAI : MonoBehaviour
                     else if (g_fSteerWheel > 0)
                         v3OffsetPos = (-g_v3Pos_Next_R * g_fSteerWheel);
                 }
-                g_v3NexTargetPos = v3Pos + v3OffsetPos;
+                g_v3NextTargetPos = v3Pos + v3OffsetPos;
                 
                 g_v3pos = v3Pos;
-                g_v3Diff = v3Pos - bV + v3OffsetPos;
-                Path_Slop_Update(nColliderID);
+                g_v3Diff = v3Pos - v3Ahead + v3OffsetPos;
+                Path_Slope_Update(nColliderID);
             }
         }
     }
@@ -757,7 +747,7 @@ public class CarAI : MonoBehaviour
         if (collision.gameObject.name.Contains("ullet"))
         {
             //! 머신건
-            bkScp = (blink)transform.Find("Body").GetComponent<blink>();
+            bkScp = transform.Find("Body").GetComponent<blink>();
             bkScp.BlinkStart(30, true);
 
             g_n_Non_Accel_Count = 0;
@@ -770,24 +760,24 @@ public class CarAI : MonoBehaviour
             g_n_Non_Accel_Level = 60;
             rigidbody.AddForce(Vector3.up * 800000.0f);
 
-            bkScp = (blink)transform.Find("Body").GetComponent<blink>();
+            bkScp = transform.Find("Body").GetComponent<blink>();
             bkScp.BlinkStart(60, true);
             Rand_LineID();
 
-            Quaternion soL = Quaternion.FromToRotation(Vector3.up, Vector3.zero);
+            Quaternion rot = Quaternion.FromToRotation(Vector3.up, Vector3.zero);
             Vector3 v3pos = transform.position;
-            GameObject goj_ncp = (GameObject)Instantiate(Effect_Smoke_Big, v3pos, soL);
-            followObj scp_follw = goj_ncp.GetComponent<followObj>();
-            scp_follw.follow_GObj = gameObject;
+            GameObject gobj_Smoke = (GameObject)Instantiate(Effect_Smoke_Big, v3pos, rot);
+            followObj scp_Follow = gobj_Smoke.GetComponent<followObj>();
+            scp_Follow.follow_GObj = gameObject;
         }
        
         else if (collision.gameObject.name.Contains("caa"))
         {
             Rand_LineID();
             ContactPoint contact = collision.contacts[0];
-            Quaternion soL = Quaternion.FromToRotation(Vector3.up, contact.normal);
+            Quaternion rot = Quaternion.FromToRotation(Vector3.up, contact.normal);
             Vector3 v3pos = contact.point;
-            GameObject goj_ncp = (GameObject)Instantiate(Effect_Spark, v3pos, soL);
+            Instantiate(Effect_Spark, v3pos, rot);
             if (g_nSet_SW_Snd == 1)
             {
                 SndEffect_Crash.Play();
@@ -798,9 +788,9 @@ public class CarAI : MonoBehaviour
         {
             Rand_LineID();
             ContactPoint contact = collision.contacts[0];
-            Quaternion soL = Quaternion.FromToRotation(Vector3.up, contact.normal);
+            Quaternion rot = Quaternion.FromToRotation(Vector3.up, contact.normal);
             Vector3 v3pos = contact.point;
-            GameObject goj_ncp = (GameObject)Instantiate(Effect_Spark, v3pos, soL);
+            Instantiate(Effect_Spark, v3pos, rot);
             if (g_nSet_SW_Snd == 1)
             {
                 SndEffect_Crash.Play();
@@ -813,7 +803,7 @@ public class CarAI : MonoBehaviour
             g_n_Non_Accel_Level = 120;
             rigidbody.AddForce(Vector3.up * 1200000.0f);
 
-            bkScp = (blink)transform.Find("Body").GetComponent<blink>();
+            bkScp = transform.Find("Body").GetComponent<blink>();
             bkScp.BlinkStart(90, true);
         }
         else if(collision.gameObject.name.Contains("traps"))
@@ -856,9 +846,9 @@ public class CarAI : MonoBehaviour
         {
             Rand_LineID();
             ContactPoint contact = collision.contacts[0];
-            Quaternion soL = Quaternion.FromToRotation(Vector3.up, contact.normal);
+            Quaternion rot = Quaternion.FromToRotation(Vector3.up, contact.normal);
             Vector3 v3pos = contact.point;
-            GameObject goj_ncp = (GameObject)Instantiate(Effect_Spark, v3pos, soL);
+            Instantiate(Effect_Spark, v3pos, rot);
         }
     }
 
