@@ -30,16 +30,16 @@ public class CreateTraps : MonoBehaviour {
 
 			// With no waypoints, Range(0,0) gives 0 and the bound check below skips the spawn.
 			int	nSize =	gDat_Battle.lis_WayPoint.Count;
-			int nLife =	UnityEngine.Random.Range(0,nSize);
+			int nWayPoint =	UnityEngine.Random.Range(0,nSize);
 			// Only 0 or 1 spawns, so the chance is 2 in (8 - scene ID); scene 2 gives 2/6. From
 			// scene 6 up, every attempt passes.
-			int	nAdd_Usage = UnityEngine.Random.Range(0,8 - gDat_Battle.g_s_nSceneID);
+			int	nSpawnRoll = UnityEngine.Random.Range(0,8 - gDat_Battle.g_s_nSceneID);
 			
-			if(nLife >= 0 && nLife < nSize && nAdd_Usage <= 1)
+			if(nWayPoint >= 0 && nWayPoint < nSize && nSpawnRoll <= 1)
 			{
-				Vector3	v3Center = gDat_Battle.lis_WayPoint[nLife].v3Centre;
-				Vector3	v3Left_Dir = gDat_Battle.lis_WayPoint[nLife].v3Left_Dir;
-				Vector3	v3Right_Dir = gDat_Battle.lis_WayPoint[nLife].v3Right_Dir;
+				Vector3	v3Center = gDat_Battle.lis_WayPoint[nWayPoint].v3Centre;
+				Vector3	v3Left_Dir = gDat_Battle.lis_WayPoint[nWayPoint].v3Left_Dir;
+				Vector3	v3Right_Dir = gDat_Battle.lis_WayPoint[nWayPoint].v3Right_Dir;
 				
 				Vector3	v3NewPos = v3Center;
 
@@ -68,16 +68,16 @@ public class CreateTraps : MonoBehaviour {
 					switch(nType)
 					{
 					case 0:
-						GameObject obj_Child = Instantiate(g_go_traps000,v3NewPos,rotation) as GameObject;
+						Instantiate(g_go_traps000,v3NewPos,rotation);
 						break;
 					case 1:
-						 obj_Child = Instantiate(g_go_traps001,v3NewPos,rotation) as GameObject;
+						Instantiate(g_go_traps001,v3NewPos,rotation);
 						break;
 					case 2:
-						 obj_Child = Instantiate(g_go_traps002,v3NewPos,rotation) as GameObject;
+						Instantiate(g_go_traps002,v3NewPos,rotation);
 						break;
 					case 3:
-						 obj_Child = Instantiate(g_go_traps003,v3NewPos,rotation) as GameObject;
+						Instantiate(g_go_traps003,v3NewPos,rotation);
 						break;
 					}
 				}

@@ -41,15 +41,11 @@ public class Missile : MonoBehaviour {
 		if(g_nTimeCount > 210)
 			Destroy(gameObject);
 
-		int	nTotalObjs = 0;
-
-
 		nRunCount++;
 
 		if(g_bTargetFound == false)
 		{
 			float	fMinFound	= 1000;
-			float	fMinFov		= 1000;
 
 			// Scans every object in the scene each frame until a target is found.
 			GameObject[] rootObjects = FindSceneObjectsOfType(typeof(GameObject)) as GameObject[];
@@ -58,15 +54,12 @@ public class Missile : MonoBehaviour {
 
 				if(target.name.Contains("caa") == true || target.name.Contains("ccc") == true || target.name.Contains("traps") == true)
 				{
-					nTotalObjs++;
-
 					float	fAngle = Vector3.Angle(transform.forward, target.transform.position - transform.position);
 					float	fDistance = Vector3.Magnitude(target.transform.position - transform.position);
 					
 					// 1000 caps the search range; candidates behind the missile are ignored.
 					if(fAngle < 90 && fDistance<fMinFound)
 					{
-						fMinFov	= fAngle*1.5f;
 						fMinFound = fDistance;
 						g_bTargetFound	= true;
 						gobj_Target = target;
@@ -83,9 +76,9 @@ public class Missile : MonoBehaviour {
 			if(gobj_Target != null)
 			{
 				Vector3	v3Dir = gobj_Target.transform.position + new Vector3(0,0.05f,0) - transform.position;
-				float	tmp_f = v3Dir.magnitude;
+				float	fDistance = v3Dir.magnitude;
 				
-				Vector3	v3NewDir = v3Dir / tmp_f;
+				Vector3	v3NewDir = v3Dir / fDistance;
 				
 				// Turn blend grows 0.02 per frame and reaches 1 after 50 frames; for example, 0.2
 				// after 10 frames. Within 20 units it is held at 0.5.
@@ -94,7 +87,7 @@ public class Missile : MonoBehaviour {
 				if(g_fLerpRate>1)
 					g_fLerpRate = 1;
 
-				if(tmp_f<20)
+				if(fDistance<20)
 				{
 					g_fLerpRate = 0.5f;
 				}

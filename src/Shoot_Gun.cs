@@ -59,7 +59,6 @@ public class Shoot_Gun : MonoBehaviour {
 				g_nStep = 1;
 
 				float			fMinFound	= 1000;
-				float			fMinFov		= 1000;
 
 				// The bullet starts one unit ahead along the car root's forward.
 				Vector3	v3Start = transform.position + transform.root.forward;
@@ -77,8 +76,8 @@ public class Shoot_Gun : MonoBehaviour {
 				}
 				
 				// The bullet prefab needs a bullet component, or this line throws.
-				bullet	scr_bullt = obj_Bullet.GetComponent<bullet>();
-				scr_bullt.g_v3InitDir = transform.root.forward;
+				bullet	scr_Bullet = obj_Bullet.GetComponent<bullet>();
+				scr_Bullet.g_v3InitDir = transform.root.forward;
 
 				GameObject[] rootObjects = FindSceneObjectsOfType(typeof(GameObject)) as GameObject[];
 
@@ -91,13 +90,11 @@ public class Shoot_Gun : MonoBehaviour {
 					
 						float	fAngle = Vector3.Angle(transform.root.forward, target.transform.position - v3Start);
 						float	fDistance = Vector3.Magnitude(target.transform.position - v3Start);
-						float	fTargetAngle = Vector3.Angle(transform.root.forward, target.transform.forward);
 
 						// Keeps the best so far as 1.5 × its distance. A best at 10 sets 15, so a
 						// later object at 12 still takes over.
 						if(fAngle < 35 && fDistance>1 && fDistance<fMinFound)
 						{
-							fMinFov	= fAngle*2;
 							fMinFound = fDistance*1.5f;
 
 							g_bTargetFound	= true;

@@ -56,8 +56,6 @@ public class Shoot_Missile : MonoBehaviour {
 				// Starts 1/1.2 ≈ 0.83 units ahead along the car root's forward and uses the car's
 				// rotation.
 				Vector3	v3Start = transform.position + transform.root.forward / 1.2f;
-				Vector3 v3dir = new Vector3(90,0f,0f);
-				Quaternion rotation = Quaternion.Euler(v3dir);
 			
 				GameObject obj_Missile = Instantiate(gobj_Missile, v3Start,transform.root.rotation) as GameObject;
 

@@ -82,8 +82,7 @@ public class traps : MonoBehaviour {
 		{
 			// Destroy takes effect at the end of the frame, so the explosion is still spawned on
 			// the hit that destroyed the trap.
-			Vector3 pos = contact.point + new Vector3(0,0,0);
-			GameObject   gobj      = Instantiate(gobj_Hit000, pos, q) as GameObject;
+			Instantiate(gobj_Hit000, contact.point, q);
 
 			// A bullet hit with life left only explodes; the trap stays.
 			if(g_nLife < 0)
