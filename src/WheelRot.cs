@@ -29,13 +29,13 @@ public class WheelRot : MonoBehaviour {
 		// For example, moving 0.1 units in a 0.02 s frame adds 0.02 × 500 × 0.1 × 10 = 10 degrees.
 		fAngle += Time.deltaTime*500*fAmount*10;
 
-		float	fAA = transform.parent.rotation.eulerAngles.x + fAngle;
+		float	fPitch = transform.parent.rotation.eulerAngles.x + fAngle;
 
-		if(fAA > 360)
-			fAA-=360;
+		if(fPitch > 360)
+			fPitch-=360;
 
-		if(fAA< -360)
-			fAA+=360;
+		if(fPitch< -360)
+			fPitch+=360;
 
 		// Yaw change since the last frame. When g_nYTurn is 1, it is exaggerated 15×; a 2 degree
 		// turn adds 30 degrees.
@@ -45,11 +45,11 @@ public class WheelRot : MonoBehaviour {
 
 		if(g_nYTurn == 1)
 		{
-			transform.rotation = Quaternion.Euler(fAA,transform.parent.rotation.eulerAngles.y+fTurn*15,transform.parent.rotation.eulerAngles.z);
+			transform.rotation = Quaternion.Euler(fPitch,transform.parent.rotation.eulerAngles.y+fTurn*15,transform.parent.rotation.eulerAngles.z);
 		}
 		else
 		{
-			transform.rotation = Quaternion.Euler(fAA,transform.parent.rotation.eulerAngles.y,transform.parent.rotation.eulerAngles.z);
+			transform.rotation = Quaternion.Euler(fPitch,transform.parent.rotation.eulerAngles.y,transform.parent.rotation.eulerAngles.z);
 		}
 			
 		g_fLastY = transform.parent.rotation.eulerAngles.y;

@@ -126,14 +126,13 @@ public class gDat_Battle : MonoBehaviour {
 			g_fLen_Track = 0;
 			for(nn=0;nn<lis_WayPoint.Count -1;nn++)
 			{
-				Vector3 tmpV;
-				tmpV         = lis_WayPoint[nn].v3Centre - lis_WayPoint[nn+1].v3Centre;
-				g_fLen_Track+=tmpV.magnitude;
+				Vector3 v3Segment = lis_WayPoint[nn].v3Centre - lis_WayPoint[nn+1].v3Centre;
+				g_fLen_Track+=v3Segment.magnitude;
 			}
 
 			nAry         = lis_WayPoint.Count -1;
-			Vector3 tmpVV= lis_WayPoint[0].v3Centre - lis_WayPoint[nAry].v3Centre;
-			g_fLen_Track+=tmpVV.magnitude;
+			Vector3 v3Closing = lis_WayPoint[0].v3Centre - lis_WayPoint[nAry].v3Centre;
+			g_fLen_Track+=v3Closing.magnitude;
 		}
 	
 
