@@ -205,7 +205,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 	private int 			g_nRec_Item_Missile=5;
 	private int 			g_nRec_Item_Mine=5;
 	
-	private bool			g_nInitPlay=true;
+	private bool			g_bInitPlay=true;
 	private int				g_nGameMode=1;
 	private float 			g_fEduOpt = 1.5f;
 	private float			g_fMapWidth = 100.0f;
@@ -1419,9 +1419,9 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		bool	bPlayerGood = false;
 		
-		if (g_nInitPlay == true)
+		if (g_bInitPlay == true)
 		{
-			g_nInitPlay = false;
+			g_bInitPlay = false;
 			
 			Create_Cars ();
 			

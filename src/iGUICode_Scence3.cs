@@ -197,7 +197,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 
 	public AudioSource bgmMusic;
 
-	private bool g_nInitPlay = true;
+	private bool g_bInitPlay = true;
 	private float g_fMap_Mid_X;
 	private float g_fMap_Mid_Y;
 	private float g_fMap_Mid_X_Ratio;
@@ -1437,10 +1437,10 @@ public class iGUICode_Scence3 : MonoBehaviour {
         bFinalFinished = false;
         
 		// Cars, the minimap and touch controls are built on the first Update rather than in Start.
-		if(g_nInitPlay == true)
+		if(g_bInitPlay == true)
 		{
 			
-			g_nInitPlay = false;
+			g_bInitPlay = false;
 			Create_Cars();
 			Update_Image_PosMap();
 			Touch_Disp_Update();

@@ -194,7 +194,7 @@ public class iGUICode_Scence4 : MonoBehaviour {
 	/// gobjs_Car. Create_Cars lowers it per mode and track.
 	/// </summary>
 	private	int		g_nTotalCar					= 7;
-	private	bool	g_nInitPlay					= true;
+	private	bool	g_bInitPlay					= true;
 
 	private	int		g_nSet_SW_Snd		= 1;
 	private	int		g_nSet_SW_Music		= 1;
@@ -1351,8 +1351,8 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		
 		// Runs once on the first frame, after Start has loaded the mode, car and control settings
 		// that Create_Cars needs.
-		if(g_nInitPlay) {
-			g_nInitPlay		= false;
+		if(g_bInitPlay) {
+			g_bInitPlay		= false;
             Create_Cars();
             
             Update_Image_PosMap();              

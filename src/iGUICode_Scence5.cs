@@ -257,7 +257,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 	private int g_nRec_Item_Gun=20;
 	private int g_nRec_Item_Missile=5;
 	private int g_nRec_Item_Mine=5;
-	private bool g_nInitPlay=true;
+	private bool g_bInitPlay=true;
 	
 	// main data 
 	private int g_nGameMode=1;	
@@ -1405,8 +1405,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 
 		// Car creation waits for the first Update, so that Start has already loaded the mode, car
 		// choice and item counts, and has allocated gobjs_Car.
-		if (g_nInitPlay) {	
-			g_nInitPlay=false;
+		if (g_bInitPlay) {	
+			g_bInitPlay=false;
 			
 			Create_Cars();
 			Update_Image_PosMap();

@@ -116,7 +116,7 @@ public class iGUICode_Scence6 : MonoBehaviour {
 	int g_nSet_SW_Music=1;
 	int g_nSet_SW_Vibra=1;
 	
-	bool g_nInitPlay=true;
+	bool g_bInitPlay=true;
 	public static int g_nTestValue=123;
 	public static string g_strLabel4content;
 	
@@ -1478,9 +1478,9 @@ if(g_nGameMode==1)
 		
 		bool bShowResult=false;
 		
-		if(g_nInitPlay==true)
+		if(g_bInitPlay==true)
 		{
-			g_nInitPlay=false;
+			g_bInitPlay=false;
 				
 			Create_Cars();
 			

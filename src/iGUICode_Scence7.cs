@@ -285,7 +285,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
     private int g_nPlayerMoveDir;
 
-    private bool g_nInitPlay = true;
+    private bool g_bInitPlay = true;
 
 
 
@@ -1649,9 +1649,9 @@ public class iGUICode_Scence7 : MonoBehaviour {
         // Runs once, on the first frame. Create_Cars must come first: it sets g_nTotalCar, which
         // Update_Image_PosMap uses to hide unused map markers, and it fills gobjs_Car[0], which
         // Touch_Disp_Update reads.
-        if (g_nInitPlay)
+        if (g_bInitPlay)
         {
-            g_nInitPlay = false;
+            g_bInitPlay = false;
             Create_Cars();
             Update_Image_PosMap();
             Touch_Disp_Update();
