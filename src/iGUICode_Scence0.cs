@@ -222,7 +222,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 	private int g_nRec_Item_Missile = 5;
 	private int g_nRec_Item_Mine = 5;
 
-	private bool g_nInitPlay = true;
+	private bool g_bInitPlay = true;
 	
 	private static iGUICode_Scence0 instance;
 	
@@ -254,9 +254,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		TextAsset asset = (TextAsset)Resources.Load("xml/UI_Snd", typeof(TextAsset));
 
-		XMLInStream S =new XMLInStream ( asset.ToString() );
+		XMLInStream inStream =new XMLInStream ( asset.ToString() );
 
-		S.List("BATTLE",  entryStream => {
+		inStream.List("BATTLE",  entryStream => {
 			
 			string strName;
 		
@@ -294,18 +294,18 @@ public class iGUICode_Scence0 : MonoBehaviour {
 	
 		g_fMapWidth = XML_DB.g_lis_Scene[nID].PosMapSize;
 	
-		Rect p1 = image4.getAbsoluteRect();
+		Rect rect = image4.getAbsoluteRect();
 		
 		//the relative map mid postion on screen
-    	g_fMap_Mid_X = p1.x + p1.width/2;
+    	g_fMap_Mid_X = rect.x + rect.width/2;
 		
-    	g_fMap_Mid_Y = p1.y + p1.height/2;
+    	g_fMap_Mid_Y = rect.y + rect.height/2;
 
 		
 		//ratio between screen and map
-		g_fMap_Mid_X_Ratio = p1.width/g_fMapWidth;
+		g_fMap_Mid_X_Ratio = rect.width/g_fMapWidth;
     	// The width is used for both axes, so the map is treated as square.
-    	g_fMap_Mid_Y_Ratio = p1.height/g_fMapWidth;
+    	g_fMap_Mid_Y_Ratio = rect.height/g_fMapWidth;
 		
 		
 		//加入 敌车数量
@@ -358,12 +358,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		sSndEffect[_ID].Play();	
 	}
 	
-	/// <summary>
-	/// Touch_s the disp_ update.
-	/// </summary>
 	private void Touch_Disp_Update () {
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
 		Rect rect1 = button8.getAbsoluteRect();
 		Rect rect2 = button9.getAbsoluteRect();
@@ -382,7 +379,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			//compatible the keyboard mouse
 			
 			image37.image = Resources.Load("game/zhongli") as Texture;
-			ei.g_PlayerControlType = 1;
+			carAI.g_PlayerControlType = 1;
 			// This offset is relative to the current position, so each call shifts the buttons
 			// again.
 			pos.x -= (Screen.width / 64);
@@ -415,7 +412,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			image37.image = Resources.Load("game/chuping") as Texture;
 			
-			ei.g_PlayerControlType = 0;
+			carAI.g_PlayerControlType = 0;
 						
 			// Sizes and positions are fractions of screen width so the layout follows the
 			// resolution.
@@ -618,20 +615,20 @@ public class iGUICode_Scence0 : MonoBehaviour {
 
 	public void image34_Click( iGUIImage caller) {
 		
-		int nIndex = gDat_Battle.g_s_nSceneID + 3 ;
+		int nNextLevel = gDat_Battle.g_s_nSceneID + 3 ;
 		
-		int nIndex2 = gDat_Battle.g_s_nSceneID + 1 ;
+		int nNextSceneID = gDat_Battle.g_s_nSceneID + 1 ;
 		
 		// This clamps the scene id to the last scene, so the saved track selection always stays a
 		// valid index.
-		if (nIndex2 >= XML_DB.g_lis_Scene.Count) {
-			nIndex2 = XML_DB.g_lis_Scene.Count - 1;
+		if (nNextSceneID >= XML_DB.g_lis_Scene.Count) {
+			nNextSceneID = XML_DB.g_lis_Scene.Count - 1;
 		}
 		
 		
-		ES2.Save(nIndex2,"BattleCar_RT.DAT?tag=201");
+		ES2.Save(nNextSceneID,"BattleCar_RT.DAT?tag=201");
 		
-		string strSL = "SL" + nIndex2.ToString();
+		string strSL = "SL" + nNextSceneID.ToString();
 		
 		int nSL = 1;
 		if (ES2.Exists("BattleCar.DAT?tag="+strSL))
@@ -640,11 +637,11 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		}
 		
 		// The next scene's build index is its scene id plus 3, counting from the current scene (id
-		// + 1 + 3 - 1 = nIndex). The scene loads only when its SL flag is 0 (unlocked). Otherwise
+		// + 1 + 3 - 1 = nNextLevel). The scene loads only when its SL flag is 0 (unlocked). Otherwise
 		// play returns to level 1 with the current progress stored in PlayerPrefs.
 		if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nSL == 0) {
 		
-			Application.LoadLevel(nIndex);
+			Application.LoadLevel(nNextLevel);
 		
 		} else
 		{
@@ -741,18 +738,18 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		g_nItemClickTime = 1;
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
 		// The item is used only while the count is positive. The label is updated from the car's
 		// count either way.
-		if (ei.g_nItem_Speed > 0) {
+		if (carAI.g_nItem_Speed > 0) {
 				
-			ei.Car_Touch_Ctrl(5);
+			carAI.Car_Touch_Ctrl(5);
 			g_nSpeedUpStage = 1;
 				
 		}
 			
-		g_nRec_Item_Speed = ei.g_nItem_Speed;
+		g_nRec_Item_Speed = carAI.g_nItem_Speed;
 			
 		button10.label.text = g_nRec_Item_Speed.ToString();
 		
@@ -782,15 +779,15 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		g_nItemClickTime = 1;
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 			
-		if (ei.g_nItem_Gun > 0) {
+		if (carAI.g_nItem_Gun > 0) {
 				
-			ei.Car_Touch_Ctrl(2);
+			carAI.Car_Touch_Ctrl(2);
 				
 		}
 		
-		g_nRec_Item_Gun = ei.g_nItem_Gun;
+		g_nRec_Item_Gun = carAI.g_nItem_Gun;
 			
 		button11.label.text = g_nRec_Item_Gun.ToString();
 		
@@ -830,8 +827,8 @@ public class iGUICode_Scence0 : MonoBehaviour {
 	
 			SndEffect_Play(5);
 			
-			CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
-			ei.Car_Touch_Ctrl(6);
+			CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(6);
 		} else {						
 			if (g_nPlayerControlType == 0) {
 				button8.setScale(1);
@@ -843,8 +840,8 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			
 			
-			CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
-			ei.Car_Touch_Ctrl(7);
+			CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(7);
 			
 		}
 		
@@ -885,8 +882,8 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			SndEffect_Play(5);
 			
-			CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
-			ei.Car_Touch_Ctrl(6);
+			CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(6);
 		} else {						
 			if (g_nPlayerControlType == 0) {
 				button8.setScale(1);
@@ -896,8 +893,8 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				button9.setScale(1.5f);
 			}
 			
-			CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
-			ei.Car_Touch_Ctrl(7);
+			CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(7);
 			
 		}
 		
@@ -927,15 +924,15 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		g_nItemClickTime = 1;
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 			
-		if (ei.g_nItem_Missile > 0) {
+		if (carAI.g_nItem_Missile > 0) {
 				
-				ei.Car_Touch_Ctrl(3);
+				carAI.Car_Touch_Ctrl(3);
 				
 		}
 		
-		g_nRec_Item_Missile = ei.g_nItem_Missile;
+		g_nRec_Item_Missile = carAI.g_nItem_Missile;
 			
 		button12.label.text = g_nRec_Item_Missile.ToString();
 		
@@ -964,15 +961,15 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		g_nItemClickTime = 1;
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 			
-		if (ei.g_nItem_Mine > 0) {
+		if (carAI.g_nItem_Mine > 0) {
 				
-			ei.Car_Touch_Ctrl(4);
+			carAI.Car_Touch_Ctrl(4);
 				
 		}	
 		
-		g_nRec_Item_Mine = ei.g_nItem_Mine;
+		g_nRec_Item_Mine = carAI.g_nItem_Mine;
 			
 		button13.label.text = g_nRec_Item_Mine.ToString();	
 		
@@ -1048,7 +1045,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		int nID = gDat_Battle.g_s_nSceneID;
 		
-		int nP3_CarID = 0;
+		int nCarID = 0;
 		
 		
 		// The car count is fixed per mode and, in race mode, per scene. Scenes outside 0 to 7 keep
@@ -1109,59 +1106,58 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		for (int i = 0 ; i < g_nTotalCar ; i++) {
 				
-			gObj = (GameObject)GameObject.FindWithTag("Pos" + i.ToString ());
+			gObj = GameObject.FindWithTag("Pos" + i.ToString ());
 	
 			if (g_nGameMode == 2) {
-				gObj = (GameObject)GameObject.FindWithTag("Pos7" );
+				gObj = GameObject.FindWithTag("Pos7" );
 			}
 			
 			if (g_nGameMode == 3 &&  i == 1) {
-				gObj = (GameObject)GameObject.FindWithTag("Pos7" );
+				gObj = GameObject.FindWithTag("Pos7" );
 			}
 			
 			
 			
         	Vector3 pos = gObj.transform.position;
 		
-        	Vector3 eularAngles = new Vector3(0, gObj.transform.eulerAngles.y, 0);
 		
-        	Vector3 localScale = new Vector3(0, 0, 0);
+        	Vector3 v3Euler = new Vector3(0, 0, 0);
 		
         	// The spawn rotation is identity. The marker's yaw is applied through Set_Init_Rot
         	// instead.
-        	Quaternion rotation = Quaternion.Euler(localScale);
+        	Quaternion rotation = Quaternion.Euler(v3Euler);
 		
 			// This lifts the car slightly above the marker so it does not spawn into the ground.
 			pos.y =pos.y + 0.13f;
 
-			string[] sp = XML_DB.g_lis_Scene[nID].NPC_Car.Split('_');	
+			string[] sNPCCars = XML_DB.g_lis_Scene[nID].NPC_Car.Split('_');	
 			
 			
 			if (i == 0) {
 				
-				nP3_CarID = g_nCarSel; 
+				nCarID = g_nCarSel; 
 				
 			} else {
 			
 				// NPC_Car is an underscore-separated list of car ids for rivals 1..n. It needs at
 				// least g_nTotalCar - 1 entries, or indexing throws.
-				string strx = sp[i-1];
+				string strID = sNPCCars[i-1];
 				
-				nP3_CarID = int.Parse(strx);
+				nCarID = int.Parse(strID);
 				
 				if (g_nGameMode == 3) {
 					
 					// In chase mode the rival car id is the scene id plus 1, clamped to the last
 					// entry in the car table.
-					nP3_CarID = gDat_Battle.g_s_nSceneID + 1 ;
+					nCarID = gDat_Battle.g_s_nSceneID + 1 ;
 		
-					if (nP3_CarID >= XML_DB.g_lis_Car.Count) {
-					nP3_CarID = XML_DB.g_lis_Car.Count - 1 ;
+					if (nCarID >= XML_DB.g_lis_Car.Count) {
+					nCarID = XML_DB.g_lis_Car.Count - 1 ;
 					}
 				}
 			}				
 			
-			GameObject prefab = (GameObject)Resources.Load ("PreFab/" + XML_DB.g_lis_Car[nP3_CarID].PreFabName , typeof(GameObject));	
+			GameObject prefab = (GameObject)Resources.Load ("PreFab/" + XML_DB.g_lis_Car[nCarID].PreFabName , typeof(GameObject));	
 			
         	gobjs_Car[i] = (GameObject)Instantiate(prefab,pos, rotation);
 		
@@ -1238,16 +1234,16 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			if (i==0) {
 				
-				script_CarAI.nSpeed = XML_DB.g_lis_Car[nP3_CarID].Speed ;	
+				script_CarAI.nSpeed = XML_DB.g_lis_Car[nCarID].Speed ;	
 				
 			} else {
 				
-				script_CarAI.nSpeed = XML_DB.g_lis_Car[nP3_CarID].Speed ;
+				script_CarAI.nSpeed = XML_DB.g_lis_Car[nCarID].Speed ;
 			}
 			
 			
-			script_CarAI.g_nArmor = XML_DB.g_lis_Car[nP3_CarID].Acc ;
-			script_CarAI.g_nControl = XML_DB.g_lis_Car[nP3_CarID].Control ;
+			script_CarAI.g_nArmor = XML_DB.g_lis_Car[nCarID].Acc ;
+			script_CarAI.g_nControl = XML_DB.g_lis_Car[nCarID].Control ;
 			
 			// These are the CPU item counts. For the player they are replaced just below by the
 			// saved counts.
@@ -1266,13 +1262,13 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				
 				// Car_LineID gives each rival its track line, with one entry per rival in the same
 				// order as NPC_Car.
-				string[] s1 = XML_DB.g_lis_Scene[nID].Car_LineID.Split('_');	
+				string[] sLineIDs = XML_DB.g_lis_Scene[nID].Car_LineID.Split('_');	
 			
-				string strx = s1[i-1];
+				string strID = sLineIDs[i-1];
 				
-				int ix = int.Parse(strx);
+				int nLineID = int.Parse(strID);
 				
-				script_CarAI.g_nRaceTrackLineID = ix;
+				script_CarAI.g_nRaceTrackLineID = nLineID;
 				
 			}
 			
@@ -1295,9 +1291,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				
 				script_CarAI.g_PlayerControlType = g_nPlayerControlType;
 				
-				camfollow CK = (camfollow)Camera.main.GetComponent(typeof(camfollow));
+				camfollow scriptCam = (camfollow)Camera.main.GetComponent(typeof(camfollow));
 			
-				CK.target = gobjs_Car[0].transform;
+				scriptCam.target = gobjs_Car[0].transform;
 			}
 			
 		}
@@ -1423,14 +1419,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		SndEffect_Init_T2();
 		
-		// This value is overwritten on the next line. Because Screen.width/800 is integer
-		// division, it would be 0 below 800 px anyway.
-		float fGUIScale = Screen.width/800;
-		
-		
 		// The label scale grows linearly with screen width. 800 px gives 1.0 and 1280 px gives 1 +
 		// 0.5 * 480 / 480 = 1.5. Widths below 800 give scales below 1.
-		fGUIScale = 1 + 0.5f * (Screen.width - 800)/480;
+		float fGUIScale = 1 + 0.5f * (Screen.width - 800)/480;
 		
 		
 		label1.setScale(fGUIScale);
@@ -1487,55 +1478,55 @@ public class iGUICode_Scence0 : MonoBehaviour {
 	/// </summary>
 	private void Meter_update () {
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
-		float fRoationMeter = Mathf.Round(ei.rigidbody.velocity.magnitude * 14f);
+		float fRotationMeter = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14f);
 
-   		image41.setRotation(60 +fRoationMeter);
+   		image41.setRotation(60 +fRotationMeter);
 	}
 	
 	
 	
 	private  void MapPos_update () {
 		
-		Rect p1;
+		Rect rect;
 		float x1, y1;
 		
 		Vector2 pos;
 		pos = new Vector2();
 		
-		p1 = image15.getAbsoluteRect();
+		rect = image15.getAbsoluteRect();
 		
 		for (int i = 0; i < g_nTotalCar; i++) {
 			
 			switch ( i )
 			{
 				case 0:
-				p1 = image15.getAbsoluteRect();
+				rect = image15.getAbsoluteRect();
 				break;
 				
 				case 1:
-				p1 = image16.getAbsoluteRect();
+				rect = image16.getAbsoluteRect();
 				break;
 				
 				case 2:
-				p1 = image17.getAbsoluteRect();
+				rect = image17.getAbsoluteRect();
 				break;
 				
 				case 3:
-				p1 = image18.getAbsoluteRect();
+				rect = image18.getAbsoluteRect();
 				break;				
 				
 				case 4:
-				p1 = image19.getAbsoluteRect();
+				rect = image19.getAbsoluteRect();
 				break;
 				
 				case 5:
-				p1 = image20.getAbsoluteRect();
+				rect = image20.getAbsoluteRect();
 				break;
 				
 				case 6:
-				p1 = image21.getAbsoluteRect();
+				rect = image21.getAbsoluteRect();
 				break;
 			}
 		
@@ -1545,11 +1536,11 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		x1 = gobjs_Car[i].transform.position.x * g_fMap_Mid_X_Ratio ;
 		y1 = gobjs_Car[i].transform.position.z * g_fMap_Mid_Y_Ratio ;
 		
-		p1.x = x1;
-		p1.y = y1;
+		rect.x = x1;
+		rect.y = y1;
 		
-		pos.x = - p1.x + g_fMap_Mid_X - p1.width/2;
-		pos.y =  p1.y + g_fMap_Mid_Y  - p1.height/2;
+		pos.x = - rect.x + g_fMap_Mid_X - rect.width/2;
+		pos.y =  rect.y + g_fMap_Mid_Y  - rect.height/2;
 		
 		switch ( i )
 			{
@@ -1654,7 +1645,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 	
 		bool bChange = false;
 		
-		float kCPU_Speed = 0.94f;
+		float fCPU_Speed = 0.94f;
 		
 		// The CPU pace switches with hysteresis. It tightens when the player is 1st or 2nd and
 		// relaxes when the player is 4th or worse. At 3rd the current state is kept, so the rivals
@@ -1665,12 +1656,12 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			// The tight pace grows with the scene index. For example, scene 2 gives 0.915 + 0.005
 			// * 2 = 0.925, and scene 7 gives 0.95.
-			kCPU_Speed = 0.915f + 0.005f * gDat_Battle.g_s_nSceneID;
+			fCPU_Speed = 0.915f + 0.005f * gDat_Battle.g_s_nSceneID;
 		} else if (g_n_CPU_CAR_Speed == 1 && _PlayerRank > 3) {
 			g_n_CPU_CAR_Speed = -1;
 			bChange = true;
 			
-			kCPU_Speed = 0.85f;
+			fCPU_Speed = 0.85f;
 		}
 		
         // Rival cars are written only on a state change. Car 0 is the player and is never slowed.
@@ -1680,7 +1671,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 				CarAI script_CarAI  = gobjs_Car[i].GetComponent<CarAI>();
 			
-				script_CarAI.g_f_CPU_Car_Speed = kCPU_Speed;
+				script_CarAI.g_f_CPU_Car_Speed = fCPU_Speed;
 			}
 		}
 	
@@ -1698,9 +1689,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		bool bWin = false;
 
 		
-		if (g_nInitPlay) {
+		if (g_bInitPlay) {
 			
-			g_nInitPlay = false;
+			g_bInitPlay = false;
 			
 			
 			// Create_Cars sets g_nTotalCar, and Update_Image_PosMap reads it to hide unused
@@ -1714,26 +1705,26 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			//加入距离奖赏设定
 			
-			string[] s1;
+			string[] sPrize;
 			
-			int nMID = gDat_Battle.g_s_nSceneID;
+			int nSceneID = gDat_Battle.g_s_nSceneID;
 			
 			if (g_nGameMode == 2) {
 				//距离松
-				s1 = XML_DB.g_lis_Scene[nMID].PrizeType1.Split('_');	
+				sPrize = XML_DB.g_lis_Scene[nSceneID].PrizeType1.Split('_');	
 		
 	
-				g_nTg_Dist = int.Parse( s1[0]);
-				g_nTg_Award = int.Parse( s1[1]);
+				g_nTg_Dist = int.Parse( sPrize[0]);
+				g_nTg_Award = int.Parse( sPrize[1]);
 				
 				
 			} else if (g_nGameMode == 3) {
 				//追车
-				s1 = XML_DB.g_lis_Scene[nMID ].PrizeType2.Split('_');	
+				sPrize = XML_DB.g_lis_Scene[nSceneID ].PrizeType2.Split('_');	
 		
 	
-				g_nTg_Dist = int.Parse( s1[0]);
-				g_nTg_Award = int.Parse( s1[1]);
+				g_nTg_Dist = int.Parse( sPrize[0]);
+				g_nTg_Award = int.Parse( sPrize[1]);
 				
 				
 			}
@@ -1933,7 +1924,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		g_nGlobalRunCount++;
 		
 		
-		CarAI ei2  = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI playerAI  = gobjs_Car[0].GetComponent<CarAI>();
 
 		
 		if (camfollow.CamFOV > 60.1f && g_nBattleStart == 1) {
@@ -1968,13 +1959,13 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		for (int i = 0; i < g_nTotalCar ;i++) {
 			
-			CarAI eiX  = gobjs_Car[i].GetComponent<CarAI>();
+			CarAI carAI_i  = gobjs_Car[i].GetComponent<CarAI>();
 			
-			// Race time builds up only while a car is running in stage 1. The finishing order at
-			// 2247 depends on this.
-			if (eiX.g_bRun && eiX.g_nRunStage == 1) {
+			// Race time builds up only while a car is running in stage 1. The finishing order in
+			// the race result below depends on this.
+			if (carAI_i.g_bRun && carAI_i.g_nRunStage == 1) {
 
-				eiX.g_faccRaceTime += Time.deltaTime;
+				carAI_i.g_faccRaceTime += Time.deltaTime;
 			}
 		}
 		
@@ -1984,25 +1975,25 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			// held, so releasing a button straightens the car.
 			if (g_nPlayerMoveDir == -1) {
 				
-				ei2 = gobjs_Car[0].GetComponent<CarAI>();
-				ei2.Car_Touch_Ctrl(0);
+				playerAI = gobjs_Car[0].GetComponent<CarAI>();
+				playerAI.Car_Touch_Ctrl(0);
 			}
 		
 			if (g_nPlayerMoveDir == 1) {
 				
-				ei2 = gobjs_Car[0].GetComponent<CarAI>();
-				ei2.Car_Touch_Ctrl(1);
+				playerAI = gobjs_Car[0].GetComponent<CarAI>();
+				playerAI.Car_Touch_Ctrl(1);
 			}
 		
 			if (g_nPlayerMoveDir == 0) {
-				ei2 = gobjs_Car[0].GetComponent<CarAI>();
-				ei2.Car_Touch_Ctrl(-1);
+				playerAI = gobjs_Car[0].GetComponent<CarAI>();
+				playerAI.Car_Touch_Ctrl(-1);
 			}
 			
 		}
 		
 		
-		label14.label.text = ei2.g_fRT_SteerAngle.ToString();
+		label14.label.text = playerAI.g_fRT_SteerAngle.ToString();
 		
 		
 		//以下每10帧执行一次程序
@@ -2019,19 +2010,19 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		
 		
 		
-		CarAI ei = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
 		
 		// The car raises this flag when its item counts change. The counts are copied back here so
 		// the buttons and the saved values agree.
-		if ( ei.g_bReqUIUpdate ) {
+		if ( carAI.g_bReqUIUpdate ) {
 			
-			ei.g_bReqUIUpdate = false;
+			carAI.g_bReqUIUpdate = false;
 			
-			g_nRec_Item_Gun = ei.g_nItem_Gun;
-			g_nRec_Item_Speed = ei.g_nItem_Speed;
-			g_nRec_Item_Missile = ei.g_nItem_Missile;
-			g_nRec_Item_Mine = ei.g_nItem_Mine;
+			g_nRec_Item_Gun = carAI.g_nItem_Gun;
+			g_nRec_Item_Speed = carAI.g_nItem_Speed;
+			g_nRec_Item_Missile = carAI.g_nItem_Missile;
+			g_nRec_Item_Mine = carAI.g_nItem_Mine;
 			
 			button10.label.text = g_nRec_Item_Speed.ToString();
 			button11.label.text = g_nRec_Item_Gun.ToString();
@@ -2039,46 +2030,46 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			button13.label.text = g_nRec_Item_Mine.ToString();
 		}
 		
-		label1.label.text = ei.g_nCircle.ToString() + "  /  " + ei.g_nRace_TotalCircle.ToString();
-		label4.label.text = Mathf.Round (ei.rigidbody.velocity.magnitude * 14f).ToString() + " km/h";
+		label1.label.text = carAI.g_nCircle.ToString() + "  /  " + carAI.g_nRace_TotalCircle.ToString();
+		label4.label.text = Mathf.Round (carAI.rigidbody.velocity.magnitude * 14f).ToString() + " km/h";
 	    
 		
 		
 		// This splits the lap time into minutes, seconds and hundredths. For example, 75.37 s
 		// becomes 1, 15 and 37, shown as "1:15:37".
-		int nMinuteT = Mathf.FloorToInt(ei.g_fCircleTime / 60);
-		int nSecondT = Mathf.FloorToInt(ei.g_fCircleTime - nMinuteT * 60);
-		int nMilliT = Mathf.FloorToInt((ei.g_fCircleTime - nMinuteT * 60 -nSecondT ) * 100);
+		int nMinuteT = Mathf.FloorToInt(carAI.g_fCircleTime / 60);
+		int nSecondT = Mathf.FloorToInt(carAI.g_fCircleTime - nMinuteT * 60);
+		int nHundredthT = Mathf.FloorToInt((carAI.g_fCircleTime - nMinuteT * 60 -nSecondT ) * 100);
 
-		string strShowTime = string.Format("{0:0}:{1:00}:{2:00}",nMinuteT,nSecondT,nMilliT);
+		string strShowTime = string.Format("{0:0}:{1:00}:{2:00}",nMinuteT,nSecondT,nHundredthT);
 		
 		label3.label.text = strShowTime;
 		
 		if (g_nGameMode == 2) {
 			
-			progressBar1.value = ei.g_nLife;
+			progressBar1.value = carAI.g_nLife;
 			
-			print("Life " + ei.g_nLife);
+			print("Life " + carAI.g_nLife);
 			
-			label2.label.text = ei.g_nScore.ToString();
+			label2.label.text = carAI.g_nScore.ToString();
 			
 			
-			//计算Ditance
-			float fDitance = (ei.g_Race_fAccDistance + ei.g_Race_fRunLength) * 4;			
+			//计算Distance
+			float fDistance = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength) * 4;			
 			
-			if (fDitance < 0) {
+			if (fDistance < 0) {
 				
-				fDitance = 0;
+				fDistance = 0;
 			}
 			
 			
 			// Passing the target distance stops the player car. That makes g_bRun false, which
 			// triggers the result screen further down in this same pass.
-			if (fDitance > g_nTg_Dist ) {
+			if (fDistance > g_nTg_Dist ) {
 				
-				fDitance = g_nTg_Dist;
+				fDistance = g_nTg_Dist;
 				
-				ei.g_bRun = false;
+				carAI.g_bRun = false;
 				
 				bWin = true;
 				
@@ -2087,30 +2078,30 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				bWin = false;
 			}
 			
-			label2.label.text = ((int) fDitance).ToString() + " / " + g_nTg_Dist.ToString();
+			label2.label.text = ((int) fDistance).ToString() + " / " + g_nTg_Dist.ToString();
 			
 		}
 		
 		if (g_nGameMode == 3) {
 		
-			float fDitance1 = (ei.g_Race_fAccDistance + ei.g_Race_fRunLength) * 4;	
+			float fDistance1 = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength) * 4;	
 			
 			
-			CarAI ei_N1  = gobjs_Car[1].GetComponent<CarAI>();
-			float fDitance2 = (ei_N1.g_Race_fAccDistance + ei_N1.g_Race_fRunLength) * 4;	
+			CarAI rivalAI  = gobjs_Car[1].GetComponent<CarAI>();
+			float fDistance2 = (rivalAI.g_Race_fAccDistance + rivalAI.g_Race_fRunLength) * 4;	
 			
 			// Chase mode compares the player's distance with car 1's distance. The lead must
 			// exceed the PrizeType2 target to win, and a negative value means the player is
 			// behind.
-			float fDitanceX = fDitance1 - fDitance2;
+			float fDistanceX = fDistance1 - fDistance2;
 			
-			label2.label.text = ((int) fDitanceX ).ToString() + " / " + g_nTg_Dist.ToString() + "M" ;
+			label2.label.text = ((int) fDistanceX ).ToString() + " / " + g_nTg_Dist.ToString() + "M" ;
 			
-			if (fDitanceX  > g_nTg_Dist ) {
+			if (fDistanceX  > g_nTg_Dist ) {
 				
-				ei_N1.g_bRun = false;
+				rivalAI.g_bRun = false;
 				
-				ei.g_bRun = false;
+				carAI.g_bRun = false;
 				
 				bWin = true;
 				
@@ -2127,14 +2118,14 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		// example, with 5 cars and 3 rivals behind, the rank is 5 - 3 = 2.
 		int Rank = g_nTotalCar;
 		
-		ei = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
 		
 		// The live rank is only computed while the player is running and the result panel is
 		// hidden. After that, g_nPlayer_Rank keeps the value from the finish calculation.
-		if (ei.g_bRun &&  container2.enabled == false) {
+		if (carAI.g_bRun &&  container2.enabled == false) {
 			
-			float fP0D =  ei.g_Race_fAccDistance +  ei.g_Race_fRunLength ;
+			float fPlayerDist =  carAI.g_Race_fAccDistance +  carAI.g_Race_fRunLength ;
 			
 			if (g_nGameMode == 1) {
 		
@@ -2142,10 +2133,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 				for (int i = 1 ; i < g_nTotalCar; i++) {
 				
-					ei  = gobjs_Car[i].GetComponent<CarAI>();
-					float fPXD =  ei.g_Race_fAccDistance +  ei.g_Race_fRunLength ;
+					carAI  = gobjs_Car[i].GetComponent<CarAI>();
+					float fOtherDist =  carAI.g_Race_fAccDistance +  carAI.g_Race_fRunLength ;
 				
-					if (fP0D > fPXD) {
+					if (fPlayerDist > fOtherDist) {
 						Rank--;	
 					}
 				}
@@ -2162,9 +2153,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 		}
 		
 		
-		ei = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
-		if ( ei.g_bRun == false && container2.enabled == false && g_nGameMode == 3) {
+		if ( carAI.g_bRun == false && container2.enabled == false && g_nGameMode == 3) {
 			
 			//check success
 			container1.setEnabled(false);
@@ -2190,22 +2181,22 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			// The chase score is the track length times 24, minus 50 per second of lap time. A
 			// long run can push it below zero.
-			ei.g_nScore = (int) (gDat_Battle.g_fLen_Track * 6 * 4 - (ei.g_fCircleTime * 50));
+			carAI.g_nScore = (int) (gDat_Battle.g_fLen_Track * 6 * 4 - (carAI.g_fCircleTime * 50));
 			
 			// SS3_ holds the best chase score per scene, and only a higher score replaces it. The
 			// default of 8 means a score of 8 or less is never saved.
-			if (nSceneScore < ei.g_nScore) {
+			if (nSceneScore < carAI.g_nScore) {
 				
-				ES2.Save(ei.g_nScore,"BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
+				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
 				
-				nSceneScore = ei.g_nScore;
+				nSceneScore = carAI.g_nScore;
 			}
 			
 			
 			label5.label.text = nSceneScore.ToString();
 			
 						
-			label6.label.text = ei.g_nScore.ToString();;
+			label6.label.text = carAI.g_nScore.ToString();
 		
 			
 			label7.label.text = g_strPlayer_Time;
@@ -2221,12 +2212,12 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				
 				
 				//success add coin
-				int x1 = 0;
+				int nCoin = 0;
 				if (ES2.Exists("BattleCar.DAT?tag=1")) {
-           	 		x1 = ES2.Load<int>("BattleCar.DAT?tag=1");
+           	 		nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
         		}					
-				x1 = x1 + g_nTg_Award;
-				ES2.Save(x1,"BattleCar.DAT?tag=1");
+				nCoin = nCoin + g_nTg_Award;
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				
 				g_nRec_Acc_Score_New = g_nRec_Acc_Score_New + g_nTg_Award;
 				ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
@@ -2257,9 +2248,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 		}
 		
-		ei = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
-		if ( ei.g_bRun == false && container2.enabled == false && g_nGameMode == 2) {
+		if ( carAI.g_bRun == false && container2.enabled == false && g_nGameMode == 2) {
 			
 			//check success
 			container1.setEnabled(false);
@@ -2283,26 +2274,26 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			// The distance-mode score is the target distance minus 20 points per second. For
 			// example, a target of 1000 and 30 s gives 400.
-			ei.g_nScore = (int) (g_nTg_Dist - (ei.g_fCircleTime * 20));
+			carAI.g_nScore = (int) (g_nTg_Dist - (carAI.g_fCircleTime * 20));
 			
-			if (nSceneScore < ei.g_nScore) {
+			if (nSceneScore < carAI.g_nScore) {
 				
-				ES2.Save(ei.g_nScore,"BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
+				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
 				
-				nSceneScore = ei.g_nScore;
+				nSceneScore = carAI.g_nScore;
 			}
 			
 			
 			label5.label.text = nSceneScore.ToString();
 						
-			label6.label.text = ei.g_nScore.ToString();;
+			label6.label.text = carAI.g_nScore.ToString();
 		
 			
 			label7.label.text = g_strPlayer_Time;
 			
 			// In distance mode, success depends on remaining life, not on bWin. A run that ends
 			// with life left pays the award.
-			if (ei.g_nLife > 0) {
+			if (carAI.g_nLife > 0) {
 				
 				
 				
@@ -2310,21 +2301,21 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				label8.label.text =  g_nTg_Award.ToString(); 
 				
 				//add coin
-				int x1 = 0;
+				int nCoin = 0;
 
 				if (ES2.Exists("BattleCar.DAT?tag=1")) {
-           	 		x1 = ES2.Load<int>("BattleCar.DAT?tag=1");
+           	 		nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
         		}					
 				
 				
-				x1 = x1 + g_nTg_Award;
-				ES2.Save(x1,"BattleCar.DAT?tag=1");
+				nCoin = nCoin + g_nTg_Award;
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				g_nRec_Acc_Score_New = g_nRec_Acc_Score_New + g_nTg_Award;
 				ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
 				
 				// The result is "perfect" when this run has just set or tied the stored best for
 				// the scene.
-				if (nSceneScore == ei.g_nScore) {
+				if (nSceneScore == carAI.g_nScore) {
 					image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 				} else {
 					image27.image = Resources.Load("game/over_ui_good") as Texture;
@@ -2345,10 +2336,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			ES2.Save(g_nRec_Item_Mine,"BattleCar_RT.DAT?tag=5");
 			
 		}
-		ei = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
 		//计算成绩
-		if ( ei.g_bRun == false && container2.enabled == false && g_nGameMode == 1) {
+		if ( carAI.g_bRun == false && container2.enabled == false && g_nGameMode == 1) {
 			
 			//check success
 			container1.setEnabled(false);
@@ -2363,7 +2354,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 
 			//计算名次
 			
-			float fFinishTime = 	ei.g_faccRaceTime;
+			float fFinishTime = 	carAI.g_faccRaceTime;
 			
 			// The final rank is based on accumulated race time. Each rival with a larger time
 			// counts as behind, and a rival with an equal time counts as ahead.
@@ -2371,10 +2362,10 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			
 			for (int i = 1 ; i < g_nTotalCar; i++) {
 			
-				ei  = gobjs_Car[i].GetComponent<CarAI>();
-				float fFinishTimeN1  = ei.g_faccRaceTime;
+				carAI  = gobjs_Car[i].GetComponent<CarAI>();
+				float fOtherFinishTime  = carAI.g_faccRaceTime;
 				
-				if (fFinishTimeN1 > fFinishTime) {
+				if (fOtherFinishTime > fFinishTime) {
 						Rank--;	
 					}
 				}
@@ -2401,7 +2392,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 			label5.label.text = nSceneScore.ToString();
 			
 						
-			label6.label.text = g_nPlayer_Rank.ToString();;
+			label6.label.text = g_nPlayer_Rank.ToString();
 		
 			
 			label7.label.text = g_strPlayer_Time;
@@ -2413,21 +2404,21 @@ public class iGUICode_Scence0 : MonoBehaviour {
 
 				
 				
-				string[] s1 = XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0.Split('_');
+				string[] sPrize = XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0.Split('_');
 				
-				label8.label.text =  s1[g_nPlayer_Rank -1]; 
+				label8.label.text =  sPrize[g_nPlayer_Rank -1]; 
 				
 				//success add coin
-				int x1 = 0;
+				int nCoin = 0;
 				if (ES2.Exists("BattleCar.DAT?tag=1")) {
-           	 		x1 = ES2.Load<int>("BattleCar.DAT?tag=1");
+           	 		nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
         		}					
 				// The coin total under tag 1 and the running score under tag 10 both get the same
 				// prize amount.
-				x1 = x1 + int.Parse(s1[g_nPlayer_Rank -1]);
-				ES2.Save(x1,"BattleCar.DAT?tag=1");
+				nCoin = nCoin + int.Parse(sPrize[g_nPlayer_Rank -1]);
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				
-				g_nRec_Acc_Score_New = g_nRec_Acc_Score_New + int.Parse(s1[g_nPlayer_Rank -1]);
+				g_nRec_Acc_Score_New = g_nRec_Acc_Score_New + int.Parse(sPrize[g_nPlayer_Rank -1]);
 				ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
 				
 				image34.setEnabled(false);
@@ -2437,9 +2428,9 @@ public class iGUICode_Scence0 : MonoBehaviour {
 				
 				image34.setEnabled(true);
 				
-				int z1 = gDat_Battle.g_s_nSceneID + 1;
+				int nNextSceneID = gDat_Battle.g_s_nSceneID + 1;
 				
-				string strSL = "SL" + z1.ToString();
+				string strSL = "SL" + nNextSceneID.ToString();
 				
 				// SL<n> is the lock flag of scene n, where 1 means locked and is also the default.
 				// The first podium finish unlocks the next scene and shows image59 once. The flag
@@ -2560,7 +2551,7 @@ public class iGUICode_Scence0 : MonoBehaviour {
 									+"\" x0=\""+ S0.x.ToString()+"\" y0=\""+ S0.y.ToString()+"\" z0=\""+ S0.z.ToString()
 									+"\" x1=\""+ vPOSL.x.ToString() +"\" y1=\""+ vPOSL.y.ToString() +"\" z1=\""+ vPOSL.z.ToString()
 									+"\" x2=\""+ vPOSR.x.ToString() +"\" y2=\""+ vPOSR.y.ToString() +"\" z2=\""+ vPOSR.z.ToString()
-									, new object[0]);
+									);
 									
 									
 									

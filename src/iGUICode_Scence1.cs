@@ -206,7 +206,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
 	int g_nRec_Item_Missile = 5;
 	int g_nRec_Item_Mine = 5;
 	
-	bool g_nInitPlay=true;
+	bool g_bInitPlay=true;
 	public static bool g_bReqGotoTrackSel=false;
 	int g_n_No_Restart=0;
 	bool g_b_AutoRun=false;
@@ -826,8 +826,8 @@ public class iGUICode_Scence1 : MonoBehaviour {
         int _team_id;
 
         int _nNPC_ID;
-        string[] _szatrack,_szalineid;
-       int _i=gDat_Battle.g_s_nSceneID;
+        string[] _szaNPCCar,_szalineid;
+       int _nSceneIdx=gDat_Battle.g_s_nSceneID;
 
         _nNPC_ID=0;
         // Car count depends on mode: 1 car in mode 2, 2 in mode 3, and 4 to 7 by scene in mode 1.
@@ -855,7 +855,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
 
         }
 
-       if (_i >= 0 && _i < XML_DB.g_lis_Scene.Count)
+       if (_nSceneIdx >= 0 && _nSceneIdx < XML_DB.g_lis_Scene.Count)
        {
            for (int t = 0; t < g_nTotalCar; t++)
            {
@@ -864,32 +864,29 @@ public class iGUICode_Scence1 : MonoBehaviour {
                if (g_nGameMode == 3 && t == 1) _go = GameObject.FindWithTag("Pos7");
 
 
-               Vector3 _pos,_euler;
+               Vector3 _pos;
                _pos = _go.transform.position;
-                 _euler.x=0;
-                _euler.y = _go.transform.eulerAngles.y;
-                _euler.z = 0;
-                 Vector3 _vecA = new Vector3(0,  0, 0);
-                 Quaternion _qt = Quaternion.Euler(_vecA);
+                 Vector3 _v3Euler = new Vector3(0,  0, 0);
+                 Quaternion _qt = Quaternion.Euler(_v3Euler);
                 // Cars spawn slightly above their start marker so they do not start inside the
                 // ground.
                 _pos.y += 0.13f;
                // NPC_Car and Car_LineID are underscore-separated lists, one entry per CPU car. Car
                // t uses entry t-1, so each list needs at least g_nTotalCar-1 entries.
-               _szatrack = XML_DB.g_lis_Scene[_i].NPC_Car.Split('_');
+               _szaNPCCar = XML_DB.g_lis_Scene[_nSceneIdx].NPC_Car.Split('_');
                 string _szTeamID;
                 if (t == 0) { _nNPC_ID=g_nCarSel; }
                 else
                 {
-                    _szTeamID = _szatrack[t - 1];
+                    _szTeamID = _szaNPCCar[t - 1];
                     _team_id= int.Parse(_szTeamID);
                     // In mode 3 the single rival is the car one index above the scene number,
                     // capped at the last car in the list.
                     if (g_nGameMode == 3) {_team_id=gDat_Battle.g_s_nSceneID+1; if(_team_id>=XML_DB.g_lis_Car.Count) {_team_id=XML_DB.g_lis_Car.Count-1;}   }
                     _nNPC_ID=_team_id;
                 }
-                			GameObject prefabItem_I =(GameObject)Resources.Load("PreFab/"+ XML_DB.g_lis_Car[_nNPC_ID].PreFabName, typeof(GameObject));
-                			gobjs_Car[t]=(GameObject)Instantiate(prefabItem_I,_pos, _qt);
+                			GameObject _carPrefab =(GameObject)Resources.Load("PreFab/"+ XML_DB.g_lis_Car[_nNPC_ID].PreFabName, typeof(GameObject));
+                			gobjs_Car[t]=(GameObject)Instantiate(_carPrefab,_pos, _qt);
                 // add ai 
                 CarAI _car_ai = gobjs_Car[t].GetComponent<CarAI>();
                 _car_ai.Set_Init_Rot(_go.transform.eulerAngles.y);
@@ -940,10 +937,10 @@ public class iGUICode_Scence1 : MonoBehaviour {
                 if (t > 0)
                 {
 
-                    _szalineid = XML_DB.g_lis_Scene[_i].Car_LineID.Split('_');
+                    _szalineid = XML_DB.g_lis_Scene[_nSceneIdx].Car_LineID.Split('_');
 
-                    string _szProtoType = _szalineid[t - 1];
-                    int _raceLineId = int.Parse(_szProtoType);
+                    string _szLineID = _szalineid[t - 1];
+                    int _raceLineId = int.Parse(_szLineID);
                     _car_ai.g_nRaceTrackLineID = _raceLineId;
                 }
 
@@ -1051,25 +1048,23 @@ public class iGUICode_Scence1 : MonoBehaviour {
         Application.targetFrameRate = 30;
         SndEffect_Init_T2();
         
-        float _l;
-        float _v=Screen.width/800;
-		_v=90*Screen.width/800;
+        float _fLabelScale;
             // Label scale grows linearly with screen width: 1.0 at 800 px, 0.5 at 320 px and 1.5
             // at 1280 px.
-            _l=1 + 0.5f*(Screen.width-800)/((float)(800-320)) ;
+            _fLabelScale=1 + 0.5f*(Screen.width-800)/((float)(800-320)) ;
 
-			label1.setScale(_l);        
-            label2.setScale(_l);
-			label3.setScale(_l);        
-			label4.setScale(_l);
-			label5.setScale(_l);        
-			label6.setScale(_l);
-			label7.setScale(_l);        
-			label8.setScale(_l);
-			label9.setScale(_l);        
-			label10.setScale(_l);
-			label11.setScale(_l);        
-            label12.setScale(_l);
+			label1.setScale(_fLabelScale);        
+            label2.setScale(_fLabelScale);
+			label3.setScale(_fLabelScale);        
+			label4.setScale(_fLabelScale);
+			label5.setScale(_fLabelScale);        
+			label6.setScale(_fLabelScale);
+			label7.setScale(_fLabelScale);        
+			label8.setScale(_fLabelScale);
+			label9.setScale(_fLabelScale);        
+			label10.setScale(_fLabelScale);
+			label11.setScale(_fLabelScale);        
+            label12.setScale(_fLabelScale);
        
      // Seven slots, one for each start tag Pos0 to Pos6. Pos7 is used only for the extra start in
      // modes 2 and 3.
@@ -1090,8 +1085,8 @@ public class iGUICode_Scence1 : MonoBehaviour {
         CarAI _car_ai = gobjs_Car[0].GetComponent<CarAI>();
         // Speed in km/h is shown as velocity times 14. The needle angle starts at 60 degrees and
         // turns one degree for each km/h.
-        float _nSpeed=Mathf.Round(_car_ai.rigidbody.velocity.magnitude * 14f);    
-        image41.setRotation(60+_nSpeed);
+        float _fSpeed=Mathf.Round(_car_ai.rigidbody.velocity.magnitude * 14f);    
+        image41.setRotation(60+_fSpeed);
     }
     void MapPos_update()
     {   
@@ -1189,9 +1184,9 @@ public class iGUICode_Scence1 : MonoBehaviour {
         bool _bFinish=false;
        // Cars, minimap and controls are set up on the first Update instead of in Start.
        // Create_Cars needs the mode and settings that Start loads.
-       if (g_nInitPlay)
+       if (g_bInitPlay)
        {
-           g_nInitPlay = false;
+           g_bInitPlay = false;
            Create_Cars();
            Update_Image_PosMap();
            Touch_Disp_Update();
@@ -1376,9 +1371,8 @@ public class iGUICode_Scence1 : MonoBehaviour {
        if (camfollow.CamFOV > 60.1f && g_nBattleStart == 1)
        {
 
-           // Counter 0, 3, 6 and so on: a value divisible by 3 always takes the first branch, so
-           // the second branch (remainder 3 when divided by 6) is never reached. Only image13
-           // flashes, on every third frame, while the field of view is widened during the race.
+           // image13 shows on frames whose count is a multiple of 6 and image14 on those 3 past
+           // one, while the field of view is widened during the race.
            if ((g_nGlobalRunCount % 6) == 0)
            {
                image13.setEnabled(true);
@@ -1453,11 +1447,11 @@ public class iGUICode_Scence1 : MonoBehaviour {
     label4.label.text = Mathf.Round(_car_ai.rigidbody.velocity.magnitude * 14f).ToString() + " km/h";
     // Race clock split for display: 83.456 s gives 1 minute, 23 seconds and 45 hundredths, shown
     // as "1:23:45". The third field is hundredths, not milliseconds.
-    int _fMinutes = Mathf.FloorToInt(_car_ai.g_fCircleTime / 60.0f);
-    float _fTime = _car_ai.g_fCircleTime - _fMinutes * 60;
-    int _fSeconds = Mathf.FloorToInt(_fTime);
-    int _fMilliseconds = Mathf.FloorToInt((_fTime - _fSeconds) * 100f);
-    string _szFormat=string.Format("{0:0}:{1:00}:{2:00}", _fMinutes, _fSeconds, _fMilliseconds);
+    int _nMinutes = Mathf.FloorToInt(_car_ai.g_fCircleTime / 60.0f);
+    float _fTime = _car_ai.g_fCircleTime - _nMinutes * 60;
+    int _nSeconds = Mathf.FloorToInt(_fTime);
+    int _nHundredths = Mathf.FloorToInt((_fTime - _nSeconds) * 100f);
+    string _szFormat=string.Format("{0:0}:{1:00}:{2:00}", _nMinutes, _nSeconds, _nHundredths);
      label3.label.text=_szFormat;
     if (g_nGameMode == 2)
     {
@@ -1485,13 +1479,13 @@ public class iGUICode_Scence1 : MonoBehaviour {
     }
     if (g_nGameMode == 3)
     {
-        float _nDisA, _nDisB;
+        float _fDisA, _fDisB;
         // The gap is the player's distance minus car 1's distance. After the next line, _car_ai
         // refers to car 1, which is why car 0 is fetched again before it is stopped.
-        _nDisA = (_car_ai.g_Race_fAccDistance + _car_ai.g_Race_fRunLength) * 4.0f;
+        _fDisA = (_car_ai.g_Race_fAccDistance + _car_ai.g_Race_fRunLength) * 4.0f;
         _car_ai = gobjs_Car[1].GetComponent<CarAI>();
-        _nDisB = (_car_ai.g_Race_fAccDistance + _car_ai.g_Race_fRunLength) * 4.0f;
-        float _distance = _nDisA - _nDisB;
+        _fDisB = (_car_ai.g_Race_fAccDistance + _car_ai.g_Race_fRunLength) * 4.0f;
+        float _distance = _fDisA - _fDisB;
         label2.label.text = ((int)_distance).ToString() + " / " + g_nTg_Dist.ToString() + "M";
 
         if (_distance > g_nTg_Dist)
@@ -1683,7 +1677,7 @@ public class iGUICode_Scence1 : MonoBehaviour {
            // Final rank counts rivals whose total race time is higher than the player's. Example:
            // with 4 cars and two slower rivals the rank is 4 - 2 = 2. A rival with an equal time
            // does not improve the player's rank.
-           float _fMePlayerTime=_car_ai.g_faccRaceTime;;
+           float _fMePlayerTime=_car_ai.g_faccRaceTime;
             _nPlayerRank = g_nTotalCar;
             for (int i = 1; i < g_nTotalCar; i++)
             {
