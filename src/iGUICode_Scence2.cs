@@ -256,11 +256,11 @@ public class iGUICode_Scence2 : MonoBehaviour
 		string xmlStr = txtRef.ToString();
 		XMLInStream fileStream = new XMLInStream( xmlStr );
 		fileStream.List("BATTLE", (XMLInStream entryStream)=>{
-			string chValue;
-			entryStream.Attribute("NAME", out chValue);
+			string strSndName;
+			entryStream.Attribute("NAME", out strSndName);
 			
 			sSndEffect[nAddCount] = (AudioSource)gameObject.AddComponent("AudioSource");
-			AudioClip sSndClip = (AudioClip)Resources.Load("snd/" + chValue, typeof(AudioClip));
+			AudioClip sSndClip = (AudioClip)Resources.Load("snd/" + strSndName, typeof(AudioClip));
 			sSndEffect[nAddCount].clip = sSndClip;
 			sSndEffect[nAddCount].volume = 1.0f;
 			nAddCount++;
@@ -274,11 +274,11 @@ public class iGUICode_Scence2 : MonoBehaviour
 		image4.image = Resources.Load("map/" + XML_DB.g_lis_Scene[nSceneID].PosMapName) as Texture;
 		g_fMapWidth = XML_DB.g_lis_Scene[nSceneID].PosMapSize;
 		
-		Rect width = image4.getAbsoluteRect();
-		g_fMap_Mid_X       = width.x + width.width/2;
-		g_fMap_Mid_Y       = width.y + width.height/2;
-		g_fMap_Mid_X_Ratio = width.width/g_fMapWidth;
-		g_fMap_Mid_Y_Ratio = width.height/g_fMapWidth;
+		Rect rcMap = image4.getAbsoluteRect();
+		g_fMap_Mid_X       = rcMap.x + rcMap.width/2;
+		g_fMap_Mid_Y       = rcMap.y + rcMap.height/2;
+		g_fMap_Mid_X_Ratio = rcMap.width/g_fMapWidth;
+		g_fMap_Mid_Y_Ratio = rcMap.height/g_fMapWidth;
 		
 		// Hides the minimap icons for car slots that do not exist. Slots 0 and 1 are never hidden
 		// here.
@@ -304,7 +304,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 	
 	private void Touch_Disp_Update()
 	{
-		CarAI	carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI	carAI = gobjs_Car[0].GetComponent<CarAI>();
 		Rect	left = button8.getAbsoluteRect();
 		Rect	right= button9.getAbsoluteRect();
 		Vector2	vPos = new Vector2();
@@ -317,7 +317,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		if (g_nPlayerControlType == 1)
 		{
 			image37.image = Resources.Load("game/zhongli") as Texture;
-			carScriptEttr.g_PlayerControlType = 1;
+			carAI.g_PlayerControlType = 1;
 			
 			vPos.x -= Screen.width/64;
 			vPos.y -= Screen.height/4;
@@ -341,7 +341,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		else
 		{
 			image37.image = Resources.Load("game/chuping") as Texture;
-			carScriptEttr.g_PlayerControlType = 0;
+			carAI.g_PlayerControlType = 0;
 			
 			button8.setWidth(Screen.width/7);
 			button8.setHeight(Screen.width/8);
@@ -515,7 +515,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 	/// </summary>
 	public void image34_Click(iGUIImage caller)
 	{
-		int			nEttTest = gDat_Battle.g_s_nSceneID + 3;
+		int			nNextLevel = gDat_Battle.g_s_nSceneID + 3;
 		
 		int 		nNextScene = gDat_Battle.g_s_nSceneID + 1;
 		if (nNextScene >= XML_DB.g_lis_Scene.Count)
@@ -533,7 +533,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nUnlock==0)
 		{
-			Application.LoadLevel(nEttTest);
+			Application.LoadLevel(nNextLevel);
 		}
 		else
 		{
@@ -611,15 +611,15 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		g_nItemClickTime = 1;
 		
-		CarAI		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		                            
-		if (carScriptEttr.g_nItem_Speed>0)
+		if (carAI.g_nItem_Speed>0)
 		{
-			carScriptEttr.Car_Touch_Ctrl (5);
+			carAI.Car_Touch_Ctrl (5);
 			g_nSpeedUpStage = 1;
 		}
 		
-		g_nRec_Item_Speed = carScriptEttr.g_nItem_Speed;
+		g_nRec_Item_Speed = carAI.g_nItem_Speed;
 		button10.label.text = g_nRec_Item_Speed.ToString();
 	}
 	public void button10_ClickUp(iGUIButton caller)
@@ -645,14 +645,14 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		g_nItemClickTime = 1;
 		
-		CarAI		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		                            
-		if (carScriptEttr.g_nItem_Gun>0)
+		if (carAI.g_nItem_Gun>0)
 		{
-			carScriptEttr.Car_Touch_Ctrl (2);
+			carAI.Car_Touch_Ctrl (2);
 		}
 		
-		g_nRec_Item_Gun = carScriptEttr.g_nItem_Gun;
+		g_nRec_Item_Gun = carAI.g_nItem_Gun;
 		button11.label.text = g_nRec_Item_Gun.ToString();
 	}
 	public void button11_ClickUp(iGUIButton caller)
@@ -695,8 +695,8 @@ public class iGUICode_Scence2 : MonoBehaviour
 			}
 			
 			SndEffect_Play(5);
-			CarAI		carScriptEttr2 = gobjs_Car[0].GetComponent<CarAI>();
-			carScriptEttr2.Car_Touch_Ctrl (6);
+			CarAI		playerAI = gobjs_Car[0].GetComponent<CarAI>();
+			playerAI.Car_Touch_Ctrl (6);
 		}
 		else
 		{
@@ -711,8 +711,8 @@ public class iGUICode_Scence2 : MonoBehaviour
 				button9.setScale(1.5f);
 			}
 			
-			CarAI		carScriptEttr2 = gobjs_Car[0].GetComponent<CarAI>();
-			carScriptEttr2.Car_Touch_Ctrl (7);
+			CarAI		playerAI = gobjs_Car[0].GetComponent<CarAI>();
+			playerAI.Car_Touch_Ctrl (7);
 		}
 	}
 	public void button8_ClickUp(iGUIButton caller)
@@ -749,8 +749,8 @@ public class iGUICode_Scence2 : MonoBehaviour
 			}
 			
 			SndEffect_Play(5);
-			CarAI		carScriptEttr2 = gobjs_Car[0].GetComponent<CarAI>();
-			carScriptEttr2.Car_Touch_Ctrl (6);
+			CarAI		playerAI = gobjs_Car[0].GetComponent<CarAI>();
+			playerAI.Car_Touch_Ctrl (6);
 		}
 		else
 		{
@@ -765,8 +765,8 @@ public class iGUICode_Scence2 : MonoBehaviour
 				button9.setScale(1.5f);
 			}
 			
-			CarAI		carScriptEttr2 = gobjs_Car[0].GetComponent<CarAI>();
-			carScriptEttr2.Car_Touch_Ctrl (7);
+			CarAI		playerAI = gobjs_Car[0].GetComponent<CarAI>();
+			playerAI.Car_Touch_Ctrl (7);
 		}
 	}
 	public void button9_ClickUp(iGUIButton caller)
@@ -791,14 +791,14 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		g_nItemClickTime = 1;
 		
-		CarAI		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		                            
-		if (carScriptEttr.g_nItem_Missile>0)
+		if (carAI.g_nItem_Missile>0)
 		{
-			carScriptEttr.Car_Touch_Ctrl (3);
+			carAI.Car_Touch_Ctrl (3);
 		}
 		
-		g_nRec_Item_Missile = carScriptEttr.g_nItem_Missile;
+		g_nRec_Item_Missile = carAI.g_nItem_Missile;
 		button12.label.text = g_nRec_Item_Missile.ToString();
 	}
 	public void button12_ClickUp(iGUIButton caller)
@@ -823,14 +823,14 @@ public class iGUICode_Scence2 : MonoBehaviour
 		
 		g_nItemClickTime = 1;
 		
-		CarAI		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		                            
-		if (carScriptEttr.g_nItem_Mine>0)
+		if (carAI.g_nItem_Mine>0)
 		{
-			carScriptEttr.Car_Touch_Ctrl (4);
+			carAI.Car_Touch_Ctrl (4);
 		}
 		
-		g_nRec_Item_Mine = carScriptEttr.g_nItem_Mine;
+		g_nRec_Item_Mine = carAI.g_nItem_Mine;
 		button13.label.text = g_nRec_Item_Mine.ToString();
 	}
 	public void button13_ClickUp(iGUIButton caller)
@@ -945,7 +945,6 @@ public class iGUICode_Scence2 : MonoBehaviour
 				}
 				
 				Vector3		v3Creator = gobjStart.transform.position;
-				Vector3 	v3EularAngles = new Vector3(0, gobjStart.transform.eulerAngles.y, 0);
 				Vector3 	euler = new Vector3(0, 0, 0);
 				Quaternion 	angle = Quaternion.Euler(euler);
 			
@@ -981,95 +980,95 @@ public class iGUICode_Scence2 : MonoBehaviour
 				GameObject 	carRes   = (GameObject)Resources.Load("PreFab/" + XML_DB.g_lis_Car[nCreateCar].PreFabName,typeof(GameObject));
 				gobjs_Car[i]     = Instantiate(carRes, v3Creator, angle) as GameObject;
 				
-				CarAI carScriptEttr = gobjs_Car[i].GetComponent<CarAI>();
-				carScriptEttr.Set_Init_Rot (gobjStart.transform.eulerAngles.y);
+				CarAI carAI = gobjs_Car[i].GetComponent<CarAI>();
+				carAI.Set_Init_Rot (gobjStart.transform.eulerAngles.y);
 				
-				carScriptEttr.nLine   			= i+1;
-				carScriptEttr.g_bPlayerControl 	= false;
+				carAI.nLine   			= i+1;
+				carAI.g_bPlayerControl 	= false;
 				
-				carScriptEttr.g_nSet_SW_Snd   = g_nSet_SW_Snd;
-				carScriptEttr.g_nSet_SW_Vibra = g_nSet_SW_Vibra;
+				carAI.g_nSet_SW_Snd   = g_nSet_SW_Snd;
+				carAI.g_nSet_SW_Vibra = g_nSet_SW_Vibra;
 				
 				if (g_nGameMode==1)
 				{
-					carScriptEttr.g_nRace_TotalCircle = 3;
+					carAI.g_nRace_TotalCircle = 3;
 					switch(gDat_Battle.g_s_nSceneID)
 					{
-						case 0:	  carScriptEttr.g_nRace_TotalCircle = 1; 		break;
-						case 1:	  carScriptEttr.g_nRace_TotalCircle = 1; 		break;
-						case 2:	  carScriptEttr.g_nRace_TotalCircle = 2; 		break;
-						case 3:	  carScriptEttr.g_nRace_TotalCircle = 2; 		break;
-						case 4:	  carScriptEttr.g_nRace_TotalCircle = 2; 		break;
-						case 5:	  carScriptEttr.g_nRace_TotalCircle = 3; 		break;
-						case 6:	  carScriptEttr.g_nRace_TotalCircle = 3; 		break;
-						case 7:	  carScriptEttr.g_nRace_TotalCircle = 3; 		break;
+						case 0:	  carAI.g_nRace_TotalCircle = 1; 		break;
+						case 1:	  carAI.g_nRace_TotalCircle = 1; 		break;
+						case 2:	  carAI.g_nRace_TotalCircle = 2; 		break;
+						case 3:	  carAI.g_nRace_TotalCircle = 2; 		break;
+						case 4:	  carAI.g_nRace_TotalCircle = 2; 		break;
+						case 5:	  carAI.g_nRace_TotalCircle = 3; 		break;
+						case 6:	  carAI.g_nRace_TotalCircle = 3; 		break;
+						case 7:	  carAI.g_nRace_TotalCircle = 3; 		break;
 					}
 				}
 				else if (g_nGameMode==2)
 				{
-					carScriptEttr.g_nRace_TotalCircle = 100;		
+					carAI.g_nRace_TotalCircle = 100;		
 				}
 				else if (g_nGameMode==3)
 				{
-					carScriptEttr.g_nRace_TotalCircle = 6;		
+					carAI.g_nRace_TotalCircle = 6;		
 				}
 				
 				if (g_b_AutoRun == true)
 				{
-					carScriptEttr.g_nRace_TotalCircle = 1;		
+					carAI.g_nRace_TotalCircle = 1;		
 				}
 				
 				if (i==0)
 				{
-					carScriptEttr.nSpeed     		  = XML_DB.g_lis_Car[nCreateCar].Speed;
+					carAI.nSpeed     		  = XML_DB.g_lis_Car[nCreateCar].Speed;
 				}
 				else
 				{
-					carScriptEttr.nSpeed     		  = XML_DB.g_lis_Car[nCreateCar].Speed;
+					carAI.nSpeed     		  = XML_DB.g_lis_Car[nCreateCar].Speed;
 				}
 				
-				carScriptEttr.g_nArmor     		= XML_DB.g_lis_Car [nCreateCar].Acc;
-				carScriptEttr.g_nControl   		= XML_DB.g_lis_Car [nCreateCar].Control;
+				carAI.g_nArmor     		= XML_DB.g_lis_Car [nCreateCar].Acc;
+				carAI.g_nControl   		= XML_DB.g_lis_Car [nCreateCar].Control;
 				
 				
-				carScriptEttr.g_nItem_Gun   	= 1000;
-				carScriptEttr.g_nItem_Speed 	= 100;
-				carScriptEttr.g_nItem_Missile   = 100;
-				carScriptEttr.g_nItem_Mine  	= 100;
+				carAI.g_nItem_Gun   	= 1000;
+				carAI.g_nItem_Speed 	= 100;
+				carAI.g_nItem_Missile   = 100;
+				carAI.g_nItem_Mine  	= 100;
 				
 				////////////////////////////////////////
 				// レースコース設定
-				carScriptEttr.g_nRaceTrackLineID = 0;
-				carScriptEttr.g_nGameMode 		 = g_nGameMode;
+				carAI.g_nRaceTrackLineID = 0;
+				carAI.g_nGameMode 		 = g_nGameMode;
 				
-				carScriptEttr.g_nLife            =500;
+				carAI.g_nLife            =500;
 				
 				if (i>0)
 				{
 					strItems2 =  XML_DB.g_lis_Scene[nSceneID].Car_LineID.Split ('_');
 					string strValue2 = strItems2[i-1];
 					nValCar = int.Parse(strValue2);
-					carScriptEttr.g_nRaceTrackLineID = nValCar;
+					carAI.g_nRaceTrackLineID = nValCar;
 				}
 				
 				// Player values overwrite the defaults set above, so this must stay after them.
 				if (i==0)
 				{
-					carScriptEttr.g_nItem_Gun   	= g_nRec_Item_Gun   ;
-					carScriptEttr.g_nItem_Speed 	= g_nRec_Item_Speed ;
-					carScriptEttr.g_nItem_Missile   = g_nRec_Item_Missile;
-					carScriptEttr.g_nItem_Mine  	= g_nRec_Item_Mine  ;
+					carAI.g_nItem_Gun   	= g_nRec_Item_Gun   ;
+					carAI.g_nItem_Speed 	= g_nRec_Item_Speed ;
+					carAI.g_nItem_Missile   = g_nRec_Item_Missile;
+					carAI.g_nItem_Mine  	= g_nRec_Item_Mine  ;
 					
 					if (g_b_AutoRun == true)
 					{
-						carScriptEttr.g_bPlayerControl 	= false;
+						carAI.g_bPlayerControl 	= false;
 					}
 					else
 					{
-						carScriptEttr.g_bPlayerControl 	= true;
+						carAI.g_bPlayerControl 	= true;
 					}
 				
-					carScriptEttr.g_PlayerControlType = g_nPlayerControlType;
+					carAI.g_PlayerControlType = g_nPlayerControlType;
 					
 					camfollow carScr = Camera.main.GetComponent(typeof(camfollow)) as camfollow;
 					carScr.target = gobjs_Car[0].transform;
@@ -1248,13 +1247,13 @@ public class iGUICode_Scence2 : MonoBehaviour
 	
 	private void Meter_update()
 	{
-		CarAI		carScriperEr   = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI		playerAI   = gobjs_Car[0].GetComponent<CarAI>();
 		
 		float		fSpeed;
 		
 		// Speed is velocity magnitude * 14, the same factor as the km/h label. The needle rotation
 		// is offset by 60.
-		fSpeed = Mathf.Round(carScriperEr.rigidbody.velocity.magnitude * 14);
+		fSpeed = Mathf.Round(playerAI.rigidbody.velocity.magnitude * 14);
 		image41.setRotation (60+fSpeed);
 	}
 	
@@ -1380,29 +1379,29 @@ public class iGUICode_Scence2 : MonoBehaviour
 	private void Monitor_CPU_Car_Speed(int _PlayerRank)
 	{
 		bool	bChg=false;
-		float	fActValue = 0.94f;
+		float	fCPU_Speed = 0.94f;
 		
 		if (g_n_CPU_CAR_Speed==-1 && _PlayerRank<3)
 		{
 			g_n_CPU_CAR_Speed = 1;
 			bChg = true;
 			// The initial 0.94 is never applied, because bChg is false on that path.
-			fActValue = 0.915f + 0.005f * gDat_Battle.g_s_nSceneID; 
+			fCPU_Speed = 0.915f + 0.005f * gDat_Battle.g_s_nSceneID; 
 		}
 		else if (g_n_CPU_CAR_Speed==1 && _PlayerRank>3)
 		{
 			g_n_CPU_CAR_Speed = -1;
 			bChg = true;
-			fActValue = 0.85f; 
+			fCPU_Speed = 0.85f; 
 		}
 		
 		if (bChg == true)
 		{
-			CarAI	carEtt;
+			CarAI	cpuAI;
 			for (int i=1; i<g_nTotalCar; i++)
 			{
-				carEtt = gobjs_Car[i].GetComponent<CarAI>();
-				carEtt.g_f_CPU_Car_Speed = fActValue;
+				cpuAI = gobjs_Car[i].GetComponent<CarAI>();
+				cpuAI.g_f_CPU_Car_Speed = fCPU_Speed;
 			}
 		}
 	}
@@ -1514,7 +1513,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		}
 		
 		int 			i=0;
-		CarAI			carScriptEttr;
+		CarAI			carAI;
 		
 		//////////////////////////
 		// 画面の開始時１
@@ -1562,8 +1561,8 @@ public class iGUICode_Scence2 : MonoBehaviour
 					
 					for (i=0; i<g_nTotalCar; i++)
 					{
-						carScriptEttr = gobjs_Car[i].GetComponent<CarAI>();
-						carScriptEttr.RunStart(1);
+						carAI = gobjs_Car[i].GetComponent<CarAI>();
+						carAI.RunStart(1);
 						g_nBattleStart = 1;
 					}
 					
@@ -1611,7 +1610,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		if (g_nItemClickTime>5)		g_nItemClickTime =0;
 		
 		g_nGlobalRunCount ++;
-		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		// The two speed-effect images alternate by frame count only while the camera FOV is
 		// widened past 60 during the race.
 		if (camfollow.CamFOV>60.1f && g_nBattleStart==1)
@@ -1642,11 +1641,11 @@ public class iGUICode_Scence2 : MonoBehaviour
 		// ゲームプレイの主処理
 		for (i=0; i<g_nTotalCar; i++)
 		{
-			carScriptEttr = gobjs_Car[i].GetComponent<CarAI>();
+			carAI = gobjs_Car[i].GetComponent<CarAI>();
 			
-			if (carScriptEttr.g_bRun == true && carScriptEttr.g_nRunStage == 1)
+			if (carAI.g_bRun == true && carAI.g_nRunStage == 1)
 			{
-				carScriptEttr.g_faccRaceTime += Time.deltaTime;
+				carAI.g_faccRaceTime += Time.deltaTime;
 			}
 		}
 		
@@ -1656,20 +1655,20 @@ public class iGUICode_Scence2 : MonoBehaviour
 		{
 			if (g_nPlayerMoveDir == -1)
 			{
-				carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
-				carScriptEttr.Car_Touch_Ctrl (0);
+				carAI = gobjs_Car[0].GetComponent<CarAI>();
+				carAI.Car_Touch_Ctrl (0);
 			}
 			
 			if (g_nPlayerMoveDir == 1)
 			{
-				carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
-				carScriptEttr.Car_Touch_Ctrl (1);
+				carAI = gobjs_Car[0].GetComponent<CarAI>();
+				carAI.Car_Touch_Ctrl (1);
 			}
 			
 			if (g_nPlayerMoveDir == 0)
 			{
-				carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
-				carScriptEttr.Car_Touch_Ctrl (-1);
+				carAI = gobjs_Car[0].GetComponent<CarAI>();
+				carAI.Car_Touch_Ctrl (-1);
 			}
 		}
 
@@ -1684,16 +1683,16 @@ public class iGUICode_Scence2 : MonoBehaviour
 		if (g_nRunCount < 10)	return;
 		g_nRunCount = 0;
 		
-		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
-		if (carScriptEttr.g_bReqUIUpdate == true)
+		if (carAI.g_bReqUIUpdate == true)
 		{
-			carScriptEttr.g_bReqUIUpdate = false;
+			carAI.g_bReqUIUpdate = false;
 			
-			g_nRec_Item_Gun   	= carScriptEttr.g_nItem_Gun;
-			g_nRec_Item_Speed 	= carScriptEttr.g_nItem_Speed;
-			g_nRec_Item_Missile	= carScriptEttr.g_nItem_Missile;
-			g_nRec_Item_Mine  	= carScriptEttr.g_nItem_Mine;
+			g_nRec_Item_Gun   	= carAI.g_nItem_Gun;
+			g_nRec_Item_Speed 	= carAI.g_nItem_Speed;
+			g_nRec_Item_Missile	= carAI.g_nItem_Missile;
+			g_nRec_Item_Mine  	= carAI.g_nItem_Mine;
 			
 			button10.label.text = g_nRec_Item_Speed.ToString();
 			button11.label.text = g_nRec_Item_Gun.ToString();
@@ -1701,31 +1700,31 @@ public class iGUICode_Scence2 : MonoBehaviour
 			button13.label.text = g_nRec_Item_Mine.ToString();
 		}
 		
-		label1.label.text = carScriptEttr.g_nCircle.ToString() + "  /  " + carScriptEttr.g_nRace_TotalCircle.ToString();
-		label4.label.text = Mathf.Round(carScriptEttr.rigidbody.velocity.magnitude * 14).ToString() + " km/h";
+		label1.label.text = carAI.g_nCircle.ToString() + "  /  " + carAI.g_nRace_TotalCircle.ToString();
+		label4.label.text = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14).ToString() + " km/h";
 		
 		// g_fCircleTime in seconds is split into m:ss:hh. Example: 125.37 gives 2:05:37.
-		int nMin  = Mathf.FloorToInt(carScriptEttr.g_fCircleTime / 60F);
-		int nSec  = Mathf.FloorToInt(carScriptEttr.g_fCircleTime - nMin * 60);
-		int nMicSec = Mathf.FloorToInt((carScriptEttr.g_fCircleTime - nMin * 60 - nSec) * 100);
-		string strTimebalde = string.Format("{0:0}:{1:00}:{2:00}", nMin, nSec, nMicSec);
-		label3.label.text = strTimebalde;
+		int nMin  = Mathf.FloorToInt(carAI.g_fCircleTime / 60F);
+		int nSec  = Mathf.FloorToInt(carAI.g_fCircleTime - nMin * 60);
+		int nHundredths = Mathf.FloorToInt((carAI.g_fCircleTime - nMin * 60 - nSec) * 100);
+		string strTimeLabel = string.Format("{0:0}:{1:00}:{2:00}", nMin, nSec, nHundredths);
+		label3.label.text = strTimeLabel;
 		if (g_nGameMode==2)
 		{
 			// Life
-			progressBar1.value  = carScriptEttr.g_nLife;
-			print ("Life " + carScriptEttr.g_nLife);
+			progressBar1.value  = carAI.g_nLife;
+			print ("Life " + carAI.g_nLife);
 			// Score
-			label2.label.text = carScriptEttr.g_nScore.ToString();
+			label2.label.text = carAI.g_nScore.ToString();
 			// Distance
-			float Distance = (carScriptEttr.g_Race_fAccDistance + carScriptEttr.g_Race_fRunLength)*4.0f;
+			float Distance = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength)*4.0f;
 			
 			if (Distance < 0)	Distance = 0;
 			
 			if (Distance > g_nTg_Dist)
 			{
 				Distance = g_nTg_Dist;
-				carScriptEttr.g_bRun = false;
+				carAI.g_bRun = false;
 				bPlayerGood = true;
 			}
 			else
@@ -1741,24 +1740,24 @@ public class iGUICode_Scence2 : MonoBehaviour
 			float npc_Distance;
 			float total_Distance;
 
-			player_Distance = (carScriptEttr.g_Race_fAccDistance + carScriptEttr.g_Race_fRunLength)*4.0f;
+			player_Distance = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength)*4.0f;
 			
-			carScriptEttr = gobjs_Car[1].GetComponent<CarAI>();
-			npc_Distance    = (carScriptEttr.g_Race_fAccDistance + carScriptEttr.g_Race_fRunLength)*4.0f;
+			carAI = gobjs_Car[1].GetComponent<CarAI>();
+			npc_Distance    = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength)*4.0f;
 			
 			// Lead is the player's distance minus car 1's distance. Both are scaled by 4 like the
 			// other displayed distances. The lead can be negative while behind.
 			total_Distance = player_Distance - npc_Distance;
 			label2.label.text = ((int)total_Distance).ToString() + " / " + g_nTg_Dist.ToString() + "M";
 			
-			// carScriptEttr still points at car 1 here, so the first stop applies to the CPU car
+			// carAI still points at car 1 here, so the first stop applies to the CPU car
 			// before the player's car is stopped.
 			if (total_Distance > g_nTg_Dist)
 			{
-				carScriptEttr.g_bRun = false;
+				carAI.g_bRun = false;
 				
-				carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
-				carScriptEttr.g_bRun = false;
+				carAI = gobjs_Car[0].GetComponent<CarAI>();
+				carAI.g_bRun = false;
 				bPlayerGood = true;
 			}
 			else
@@ -1771,23 +1770,23 @@ public class iGUICode_Scence2 : MonoBehaviour
 		// player is ahead of. Example: 6 cars, player ahead of 4 gives rank 2. Equal distance does
 		// not count as ahead.
 		int nPlayerRank = g_nTotalCar;
-		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
-		if (carScriptEttr.g_bRun && container2.enabled==false)
+		if (carAI.g_bRun && container2.enabled==false)
 		{
 			float PlayerDistance;
 			
-			PlayerDistance = (carScriptEttr.g_Race_fAccDistance + carScriptEttr.g_Race_fRunLength);
+			PlayerDistance = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength);
 			if (g_nGameMode == 1)
 			{
 				nPlayerRank = g_nTotalCar;
 				
-				CarAI	oYj;
+				CarAI	otherAI;
 				float	OtherPlayerDistance;
 				for (i=1; i<g_nTotalCar; i++)
 				{
-					oYj = gobjs_Car[i].GetComponent<CarAI>();
-					OtherPlayerDistance = (oYj.g_Race_fAccDistance + oYj.g_Race_fRunLength);
+					otherAI = gobjs_Car[i].GetComponent<CarAI>();
+					OtherPlayerDistance = (otherAI.g_Race_fAccDistance + otherAI.g_Race_fRunLength);
 					if (PlayerDistance > OtherPlayerDistance)
 					{
 						nPlayerRank--;
@@ -1799,11 +1798,11 @@ public class iGUICode_Scence2 : MonoBehaviour
 				g_nPlayer_Rank = nPlayerRank;
 			}
 			
-			g_strPlayer_Time = strTimebalde;
+			g_strPlayer_Time = strTimeLabel;
 		}
 		
-		carScriptEttr = gobjs_Car[0].GetComponent<CarAI>();
-		if (carScriptEttr.g_bRun==false && container2.enabled==false && g_nGameMode == 3)
+		carAI = gobjs_Car[0].GetComponent<CarAI>();
+		if (carAI.g_bRun==false && container2.enabled==false && g_nGameMode == 3)
 		{
 			container1.setEnabled (false);
 			container3.setEnabled (false);
@@ -1826,15 +1825,15 @@ public class iGUICode_Scence2 : MonoBehaviour
 			// Score from track length and time. Example: g_fLen_Track 50 and a time of 30 s gives
 			// 50*6*4 - 30*50 = 1200 - 1500 = -300. The score can be negative, and then the default
 			// best of 8 stays.
-			carScriptEttr.g_nScore = (int)(gDat_Battle.g_fLen_Track * 6.0f * 4.0f - carScriptEttr.g_fCircleTime*50.0f);
-			if (myBestScore < carScriptEttr.g_nScore)
+			carAI.g_nScore = (int)(gDat_Battle.g_fLen_Track * 6.0f * 4.0f - carAI.g_fCircleTime*50.0f);
+			if (myBestScore < carAI.g_nScore)
 			{
-				ES2.Save(carScriptEttr.g_nScore, "BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
-				myBestScore = carScriptEttr.g_nScore;
+				ES2.Save(carAI.g_nScore, "BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
+				myBestScore = carAI.g_nScore;
 			}
 			
 			label5.label.text = myBestScore.ToString();
-			label6.label.text = carScriptEttr.g_nScore.ToString();
+			label6.label.text = carAI.g_nScore.ToString();
 			label7.label.text = g_strPlayer_Time;
 			
 			// bPlayerGood comes from the distance check computed above in this same throttled
@@ -1875,7 +1874,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 			ES2.Save (g_nRec_Item_Missile, "BattleCar_RT.DAT?tag=4");
 			ES2.Save (g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");
 		}
-		if (carScriptEttr.g_bRun==false && container2.enabled==false && g_nGameMode == 2)
+		if (carAI.g_bRun==false && container2.enabled==false && g_nGameMode == 2)
 		{
 			container1.setEnabled (false);
 			container2.setEnabled (true);
@@ -1895,20 +1894,20 @@ public class iGUICode_Scence2 : MonoBehaviour
 				myBestScore = ES2.Load<int>("BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
 			}
 			// Example: target distance 2000 and a time of 40 s gives 2000 - 40*20 = 1200.
-			carScriptEttr.g_nScore = (int)(g_nTg_Dist - carScriptEttr.g_fCircleTime*20.0f);
-			if (myBestScore < carScriptEttr.g_nScore)
+			carAI.g_nScore = (int)(g_nTg_Dist - carAI.g_fCircleTime*20.0f);
+			if (myBestScore < carAI.g_nScore)
 			{
-				ES2.Save(carScriptEttr.g_nScore, "BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
-				myBestScore = carScriptEttr.g_nScore;
+				ES2.Save(carAI.g_nScore, "BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
+				myBestScore = carAI.g_nScore;
 			}
 			
 			label5.label.text = myBestScore.ToString();
-			label6.label.text = carScriptEttr.g_nScore.ToString();
+			label6.label.text = carAI.g_nScore.ToString();
 			label7.label.text = g_strPlayer_Time;
 			
 			
 			// In this mode, success depends on remaining life, not on bPlayerGood.
-			if (carScriptEttr.g_nLife>0)
+			if (carAI.g_nLife>0)
 			{
 				label8.label.text = g_nTg_Award.ToString();
 				
@@ -1923,7 +1922,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 				g_nRec_Acc_Score_New += g_nTg_Award;
 				ES2.Save (g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");
 				
-				if (myBestScore == carScriptEttr.g_nScore)
+				if (myBestScore == carAI.g_nScore)
 				{
 					image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 				}
@@ -1950,7 +1949,7 @@ public class iGUICode_Scence2 : MonoBehaviour
 		// Race mode finish. Final rank counts the CPU cars with a larger accumulated race time
 		// than the player. A car whose timer stopped earlier (finished first) or never ran ranks
 		// ahead. Rank 1 means every other car's time is larger.
-		if (carScriptEttr.g_bRun==false && container2.enabled==false && g_nGameMode == 1)
+		if (carAI.g_bRun==false && container2.enabled==false && g_nGameMode == 1)
 		{
 			container1.setEnabled(false);
 			container2.setEnabled (true);
@@ -1962,16 +1961,16 @@ public class iGUICode_Scence2 : MonoBehaviour
 			}
 			
 			float	playerTime;
-			playerTime = carScriptEttr.g_faccRaceTime;
+			playerTime = carAI.g_faccRaceTime;
 			nPlayerRank = g_nTotalCar;
 			
-			CarAI	oYj;
-			float	OtheryerTime;
+			CarAI	otherAI;
+			float	otherPlayerTime;
 			for (i=1; i<g_nTotalCar; i++)
 			{
-				oYj = gobjs_Car[i].GetComponent<CarAI>();
-				OtheryerTime = oYj.g_faccRaceTime;
-				if (OtheryerTime > playerTime)
+				otherAI = gobjs_Car[i].GetComponent<CarAI>();
+				otherPlayerTime = otherAI.g_faccRaceTime;
+				if (otherPlayerTime > playerTime)
 				{
 					nPlayerRank--;
 				}
