@@ -541,13 +541,13 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		ES2.Save(nNewSceneID,"BattleCar_RT.DAT?tag=201");
 		
 		string strLabel = "SL"+nNewSceneID.ToString();
-		int nRec = 1;
+		int nLockState = 1;
      	if(ES2.Exists("BattleCar.DAT?tag="+strLabel)) 		
-		    nRec = ES2.Load<int>("BattleCar.DAT?tag="+strLabel);
+		    nLockState = ES2.Load<int>("BattleCar.DAT?tag="+strLabel);
 
         // The next scene is loaded only if it has been opened (tag value 0). Otherwise the game
         // returns to level 1 with the current items and score.
-        if(gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nRec == 0)
+        if(gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nLockState == 0)
         	Application.LoadLevel(nSceneID);
         else
         {
@@ -911,7 +911,6 @@ public class iGUICode_Scence3 : MonoBehaviour {
 	{
 		GameObject 	gCar;
 	  	Vector3     _pos;
-	  	Vector3     _ang;
 	  	Quaternion  _q;
 	  	int 		nTrackID ;
 	   	GameObject 	_CarPrefab;
@@ -923,7 +922,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 	   	string[]  strCarLineID;
 	   	int       nCarLineTempID;
         
-        int nCarModRnd;
+        int nCarModel;
         
         
         // Endless uses only the player and drag uses two cars. In race mode the count is set per
@@ -983,7 +982,6 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		    		
 		    	
 		  		_pos = gCar.transform.position;
-		  		_ang = new Vector3(0,gCar.transform.eulerAngles.y,0);
 
 		  		Vector3  _angS =new Vector3(0,0,0);
 		  		_q = Quaternion.Euler(_angS);	
@@ -997,7 +995,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 
 				if(i == 0)
 				{
-					nCarModRnd = g_nCarSel;
+					nCarModel = g_nCarSel;
 				}
 				else
 				{
@@ -1013,10 +1011,10 @@ public class iGUICode_Scence3 : MonoBehaviour {
 							nCarTempID = XML_DB.g_lis_Car.Count - 1;		 		
 					}
 		    	   	
-		    	    nCarModRnd = nCarTempID;
+		    	    nCarModel = nCarTempID;
 		    	}
 
-		    	_CarPrefab = Resources.Load("PreFab/"+XML_DB.g_lis_Car[nCarModRnd].PreFabName, typeof(GameObject))  as  GameObject; 
+		    	_CarPrefab = Resources.Load("PreFab/"+XML_DB.g_lis_Car[nCarModel].PreFabName, typeof(GameObject))  as  GameObject; 
 		    	
                 gobjs_Car[i] = Instantiate(_CarPrefab, _pos, _q) as GameObject;		
 		    	
@@ -1072,15 +1070,15 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			    
 				if(i==0)
 				{
-					carAI.nSpeed = XML_DB.g_lis_Car[nCarModRnd].Speed;
+					carAI.nSpeed = XML_DB.g_lis_Car[nCarModel].Speed;
 				}
 				else
 				{
-					carAI.nSpeed  = XML_DB.g_lis_Car[nCarModRnd].Speed;;
+					carAI.nSpeed  = XML_DB.g_lis_Car[nCarModel].Speed;
 				}
 
-				carAI.g_nArmor =  XML_DB.g_lis_Car[nCarModRnd].Acc;
-				carAI.g_nControl =  XML_DB.g_lis_Car[nCarModRnd].Control;					
+				carAI.g_nArmor =  XML_DB.g_lis_Car[nCarModel].Acc;
+				carAI.g_nControl =  XML_DB.g_lis_Car[nCarModel].Control;					
 
 				// These item and life defaults apply to AI cars. The player's item counts are
 				// overwritten below with the saved ones.
@@ -1206,12 +1204,8 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		// Per-frame counters such as the hint fade and click timers assume 30 fps.
 		Application.targetFrameRate = 30;
 		SndEffect_Init_T2();
-		int nCenter;
-		float fUI_scale;
-		fUI_scale = ((float)Screen.width)/800.0f;
-		nCenter = (int)(90*((float)Screen.width)/800.0f);
 		// The UI scale is linear in screen width: 800px gives 1.0, 1280 gives 1.5, 320 gives 0.5.
-		fUI_scale = 1.0f + 0.5f*((float)(Screen.width-800))/480f;
+		float fUI_scale = 1.0f + 0.5f*((float)(Screen.width-800))/480f;
 				
 		label1.setScale(fUI_scale);
 		label2.setScale(fUI_scale);
@@ -1248,8 +1242,8 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		carAI = gobjs_Car[0].GetComponent<CarAI>();
         // The needle angle is 60 plus speed times 14, rounded. Example: a velocity of 5 gives 70,
         // so the rotation is 130.
-        float nSpeed = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14);
-        image41.setRotation(60+nSpeed);
+        float fSpeed = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14);
+        image41.setRotation(60+fSpeed);
 	}
 	
 	private void MapPos_update()
@@ -1394,7 +1388,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 	private void Monitor_CPU_Car_Speed(int _PlayerRank)
 	{
 		bool bContinue = false;
-		float vs = 0.94f;
+		float fCPU_Speed = 0.94f;
 		
 		// CPU speed has two states with a gap between them. CPU cars speed up once the player is
 		// in the top 2 and slow to 0.85 once the player falls below 3rd. Rank 3 keeps the current
@@ -1405,7 +1399,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			{
                 g_n_CPU_CAR_Speed = 1;
                 bContinue = true;
-                vs = 0.915f + 0.005f*gDat_Battle.g_s_nSceneID;
+                fCPU_Speed = 0.915f + 0.005f*gDat_Battle.g_s_nSceneID;
                 
 			}
 		}
@@ -1415,7 +1409,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			{
                 g_n_CPU_CAR_Speed = -1;
                 bContinue = true;
-                vs = 0.850f ;
+                fCPU_Speed = 0.850f ;
 			}
 		}
 		if(bContinue == true)
@@ -1424,7 +1418,7 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			for(int i=1;i<g_nTotalCar;i++)
 			{
 		    	carAI = gobjs_Car[i].GetComponent<CarAI>();
-		    	carAI.g_f_CPU_Car_Speed = vs;
+		    	carAI.g_f_CPU_Car_Speed = fCPU_Speed;
 			}
 		}
 	}
@@ -1736,16 +1730,16 @@ public class iGUICode_Scence3 : MonoBehaviour {
 	    float wSpeed = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14);
         label4.label.text = wSpeed.ToString()+" km/h";
         
-		int 	g_nSec;
-		int 	g_nMin;
-		int 	g_nSecPart;
+		int 	nSec;
+		int 	nMin;
+		int 	nHundredths;
 		// Formats as minutes:seconds:hundredths. Example: 83.456s gives min 1, sec 23, part 45,
 		// shown as "1:23:45".
-		g_nMin = (int)Mathf.FloorToInt(carAI.g_fCircleTime/60.0f);
-		g_nSec = (int)Mathf.FloorToInt(carAI.g_fCircleTime - g_nMin*60);
-		g_nSecPart = (int)Mathf.FloorToInt((carAI.g_fCircleTime-g_nMin*60-g_nSec)*100);
+		nMin = Mathf.FloorToInt(carAI.g_fCircleTime/60.0f);
+		nSec = Mathf.FloorToInt(carAI.g_fCircleTime - nMin*60);
+		nHundredths = Mathf.FloorToInt((carAI.g_fCircleTime-nMin*60-nSec)*100);
 		  
-		string strLevelTime = string.Format("{0:0}:{1:00}:{2:00}", g_nMin, g_nSec, g_nSecPart);
+		string strLevelTime = string.Format("{0:0}:{1:00}:{2:00}", nMin, nSec, nHundredths);
 
 		label3.label.text =  strLevelTime;
 		
@@ -1847,20 +1841,20 @@ public class iGUICode_Scence3 : MonoBehaviour {
          	}	
 
         	// When no record is saved for this scene, the best value defaults to 8.
-        	int nTempIdx = 8;
+        	int nBestScore = 8;
 	    	if(ES2.Exists("BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID))
-				nTempIdx = ES2.Load<int>("BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID);
+				nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID);
        		 
         	// Drag score is the track length times 24 minus 50 per second. Example: length 100 and
         	// time 30s give 2400 - 1500 = 900.
         	carAI.g_nScore = (int)(gDat_Battle.g_fLen_Track*6.0f*4.0f  - carAI.g_fCircleTime*50.0f);
        		// Higher drag scores are better, so only a larger score replaces the saved one.
-       		if(nTempIdx < carAI.g_nScore)
+       		if(nBestScore < carAI.g_nScore)
         	{
 				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID);
-				nTempIdx = carAI.g_nScore;	
+				nBestScore = carAI.g_nScore;	
        		}	   	
-			label5.label.text = nTempIdx.ToString();
+			label5.label.text = nBestScore.ToString();
 			label6.label.text = carAI.g_nScore.ToString();
 			label7.label.text = g_strPlayer_Time;
 			// The reward is given only when the lead target was reached. It is added both to the
@@ -1869,13 +1863,13 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			{
 				label8.label.text = g_nTg_Award.ToString();	
 				image27.image = Resources.Load("game/over_ui_good") as Texture;			
-				int nTemp = 0;
+				int nCoin = 0;
 		    	if(ES2.Exists("BattleCar.DAT?tag=1"))
-			 		nTemp = ES2.Load<int>("BattleCar.DAT?tag=1");
+			 		nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
 			 		
 			
-				nTemp += g_nTg_Award;
-				ES2.Save(nTemp,"BattleCar.DAT?tag=1");
+				nCoin += g_nTg_Award;
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				g_nRec_Acc_Score_New += g_nTg_Award;
 		        ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
 
@@ -1913,21 +1907,21 @@ public class iGUICode_Scence3 : MonoBehaviour {
 				image35.setEnabled(false);   		
          	}
 
-        	int nTempIdx = 8;
+        	int nBestScore = 8;
 	    	if(ES2.Exists("BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID))
-				nTempIdx = ES2.Load<int>("BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID);
+				nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID);
 				
                 //score = Dinstance - Time 20
         	carAI.g_nScore = (int)(g_nTg_Dist   - carAI.g_fCircleTime*20.0f);
-       		if(nTempIdx < carAI.g_nScore)
+       		if(nBestScore < carAI.g_nScore)
         	{
 				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID);
-				nTempIdx = carAI.g_nScore;	
+				nBestScore = carAI.g_nScore;	
        		}
 			
 			
 			
-			label5.label.text = nTempIdx.ToString();
+			label5.label.text = nBestScore.ToString();
 			label6.label.text = carAI.g_nScore.ToString();
 			label7.label.text = g_strPlayer_Time;
 			// An endless run is a success while life is above 0. Stopping for any other reason
@@ -1936,18 +1930,18 @@ public class iGUICode_Scence3 : MonoBehaviour {
 		    {
 		    	label8.label.text = g_nTg_Award.ToString();	
 		    	
-		    	int nTemp = 0;
+		    	int nCoin = 0;
 		    	if(ES2.Exists("BattleCar.DAT?tag=1"))
-			 		nTemp = ES2.Load<int>("BattleCar.DAT?tag=1");
+			 		nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
 			 		
 			
-				nTemp += g_nTg_Award;
-				ES2.Save(nTemp,"BattleCar.DAT?tag=1");
+				nCoin += g_nTg_Award;
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				g_nRec_Acc_Score_New += g_nTg_Award;
 		        ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
 				// "Perfect" is shown when this run's score equals the stored best, which includes
 				// having just set it.
-				if(nTempIdx == carAI.g_nScore)
+				if(nBestScore == carAI.g_nScore)
 		        	image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 		        else
 		        	image27.image = Resources.Load("game/over_ui_good") as Texture;
@@ -1978,8 +1972,8 @@ public class iGUICode_Scence3 : MonoBehaviour {
 				image35.setEnabled(false);   		
          	}
 
-			float tTemp;
-			tTemp = carAI.g_faccRaceTime;
+			float fPlayerTime;
+			fPlayerTime = carAI.g_faccRaceTime;
 			
 			// The final race rank compares accumulated race times. Each opponent with a larger
 			// time than the player moves the player up one place. Opponents still running are
@@ -1989,26 +1983,26 @@ public class iGUICode_Scence3 : MonoBehaviour {
 			for(int i=1;i<g_nTotalCar;i++)
 			{
  		    	carAI = gobjs_Car[i].GetComponent<CarAI>();
- 		    	float fCarProg = carAI.g_faccRaceTime;
- 		    	if(fCarProg > tTemp)
+ 		    	float fCarTime = carAI.g_faccRaceTime;
+ 		    	if(fCarTime > fPlayerTime)
 	        		nPlayerRank--;
 	    	}
 	    	
 	    	g_nPlayer_Rank = nPlayerRank;
 	    	
-	    	int nTempIdx = 8;
+	    	int nBestScore = 8;
 	    	if(ES2.Exists("BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID))
-				nTempIdx = ES2.Load<int>("BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID);
+				nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID);
 		
 			// A lower rank is better, so a saved rank is replaced only by a smaller one. With the
 			// default of 8, any rank of 1 to 7 gets saved.
-			if(g_nPlayer_Rank < nTempIdx)
+			if(g_nPlayer_Rank < nBestScore)
 			{
 				ES2.Save(g_nPlayer_Rank,"BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID);
-				nTempIdx = g_nPlayer_Rank;
+				nBestScore = g_nPlayer_Rank;
 			}	    	
 		
-		       label5.label.text = nTempIdx.ToString();		
+		       label5.label.text = nBestScore.ToString();		
         	label6.label.text =  g_nPlayer_Rank.ToString();
         
 			
@@ -2022,13 +2016,13 @@ public class iGUICode_Scence3 : MonoBehaviour {
 				// PrizeType0 is an underscore-separated list indexed by rank - 1. It must hold at
 				// least three entries.
 				label8.label.text = strPrize[g_nPlayer_Rank-1];
-				int nTemp = 0;
+				int nCoin = 0;
 		    	if(ES2.Exists("BattleCar.DAT?tag=1"))
-			 		nTemp = ES2.Load<int>("BattleCar.DAT?tag=1");
+			 		nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
 			 		
 			
-				nTemp += int.Parse(strPrize[g_nPlayer_Rank-1]);
-				ES2.Save(nTemp,"BattleCar.DAT?tag=1");
+				nCoin += int.Parse(strPrize[g_nPlayer_Rank-1]);
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				g_nRec_Acc_Score_New += int.Parse(strPrize[g_nPlayer_Rank-1]);
 		        ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
 				image34.setEnabled(false);
@@ -2043,15 +2037,15 @@ public class iGUICode_Scence3 : MonoBehaviour {
 				    	// A missing SL tag counts as 1. Writing 0 marks the next scene as opened,
 				    	// which image34_Click checks before loading it. image59 is shown only the
 				    	// first time it is opened.
-				    	int nRec = 1;
+				    	int nLockState = 1;
      					if(ES2.Exists("BattleCar.DAT?tag="+strLabel)) 		
-						    nRec = ES2.Load<int>("BattleCar.DAT?tag="+strLabel);
+						    nLockState = ES2.Load<int>("BattleCar.DAT?tag="+strLabel);
 		
-				        if(nRec == 1)
+				        if(nLockState == 1)
 				        {
 							image59.setEnabled(true);	
-							nRec = 0;
-	     					ES2.Save(nRec,"BattleCar.DAT?tag="+strLabel);						    
+							nLockState = 0;
+	     					ES2.Save(nLockState,"BattleCar.DAT?tag="+strLabel);						    
 				        }						
 					}
 				ES2.Save(g_nRec_Item_Gun,"BattleCar_RT.DAT?tag=2");	
