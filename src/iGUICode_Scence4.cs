@@ -275,16 +275,16 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		sSndEffect 	= new AudioSource[12];
       	TextAsset tsSND = Resources.Load("xml/UI_Snd", typeof(TextAsset)) as TextAsset;
       	int nAddCount=0;
-      	XMLInStream ss=new XMLInStream(tsSND.ToString());
-    	ss.List("BATTLE",delegate(XMLInStream entryStream) {
-        	string 		temp1;
-        	entryStream.Attribute("NAME",out temp1);
+      	XMLInStream xmlIn=new XMLInStream(tsSND.ToString());
+    	xmlIn.List("BATTLE",delegate(XMLInStream entryStream) {
+        	string 		strSndName;
+        	entryStream.Attribute("NAME",out strSndName);
 
         	// Every sound shares this GameObject and gets its own AudioSource, so effects can
         	// overlap.
         	sSndEffect[nAddCount]	= gameObject.AddComponent("AudioSource")	as AudioSource;
-            AudioClip myBgm = Resources.Load("snd/"+ temp1, typeof(AudioClip)) as AudioClip;
-			sSndEffect[nAddCount].clip= myBgm;		           
+            AudioClip sndClip = Resources.Load("snd/"+ strSndName, typeof(AudioClip)) as AudioClip;
+			sSndEffect[nAddCount].clip= sndClip;		           
 			sSndEffect[nAddCount].volume		= 1.0f;
 			nAddCount++;
 		});
@@ -302,14 +302,14 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		
 		g_fMapWidth		= XML_DB.g_lis_Scene[nTrackID].PosMapSize;
 
-		Rect tempRT		= image4.getAbsoluteRect(); // world pos & size
-		g_fMap_Mid_X	= tempRT.x + tempRT.width/2;
-		g_fMap_Mid_Y	= tempRT.y + tempRT.height/2;
+		Rect rcMap		= image4.getAbsoluteRect(); // world pos & size
+		g_fMap_Mid_X	= rcMap.x + rcMap.width/2;
+		g_fMap_Mid_Y	= rcMap.y + rcMap.height/2;
 		
 		// Pixels per world unit. For example, a 200 px wide map with PosMapSize 100 gives 2 px per
 		// unit on each axis.
-		g_fMap_Mid_X_Ratio = tempRT.width/g_fMapWidth;
-		g_fMap_Mid_Y_Ratio = tempRT.height/g_fMapWidth;
+		g_fMap_Mid_X_Ratio = rcMap.width/g_fMapWidth;
+		g_fMap_Mid_Y_Ratio = rcMap.height/g_fMapWidth;
 
 		// Hides the markers for unused car slots. Slots 0 and 1 are never hidden here, because
 		// every mode has at least a player and the markers for slots 2..6 are the only ones
@@ -898,13 +898,13 @@ public class iGUICode_Scence4 : MonoBehaviour {
 	/// </summary>
 	private	void	Create_Cars() {
     	GameObject        gobjPos;
-		int	r = 0;
-	   	string[]		strPos;
-	   	string			str501;
+		int	nEntry = 0;
+	   	string[]		strEntries;
+	   	string			strEntry;
 	   	
 	   	int				nTrackID=gDat_Battle.g_s_nSceneID;
     	
-      	int       		nPlayerCarNo   = 0;
+      	int       		nCarID   = 0;
 	
 		// Car count per mode: time trial is solo and sprint is the player against one rival.
 		if(g_nGameMode==2) {// TIME_TRIAL
@@ -945,7 +945,6 @@ public class iGUICode_Scence4 : MonoBehaviour {
 					gobjPos = GameObject.FindWithTag("Pos7" );
 				
 				Vector3 vecPos			= gobjPos.transform.position ;
-				Vector3 vecRotation		= new Vector3(0, gobjPos.transform.eulerAngles.y , 0);
 				Vector3 eulerRotation		= new Vector3(0, 0, 0);
 				Quaternion rotation		= Quaternion.Euler(eulerRotation);
 
@@ -953,25 +952,25 @@ public class iGUICode_Scence4 : MonoBehaviour {
 				vecPos.y += 0.13f;
 				// NPC_Car is '_'-separated car indices; rival t uses entry t-1. It needs at least
 				// g_nTotalCar-1 numeric entries.
-				strPos	= XML_DB.g_lis_Scene[nTrackID].NPC_Car.Split('_');
+				strEntries	= XML_DB.g_lis_Scene[nTrackID].NPC_Car.Split('_');
 				
 				if(t==0) {
-					nPlayerCarNo	= g_nCarSel;
+					nCarID	= g_nCarSel;
 				}
 				else {
-					str501 		= strPos[t-1];
-       				r	= int.Parse(str501);
+					strEntry 		= strEntries[t-1];
+       				nEntry	= int.Parse(strEntry);
 					if(g_nGameMode==3) {
 						// In sprint the rival is the car with index sceneID+1, clamped to the last
 						// car in the list.
-						r	= gDat_Battle.g_s_nSceneID+1;
-						if(r>=XML_DB.g_lis_Car.Count)
-							r = XML_DB.g_lis_Car.Count-1;
+						nEntry	= gDat_Battle.g_s_nSceneID+1;
+						if(nEntry>=XML_DB.g_lis_Car.Count)
+							nEntry = XML_DB.g_lis_Car.Count-1;
 					}
-					nPlayerCarNo = r;
+					nCarID = nEntry;
 				}
 				
-              	UnityEngine.Object      asset       = 	Resources.Load("PreFab/"+XML_DB.g_lis_Car[nPlayerCarNo].PreFabName , typeof(GameObject)) as GameObject;
+              	UnityEngine.Object      asset       = 	Resources.Load("PreFab/"+XML_DB.g_lis_Car[nCarID].PreFabName , typeof(GameObject)) as GameObject;
               	gobjs_Car[t] = Instantiate(asset, vecPos, rotation) as GameObject;
 
 					
@@ -1011,14 +1010,14 @@ public class iGUICode_Scence4 : MonoBehaviour {
             	}
 					
 				if(t==0) {
-					thisCarAI.nSpeed				= XML_DB.g_lis_Car[nPlayerCarNo].Speed;
+					thisCarAI.nSpeed				= XML_DB.g_lis_Car[nCarID].Speed;
 				}
 				else {
-					thisCarAI.nSpeed				= XML_DB.g_lis_Car[nPlayerCarNo].Speed;		// <- CPU vs NPC car speed
+					thisCarAI.nSpeed				= XML_DB.g_lis_Car[nCarID].Speed;		// <- CPU vs NPC car speed
 				}
 
-				thisCarAI.g_nArmor					= XML_DB.g_lis_Car[nPlayerCarNo].Acc;
-				thisCarAI.g_nControl				= XML_DB.g_lis_Car[nPlayerCarNo].Control;
+				thisCarAI.g_nArmor					= XML_DB.g_lis_Car[nCarID].Acc;
+				thisCarAI.g_nControl				= XML_DB.g_lis_Car[nCarID].Control;
 				
 				// Default stocks for rivals. The player's stocks are replaced below from the
 				// recorded counts.
@@ -1040,10 +1039,10 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			 	if(t>0) {    
  					// Car_LineID follows the same '_' layout as NPC_Car and picks each rival's
  					// racing line.
- 					strPos						= XML_DB.g_lis_Scene[nTrackID].Car_LineID.Split('_');
-					str501 						= strPos[t-1];
-       				r							= int.Parse(str501);
-       				thisCarAI.g_nRaceTrackLineID	= r;
+ 					strEntries						= XML_DB.g_lis_Scene[nTrackID].Car_LineID.Split('_');
+					strEntry 						= strEntries[t-1];
+       				nEntry							= int.Parse(strEntry);
+       				thisCarAI.g_nRaceTrackLineID	= nEntry;
 				}
 				
 				if(t==0) {
@@ -1061,11 +1060,11 @@ public class iGUICode_Scence4 : MonoBehaviour {
 					
 					thisCarAI.g_PlayerControlType	=g_nPlayerControlType;
 					
-					camfollow  camfll = UnityEngine.Camera.main.GetComponent(typeof(camfollow)) as camfollow;
+					camfollow  camScript = UnityEngine.Camera.main.GetComponent(typeof(camfollow)) as camfollow;
 
 			    	// The main camera follows the player's car. For this, the main camera needs a
 			    	// camfollow component.
-			    	camfll.target = gobjs_Car[0].transform;
+			    	camScript.target = gobjs_Car[0].transform;
 				}
 				
 			}
@@ -1173,11 +1172,9 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		SndEffect_Init_T2();
 		
 		
-		float		fScl	= Screen.width/800;
-		float 		fLabelSzeX	= (90*Screen.width)/800;
 		
 		// Label scale grows with width: 800 px gives 1.0 and 1280 px gives 1.5.
-		fScl		= 1.0f + 0.5f*(Screen.width-800)/(480);
+		float		fScl		= 1.0f + 0.5f*(Screen.width-800)/(480);
 		
 		label1.setScale(fScl);
 		label2.setScale(fScl);
@@ -1626,16 +1623,16 @@ public class iGUICode_Scence4 : MonoBehaviour {
 		} 
 
 		if(g_nGameMode==3) {
-			float fDist5					= (thisCarAI.g_Race_fAccDistance+thisCarAI.g_Race_fRunLength) *4;
+			float fPlayerDist					= (thisCarAI.g_Race_fAccDistance+thisCarAI.g_Race_fRunLength) *4;
 			
 			thisCarAI						= gobjs_Car[1].GetComponent<CarAI>();
-			float fDist6					= (thisCarAI.g_Race_fAccDistance+thisCarAI.g_Race_fRunLength) *4;
+			float fRivalDist					= (thisCarAI.g_Race_fAccDistance+thisCarAI.g_Race_fRunLength) *4;
 			// Sprint shows the player's lead over the rival. A lead greater than the target stops
 			// both cars as a win.
-			float fDist7					= fDist5-fDist6;
+			float fGap					= fPlayerDist-fRivalDist;
 			
-			label2.label.text 				= ((int)fDist7).ToString() + " / " + g_nTg_Dist.ToString()+"M";
-			if(fDist7>g_nTg_Dist) {
+			label2.label.text 				= ((int)fGap).ToString() + " / " + g_nTg_Dist.ToString()+"M";
+			if(fGap>g_nTg_Dist) {
 				thisCarAI.g_bRun			= false;
 				thisCarAI 					= gobjs_Car[0].GetComponent<CarAI>();
 				thisCarAI.g_bRun			= false;
@@ -1654,13 +1651,13 @@ public class iGUICode_Scence4 : MonoBehaviour {
  		// A result panel is shown while container2 is enabled. It also keeps each end-of-race
  		// block below from running twice.
  		if(thisCarAI.g_bRun==true && container2.enabled==false){
- 			float 	cur_pos 	= thisCarAI.g_Race_fAccDistance + thisCarAI.g_Race_fRunLength;
+ 			float 	fPlayerProg 	= thisCarAI.g_Race_fAccDistance + thisCarAI.g_Race_fRunLength;
 			if(g_nGameMode==1) {
  				nPlayerRank =g_nTotalCar ;				
     			for(int t=1; t<g_nTotalCar; t++) {
      				thisCarAI	= gobjs_Car[t].GetComponent<CarAI>();
-     				float 	targ_pos = thisCarAI.g_Race_fAccDistance + thisCarAI.g_Race_fRunLength; 
-					if(cur_pos>targ_pos)	{
+     				float 	fOtherProg = thisCarAI.g_Race_fAccDistance + thisCarAI.g_Race_fRunLength; 
+					if(fPlayerProg>fOtherProg)	{
 						nPlayerRank--;
 					}
 				}
@@ -1686,20 +1683,20 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			}
 			
 			// 8 is the starting best when no record exists.
-			int				nScore	=8;
+			int				nBestScore	=8;
 			if(ES2.Exists("BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID)) {
-				nScore					   = ES2.Load<int>("BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID);
+				nBestScore					   = ES2.Load<int>("BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID);
 			}
 
 			// Sprint score is track length × 24 minus time × 50. A higher score is saved as the
 			// new best.
 			thisCarAI.g_nScore         = (int)( ( (gDat_Battle.g_fLen_Track))*6*4  - (thisCarAI.g_fCircleTime)*50   );
 						
-			if(nScore<thisCarAI.g_nScore) {
+			if(nBestScore<thisCarAI.g_nScore) {
 				ES2.Save(thisCarAI.g_nScore, "BattleCar.DAT?tag=SS3_"+gDat_Battle.g_s_nSceneID );
-				nScore	= thisCarAI.g_nScore;		
+				nBestScore	= thisCarAI.g_nScore;		
 			}
-			label5.label.text 					= nScore.ToString();
+			label5.label.text 					= nBestScore.ToString();
 			label6.label.text 					= thisCarAI.g_nScore.ToString();
 			label7.label.text 					= g_strPlayer_Time;
 			
@@ -1707,12 +1704,12 @@ public class iGUICode_Scence4 : MonoBehaviour {
  				label8.label.text		= g_nTg_Award.ToString();
 				image27.image 			= Resources.Load("game/over_ui_good") as Texture;
 			
-				int		nMy_Gold = 0;				
+				int		nCoin = 0;				
 				if(ES2.Exists("BattleCar.DAT?tag=1")) {
-					nMy_Gold			   = ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin			   = ES2.Load<int>("BattleCar.DAT?tag=1");
 				}
-				nMy_Gold	+= g_nTg_Award;
-				ES2.Save( nMy_Gold, "BattleCar.DAT?tag=1");						
+				nCoin	+= g_nTg_Award;
+				ES2.Save( nCoin, "BattleCar.DAT?tag=1");						
 						
 				
 				g_nRec_Acc_Score_New	+= g_nTg_Award;
@@ -1750,18 +1747,18 @@ public class iGUICode_Scence4 : MonoBehaviour {
 				image35.setEnabled(false);
 			}
 			
-			int				nScore=8;
+			int				nBestScore=8;
 			if(ES2.Exists("BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID)) {
-				nScore					   = ES2.Load<int>("BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID);
+				nBestScore					   = ES2.Load<int>("BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID);
 			}
 			// Time trial score is the target distance minus time × 20.
 			thisCarAI.g_nScore         = (int)(g_nTg_Dist -thisCarAI.g_fCircleTime*20 );
 						
-			if(nScore<thisCarAI.g_nScore) {
+			if(nBestScore<thisCarAI.g_nScore) {
 				ES2.Save(thisCarAI.g_nScore, "BattleCar.DAT?tag=SS2_"+gDat_Battle.g_s_nSceneID );
-				nScore	= thisCarAI.g_nScore;		
+				nBestScore	= thisCarAI.g_nScore;		
 			}
-			label5.label.text 					= nScore.ToString();
+			label5.label.text 					= nBestScore.ToString();
 			label6.label.text 					= thisCarAI.g_nScore.ToString();
 			label7.label.text 					= g_strPlayer_Time;
 			
@@ -1770,17 +1767,17 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			if(thisCarAI.g_nLife>0) {
  				label8.label.text		= g_nTg_Award.ToString();
 				
-				int		nMy_Gold = 0;				
+				int		nCoin = 0;				
 				if(ES2.Exists("BattleCar.DAT?tag=1")) {
-					nMy_Gold			   = ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin			   = ES2.Load<int>("BattleCar.DAT?tag=1");
 				}
-				nMy_Gold	+= g_nTg_Award;
-				ES2.Save( nMy_Gold, "BattleCar.DAT?tag=1");
+				nCoin	+= g_nTg_Award;
+				ES2.Save( nCoin, "BattleCar.DAT?tag=1");
 
 				g_nRec_Acc_Score_New	+= g_nTg_Award;
 				ES2.Save( g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");
 				
-				if(nScore==thisCarAI.g_nScore) {
+				if(nBestScore==thisCarAI.g_nScore) {
 					image27.image 			= Resources.Load("game/over_ui_perfect") as Texture;
 				}
 				else {				
@@ -1811,47 +1808,47 @@ public class iGUICode_Scence4 : MonoBehaviour {
 			}
 			// The final rank uses accumulated race time: each rival with a longer time counts as
 			// behind the player.
-			float 	cur_pos 	= thisCarAI.g_faccRaceTime;
+			float 	fPlayerTime 	= thisCarAI.g_faccRaceTime;
 			nPlayerRank =g_nTotalCar ;				
     		for(int t=1; t<g_nTotalCar; t++) {
      			thisCarAI	= gobjs_Car[t].GetComponent<CarAI>();
-     			float 	targ_pos = thisCarAI.g_faccRaceTime; 
-				if(targ_pos>cur_pos)	{
+     			float 	fOtherTime = thisCarAI.g_faccRaceTime; 
+				if(fOtherTime>fPlayerTime)	{
 					nPlayerRank--;
 				}
 			}
 			g_nPlayer_Rank = nPlayerRank;
 			
 			
-			int				nScore	=8;
+			int				nBestScore	=8;
 			if(ES2.Exists("BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID)) {
-				nScore					   = ES2.Load<int>("BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID);
+				nBestScore					   = ES2.Load<int>("BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID);
 			}
 						
 			// A lower rank is better, so the default 8 is beaten by any real rank.
-			if(g_nPlayer_Rank<nScore) {
+			if(g_nPlayer_Rank<nBestScore) {
 				ES2.Save(g_nPlayer_Rank, "BattleCar.DAT?tag=SR"+gDat_Battle.g_s_nSceneID );
-				nScore	= g_nPlayer_Rank;		
+				nBestScore	= g_nPlayer_Rank;		
 			}
-			label5.label.text 					= nScore.ToString();
+			label5.label.text 					= nBestScore.ToString();
 			label6.label.text 					= g_nPlayer_Rank.ToString();
 			label7.label.text 					= g_strPlayer_Time;
 			
 			// Only ranks 1-3 pay. PrizeType0 holds the payouts as '_'-separated values indexed by
 			// rank-1, so it needs at least 3 entries.
 			if(g_nPlayer_Rank<4) {
-				string[]		strPos;
-				strPos	= (XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0).Split('_');
- 				label8.label.text		= strPos[g_nPlayer_Rank-1];
+				string[]		strRankPrize;
+				strRankPrize	= (XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0).Split('_');
+ 				label8.label.text		= strRankPrize[g_nPlayer_Rank-1];
 				
-				int		nMy_Gold = 0;				
+				int		nCoin = 0;				
 				if(ES2.Exists("BattleCar.DAT?tag=1")) {
-					nMy_Gold			   = ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin			   = ES2.Load<int>("BattleCar.DAT?tag=1");
 				}
-				nMy_Gold	+= int.Parse(strPos[g_nPlayer_Rank-1]);
-				ES2.Save( nMy_Gold, "BattleCar.DAT?tag=1");						
+				nCoin	+= int.Parse(strRankPrize[g_nPlayer_Rank-1]);
+				ES2.Save( nCoin, "BattleCar.DAT?tag=1");						
 				
-				g_nRec_Acc_Score_New	+= int.Parse(strPos[g_nPlayer_Rank-1]);
+				g_nRec_Acc_Score_New	+= int.Parse(strRankPrize[g_nPlayer_Rank-1]);
 				ES2.Save( g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");
 				
 				image34.setEnabled(false);
