@@ -275,11 +275,11 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		
 		image4.image = Resources.Load("map/"+XML_DB.g_lis_Scene[nSceneID].PosMapName.ToString()) as Texture;
 		g_fMapWidth=XML_DB.g_lis_Scene[nSceneID].PosMapSize;
-		Rect r1 = image4.getAbsoluteRect();	
-		g_fMap_Mid_X=r1.x+r1.width/2;
-		g_fMap_Mid_Y=r1.y+r1.height/2;		
-		g_fMap_Mid_X_Ratio=(r1.width/(g_fMapWidth));
-		g_fMap_Mid_Y_Ratio=(r1.height/(g_fMapWidth));			
+		Rect rcMap = image4.getAbsoluteRect();	
+		g_fMap_Mid_X=rcMap.x+rcMap.width/2;
+		g_fMap_Mid_Y=rcMap.y+rcMap.height/2;		
+		g_fMap_Mid_X_Ratio=(rcMap.width/(g_fMapWidth));
+		g_fMap_Mid_Y_Ratio=(rcMap.height/(g_fMapWidth));			
 
 		// Only cases 2 to 6 exist, because with one car the marker image16 is left to the mode
 		// setup in Start.
@@ -316,30 +316,30 @@ public class iGUICode_Scence5 : MonoBehaviour {
 	/// </summary>
 	private void Touch_Disp_Update(){
 
-		CarAI c1a = gobjs_Car[0].GetComponent<CarAI>();
+		CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 		
-		Rect r1 = button8.getAbsoluteRect();
-		Rect r1a = button9.getAbsoluteRect();
-		Vector2 v2;
-		Vector2 v2a;
-		v2.x=r1.x;
-		v2.y=r1.y;	
-		v2a.x=r1a.x;
-		v2a.y=r1a.y;	
+		Rect rc8 = button8.getAbsoluteRect();
+		Rect rc9 = button9.getAbsoluteRect();
+		Vector2 pos8;
+		Vector2 pos9;
+		pos8.x=rc8.x;
+		pos8.y=rc8.y;	
+		pos9.x=rc9.x;
+		pos9.y=rc9.y;	
 		if(g_nPlayerControlType==1){
 
 			image37.image = Resources.Load("game/zhongli") as Texture;
 
-			c1a.g_PlayerControlType=1;
-			v2.x=v2.x-Screen.width/64;
-			v2.y=v2.y-Screen.height/4;
-			button8.setPosition(v2);
+			carAI.g_PlayerControlType=1;
+			pos8.x=pos8.x-Screen.width/64;
+			pos8.y=pos8.y-Screen.height/4;
+			button8.setPosition(pos8);
 			button8.setOpacity(0.1f);
 			button8.setScale(1.5f);
 			
-			v2a.x=v2a.x+Screen.width/64;
-			v2a.y=v2a.y-Screen.height/4;
-			button9.setPosition(v2a);	
+			pos9.x=pos9.x+Screen.width/64;
+			pos9.y=pos9.y-Screen.height/4;
+			button9.setPosition(pos9);	
 			button9.setOpacity(0.1f);	
 			button9.setScale(1.5f);	
 			
@@ -357,19 +357,19 @@ public class iGUICode_Scence5 : MonoBehaviour {
 
 			image37.image = Resources.Load("game/chuping") as Texture;
 
-			c1a.g_PlayerControlType=0;			
+			carAI.g_PlayerControlType=0;			
 
 			button8.setWidth(Screen.width/(7));
 			button8.setHeight(Screen.width/(8));
-			v2.x=Screen.width/35;
-			v2.y=Screen.height-Screen.width/8;	
-			button8.setPosition(v2);
+			pos8.x=Screen.width/35;
+			pos8.y=Screen.height-Screen.width/8;	
+			button8.setPosition(pos8);
 			button8.setOpacity(1);	
 			button8.setScale(1.0f);		
 			
-			v2a.x=v2a.x-Screen.width/64;
-			v2a.y=v2a.y+Screen.height/4;
-			button9.setPosition(v2a);	
+			pos9.x=pos9.x-Screen.width/64;
+			pos9.y=pos9.y+Screen.height/4;
+			button9.setPosition(pos9);	
 			button9.setOpacity(1);	
 			button9.setScale(1.0f);				
 			
@@ -544,18 +544,18 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		// The next track's Unity scene index is taken as the current scene ID + 3. The next track
 		// is loaded only if it is unlocked (0). Otherwise the game returns to track select.
 		int nSceneNext=gDat_Battle.g_s_nSceneID+3;
-		int nSceneX=gDat_Battle.g_s_nSceneID+1;
-		if(nSceneX>=XML_DB.g_lis_Scene.Count){
-			nSceneX=XML_DB.g_lis_Scene.Count-1;
+		int nNextSceneID=gDat_Battle.g_s_nSceneID+1;
+		if(nNextSceneID>=XML_DB.g_lis_Scene.Count){
+			nNextSceneID=XML_DB.g_lis_Scene.Count-1;
 		}
-		ES2.Save(nSceneX, "BattleCar_RT.DAT?tag=201");
+		ES2.Save(nNextSceneID, "BattleCar_RT.DAT?tag=201");
 		
-		string strSceneName="SL"+nSceneX.ToString();
+		string strTag="SL"+nNextSceneID.ToString();
 		int nLockStatus=1;			
 		// A missing lock key counts as locked.
-		if ( ES2.Exists("BattleCar.DAT?tag="+strSceneName) ) 
+		if ( ES2.Exists("BattleCar.DAT?tag="+strTag) ) 
 		{
-			nLockStatus=ES2.Load<int>("BattleCar.DAT?tag="+strSceneName);
+			nLockStatus=ES2.Load<int>("BattleCar.DAT?tag="+strTag);
 		}		
 
 		if(gDat_Battle.g_s_nSceneID+1<XML_DB.g_lis_Scene.Count && nLockStatus==0){
@@ -635,12 +635,12 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		
 		g_nItemClickTime=1;
 		
-		CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-		if(c1a.g_nItem_Speed>0){
-			c1a.Car_Touch_Ctrl(5);	
+		CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+		if(carAI.g_nItem_Speed>0){
+			carAI.Car_Touch_Ctrl(5);	
 			g_nSpeedUpStage=1;
 		}
-		g_nRec_Item_Speed=c1a.g_nItem_Speed;
+		g_nRec_Item_Speed=carAI.g_nItem_Speed;
 		button10.label.text=g_nRec_Item_Speed.ToString();
 
 	}	
@@ -666,12 +666,12 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		
 		g_nItemClickTime=1;
 		
-		CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-		if(c1a.g_nItem_Gun>0){
-			c1a.Car_Touch_Ctrl(2);
+		CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+		if(carAI.g_nItem_Gun>0){
+			carAI.Car_Touch_Ctrl(2);
 		}
 		
-		g_nRec_Item_Gun=c1a.g_nItem_Gun;
+		g_nRec_Item_Gun=carAI.g_nItem_Gun;
 		button11.label.text=g_nRec_Item_Gun.ToString();
 	}	
 	
@@ -710,8 +710,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}
 			SndEffect_Play(5);
 
-			CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-			c1a.Car_Touch_Ctrl(6);
+			CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(6);
 		}	
 		else{
 			if(g_nPlayerControlType==0){
@@ -723,8 +723,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				button9.setScale(1.5f);
 			}			
 
-			CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-			c1a.Car_Touch_Ctrl(7);
+			CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(7);
 		}
 	}
 
@@ -763,8 +763,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}
 			
 			SndEffect_Play(5);
-			CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-			c1a.Car_Touch_Ctrl(6);
+			CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(6);
 		}	
 		else{
 			if(g_nPlayerControlType==0){
@@ -775,8 +775,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				button8.setScale(1.5f);
 				button9.setScale(1.5f);
 			}			
-			CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-			c1a.Car_Touch_Ctrl(7);
+			CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+			carAI.Car_Touch_Ctrl(7);
 		}
 	}
 
@@ -800,12 +800,12 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		
 		g_nItemClickTime=1;
 
-		CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-		if(c1a.g_nItem_Missile>0){
-			c1a.Car_Touch_Ctrl(3);
+		CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+		if(carAI.g_nItem_Missile>0){
+			carAI.Car_Touch_Ctrl(3);
 		}
 		
-		g_nRec_Item_Missile=c1a.g_nItem_Missile;
+		g_nRec_Item_Missile=carAI.g_nItem_Missile;
 		button12.label.text=g_nRec_Item_Missile.ToString();		
 	}	
 	
@@ -827,12 +827,12 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		
 		g_nItemClickTime=1;		
 
-		CarAI c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-		if(c1a.g_nItem_Mine>0){
-			c1a.Car_Touch_Ctrl(4);
+		CarAI carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+		if(carAI.g_nItem_Mine>0){
+			carAI.Car_Touch_Ctrl(4);
 		}
 		
-		g_nRec_Item_Mine=c1a.g_nItem_Mine;
+		g_nRec_Item_Mine=carAI.g_nItem_Mine;
 		button13.label.text=g_nRec_Item_Mine.ToString();		
 	}	
 	
@@ -895,13 +895,13 @@ public class iGUICode_Scence5 : MonoBehaviour {
 	private void Create_Cars(){
 		GameObject gobj_temp;
 
-		int i0;
+		int nLineID;
 		int nSceneID=gDat_Battle.g_s_nSceneID;
 		
 		string[] strNPC_Car;
 		string[] strCar_LineID;
-		String t_temp;
-		int n1=0;
+		String strEntry;
+		int nNPC=0;
 		int nCarID=0;
 
 		//外部設定 outside for Automatic 
@@ -963,11 +963,10 @@ public class iGUICode_Scence5 : MonoBehaviour {
 					gobj_temp= GameObject.FindWithTag("Pos7");	
 				}
 				Vector3 v3_pos = gobj_temp.transform.position;
-				Vector3 v3_rot= new Vector3(0f,gobj_temp.transform.eulerAngles.y,0f);	
 
 
-				Vector3 r= new Vector3 (0, 0,0 );
-				Quaternion rot=Quaternion.Euler (r);
+				Vector3 v3Euler= new Vector3 (0, 0,0 );
+				Quaternion rot=Quaternion.Euler (v3Euler);
 				// The small lift keeps the spawned car from starting inside the track surface.
 				v3_pos.y += 0.13f;	
 
@@ -977,116 +976,116 @@ public class iGUICode_Scence5 : MonoBehaviour {
 					nCarID=g_nCarSel;
 				}
 				else{	
-					t_temp=strNPC_Car[i-1];
-					n1=int.Parse(t_temp);
+					strEntry=strNPC_Car[i-1];
+					nNPC=int.Parse(strEntry);
 					if(g_nGameMode==3){
 						// In mode 3 the rival car is scene index + 1, clamped to the last car in
 						// the list.
-						n1=gDat_Battle.g_s_nSceneID+1;
-						if(n1>=XML_DB.g_lis_Car.Count){
-							n1=XML_DB.g_lis_Car.Count-1;
+						nNPC=gDat_Battle.g_s_nSceneID+1;
+						if(nNPC>=XML_DB.g_lis_Car.Count){
+							nNPC=XML_DB.g_lis_Car.Count-1;
 						}
 					}
-					nCarID=n1; 
+					nCarID=nNPC; 
 					
 				}
 				
-				GameObject iiNew=Resources.Load("PreFab/"+XML_DB.g_lis_Car[nCarID].PreFabName, typeof(GameObject)) as GameObject;
-				gobjs_Car[i] = Instantiate(iiNew, v3_pos, rot) as GameObject;					
+				GameObject carPrefab=Resources.Load("PreFab/"+XML_DB.g_lis_Car[nCarID].PreFabName, typeof(GameObject)) as GameObject;
+				gobjs_Car[i] = Instantiate(carPrefab, v3_pos, rot) as GameObject;					
 
-				CarAI c1a = gobjs_Car[i].gameObject.GetComponent<CarAI> ();
-				c1a.Set_Init_Rot(gobj_temp.transform.eulerAngles.y);
-				c1a.nLine=i+1;
-				c1a.g_bPlayerControl=false;
-				c1a.g_nSet_SW_Snd=g_nSet_SW_Snd;
-				c1a.g_nSet_SW_Vibra=g_nSet_SW_Vibra;
+				CarAI carAI = gobjs_Car[i].gameObject.GetComponent<CarAI> ();
+				carAI.Set_Init_Rot(gobj_temp.transform.eulerAngles.y);
+				carAI.nLine=i+1;
+				carAI.g_bPlayerControl=false;
+				carAI.g_nSet_SW_Snd=g_nSet_SW_Snd;
+				carAI.g_nSet_SW_Vibra=g_nSet_SW_Vibra;
 				if(g_nGameMode==1){
-					c1a.g_nRace_TotalCircle=3;
+					carAI.g_nRace_TotalCircle=3;
 					switch(gDat_Battle.g_s_nSceneID){
 						case 0:	
-							c1a.g_nRace_TotalCircle=1;
+							carAI.g_nRace_TotalCircle=1;
 							break;							
 						case 1:	
-							c1a.g_nRace_TotalCircle=1;
+							carAI.g_nRace_TotalCircle=1;
 							break;						
 						case 2:	
-							c1a.g_nRace_TotalCircle=2;
+							carAI.g_nRace_TotalCircle=2;
 							break;					
 						case 3:	
-							c1a.g_nRace_TotalCircle=2;
+							carAI.g_nRace_TotalCircle=2;
 							break;		
 						case 4:	
-							c1a.g_nRace_TotalCircle=2;
+							carAI.g_nRace_TotalCircle=2;
 							break;					
 						case 5:	
-							c1a.g_nRace_TotalCircle=3;
+							carAI.g_nRace_TotalCircle=3;
 							break;				
 						case 6:	
-							c1a.g_nRace_TotalCircle=3;
+							carAI.g_nRace_TotalCircle=3;
 							break;					
 						case 7:	
-							c1a.g_nRace_TotalCircle=3;
+							carAI.g_nRace_TotalCircle=3;
 							break;
 					}
 				}
 				else if(g_nGameMode==2){
-					c1a.g_nRace_TotalCircle=100;
+					carAI.g_nRace_TotalCircle=100;
 				}
 				else if(g_nGameMode==3){
-					c1a.g_nRace_TotalCircle=6;
+					carAI.g_nRace_TotalCircle=6;
 				}
 				if(g_b_AutoRun){
-					c1a.g_nRace_TotalCircle=1;
+					carAI.g_nRace_TotalCircle=1;
 				}
 				
 				if(i==0){
-					c1a.nSpeed=XML_DB.g_lis_Car[nCarID].Speed;	
+					carAI.nSpeed=XML_DB.g_lis_Car[nCarID].Speed;	
 				}
 				else{
-					c1a.nSpeed=XML_DB.g_lis_Car[nCarID].Speed;	
+					carAI.nSpeed=XML_DB.g_lis_Car[nCarID].Speed;	
 				}
 				
 				
-				c1a.g_nArmor=XML_DB.g_lis_Car[nCarID].Acc;
-				c1a.g_nControl=XML_DB.g_lis_Car[nCarID].Control;				
+				carAI.g_nArmor=XML_DB.g_lis_Car[nCarID].Acc;
+				carAI.g_nControl=XML_DB.g_lis_Car[nCarID].Control;				
 
 				// These are the CPU cars' item stocks. The player's are replaced with the saved
 				// counts below.
-				c1a.g_nItem_Gun=1000;
-				c1a.g_nItem_Speed=100;
-				c1a.g_nItem_Missile=100;
-				c1a.g_nItem_Mine=100;
-				c1a.g_nRaceTrackLineID=0;
-				c1a.g_nGameMode=g_nGameMode;
+				carAI.g_nItem_Gun=1000;
+				carAI.g_nItem_Speed=100;
+				carAI.g_nItem_Missile=100;
+				carAI.g_nItem_Mine=100;
+				carAI.g_nRaceTrackLineID=0;
+				carAI.g_nGameMode=g_nGameMode;
 				
-				c1a.g_nLife=500;
+				carAI.g_nLife=500;
 
 				if(i>0){
 					strCar_LineID = XML_DB.g_lis_Scene[nSceneID].Car_LineID.Split('_');
 
-					t_temp = strCar_LineID[i-1];
+					strEntry = strCar_LineID[i-1];
 					
-					i0 = int.Parse(t_temp); 
-					c1a.g_nRaceTrackLineID=i0;
+					nLineID = int.Parse(strEntry); 
+					carAI.g_nRaceTrackLineID=nLineID;
 				}		
 				
 				//Master Player
 				if(i==0){
-					c1a.g_nItem_Gun=g_nRec_Item_Gun;
-					c1a.g_nItem_Speed=g_nRec_Item_Speed;
-					c1a.g_nItem_Missile=g_nRec_Item_Missile;
-					c1a.g_nItem_Mine=g_nRec_Item_Mine;	
+					carAI.g_nItem_Gun=g_nRec_Item_Gun;
+					carAI.g_nItem_Speed=g_nRec_Item_Speed;
+					carAI.g_nItem_Missile=g_nRec_Item_Missile;
+					carAI.g_nItem_Mine=g_nRec_Item_Mine;	
 					if(g_b_AutoRun){
-						c1a.g_bPlayerControl=false;	
+						carAI.g_bPlayerControl=false;	
 					}
 					else{
-						c1a.g_bPlayerControl=true;
+						carAI.g_bPlayerControl=true;
 					}
 					
-					c1a.g_PlayerControlType=g_nPlayerControlType;
-					camfollow cf1a = Camera.main.GetComponent(typeof(camfollow)) as camfollow;		
+					carAI.g_PlayerControlType=g_nPlayerControlType;
+					camfollow camScript = Camera.main.GetComponent(typeof(camfollow)) as camfollow;		
 					// Only the player car becomes the camera target.
-					cf1a.target=gobjs_Car[0].transform;
+					camScript.target=gobjs_Car[0].transform;
 				}
 				
 				
@@ -1199,11 +1198,9 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		//initial the sound effect source
 		SndEffect_Init_T2();
 		
-		// The first fScale value is overwritten. Label scale grows by 0.5 for each 480 px over 800
-		// px width. For example, 1280 px gives 1.5 and 800 px gives 1.0.
-		float fScale=Screen.width/800;
-		float fOffSetY=90*Screen.width/800;
-		fScale=1+0.5f*(Screen.width-800)/480;
+		// Label scale grows by 0.5 for each 480 px over 800 px width. For example, 1280 px gives
+		// 1.5 and 800 px gives 1.0.
+		float fScale=1+0.5f*(Screen.width-800)/480;
 		
 		label1.setScale(fScale);
 		label2.setScale(fScale);
@@ -1241,17 +1238,17 @@ public class iGUICode_Scence5 : MonoBehaviour {
 
 		GameObject gobj_Car_Player = gobjs_Car[0];
 
-		// Speed * 14 is the km/h figure also used for label4. The needle starts at 60 degrees.
-		float v=Mathf.Round(gobj_Car_Player.rigidbody.velocity.magnitude*14);
-		float h=60+v;
-		image41.setRotation(h);	
+		// Speed * 14 is the km/fNeedle figure also used for label4. The needle starts at 60 degrees.
+		float fSpeed=Mathf.Round(gobj_Car_Player.rigidbody.velocity.magnitude*14);
+		float fNeedle=60+fSpeed;
+		image41.setRotation(fNeedle);	
 	}	
 	
 	private void MapPos_update(){
 
 		Rect rc;
 		float offsetX,offsetY;
-		Vector2 v2=new Vector2();
+		Vector2 pos=new Vector2();
 		rc=image15.getAbsoluteRect();
 
 		for(int i=0;i<g_nTotalCar;i++){
@@ -1288,30 +1285,30 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			rc.x=offsetX;
 			rc.y=offsetY;
 			
-			v2.x=-rc.x+g_fMap_Mid_X-rc.width/2;
-			v2.y=rc.y+g_fMap_Mid_Y-rc.height/2;
+			pos.x=-rc.x+g_fMap_Mid_X-rc.width/2;
+			pos.y=rc.y+g_fMap_Mid_Y-rc.height/2;
 			
 			switch(i){
 			case 0:
-				image15.setPosition(v2);
+				image15.setPosition(pos);
 				break;
 			case 1:
-				image16.setPosition(v2);
+				image16.setPosition(pos);
 				break;
 			case 2:
-				image17.setPosition(v2);
+				image17.setPosition(pos);
 				break;
 			case 3:
-				image18.setPosition(v2);
+				image18.setPosition(pos);
 				break;
 			case 4:
-				image19.setPosition(v2);
+				image19.setPosition(pos);
 				break;
 			case 5:
-				image20.setPosition(v2);
+				image20.setPosition(pos);
 				break;
 			case 6:
-				image21.setPosition(v2);
+				image21.setPosition(pos);
 				break;
 			}
 		}
@@ -1372,26 +1369,26 @@ public class iGUICode_Scence5 : MonoBehaviour {
 	/// </summary>
 	private void Monitor_CPU_Car_Speed(int _PlayerRank){
 		bool bSpeedMode=false;
-		float fCPUCarSpeed_Normal=0.94f;
+		float fCPU_Speed=0.94f;
 
 		//慢車速 模式	slow mode
 		if(g_n_CPU_CAR_Speed==-1 && _PlayerRank<3){//slow then Fast
 			g_n_CPU_CAR_Speed=1;
 			bSpeedMode=true;
-			fCPUCarSpeed_Normal=0.915f+0.005f*gDat_Battle.g_s_nSceneID;//This speed Mode for Player Car want win race.
+			fCPU_Speed=0.915f+0.005f*gDat_Battle.g_s_nSceneID;//This speed Mode for Player Car want win race.
 		}
 		else if(g_n_CPU_CAR_Speed==1 && _PlayerRank>3){//Fast then slow
 			g_n_CPU_CAR_Speed=-1;
 			bSpeedMode=true;
-			fCPUCarSpeed_Normal=0.85f;
+			fCPU_Speed=0.85f;
 		}
 		
 		//change Speed Mode
 		if(bSpeedMode){
 			// Car 0 is the player, so only the CPU cars from index 1 up get the factor.
 			for(int i=1;i<g_nTotalCar;i++){
-				CarAI c1c = gobjs_Car[i].gameObject.GetComponent<CarAI>();
-				c1c.g_f_CPU_Car_Speed=fCPUCarSpeed_Normal;						
+				CarAI cpuAI = gobjs_Car[i].gameObject.GetComponent<CarAI>();
+				cpuAI.g_f_CPU_Car_Speed=fCPU_Speed;						
 			}
 		}
 	}
@@ -1491,7 +1488,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		}
 		
 		int i;
-		CarAI c1a;
+		CarAI carAI;
 		// The start sequence is keyed on seconds since the race was (re)started and on a stage
 		// number, so each step fires once: 3 at 1s, 2 in (2,3), 1 in (3,4), go in (4,5), and the
 		// go image hides after 7s. Stage 9 ends the sequence for good.
@@ -1539,8 +1536,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 					g_nBattleStartCountDownStage=8;
 					
 					for(i=0;i<g_nTotalCar;i++){
-						c1a = gobjs_Car[i].gameObject.GetComponent<CarAI>(); 	
-						c1a.RunStart(1);
+						carAI = gobjs_Car[i].gameObject.GetComponent<CarAI>(); 	
+						carAI.RunStart(1);
 						// g_nBattleStart is set inside the loop, so it becomes 1 only if at least
 						// one car exists.
 						g_nBattleStart=1;
@@ -1595,7 +1592,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		//flashing on and off
 		g_nGlobalRunCount++;
 
-		c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+		carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
 		
 		// A FOV above 60 means the camera is in a speed-up zoom. The two overlays then blink, with
 		// image13 on even multiples of 3 and image14 on odd multiples of 3.
@@ -1620,26 +1617,26 @@ public class iGUICode_Scence5 : MonoBehaviour {
 
 		//timer start
 		for(i=0;i<g_nTotalCar;i++){			
-			c1a = gobjs_Car[i].gameObject.GetComponent<CarAI>();
-			if(c1a.g_bRun && c1a.g_nRunStage==1){
-				c1a.g_faccRaceTime+=Time.deltaTime;
+			carAI = gobjs_Car[i].gameObject.GetComponent<CarAI>();
+			if(carAI.g_bRun && carAI.g_nRunStage==1){
+				carAI.g_faccRaceTime+=Time.deltaTime;
 			}
 		}
 
 		if(g_nPlayerControlType==0){
 			if(g_nPlayerMoveDir==-1){
-				c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-				c1a.Car_Touch_Ctrl(0);
+				carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+				carAI.Car_Touch_Ctrl(0);
 			}
 			
 			if(g_nPlayerMoveDir==1){
-				c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-				c1a.Car_Touch_Ctrl(1);
+				carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+				carAI.Car_Touch_Ctrl(1);
 			}	
 			
 			if(g_nPlayerMoveDir==0){
-				c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-				c1a.Car_Touch_Ctrl(-1);
+				carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+				carAI.Car_Touch_Ctrl(-1);
 			}					
 		}
 		
@@ -1653,13 +1650,13 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		if(g_nRunCount<10) return;
 		g_nRunCount=0;
 		
-		c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();
-		if(c1a.g_bReqUIUpdate){
-			c1a.g_bReqUIUpdate=false;
-			g_nRec_Item_Gun=c1a.g_nItem_Gun;
-			g_nRec_Item_Speed=c1a.g_nItem_Speed;
-			g_nRec_Item_Missile=c1a.g_nItem_Missile ;
-			g_nRec_Item_Mine=c1a.g_nItem_Mine;			
+		carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();
+		if(carAI.g_bReqUIUpdate){
+			carAI.g_bReqUIUpdate=false;
+			g_nRec_Item_Gun=carAI.g_nItem_Gun;
+			g_nRec_Item_Speed=carAI.g_nItem_Speed;
+			g_nRec_Item_Missile=carAI.g_nItem_Missile ;
+			g_nRec_Item_Mine=carAI.g_nItem_Mine;			
 			
 			button10.label.text=g_nRec_Item_Speed.ToString();
 			button11.label.text=g_nRec_Item_Gun.ToString();
@@ -1667,54 +1664,54 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			button13.label.text=g_nRec_Item_Mine.ToString();	
 			
 		}
-		label1.label.text=c1a.g_nCircle.ToString()+"  /  "+c1a.g_nRace_TotalCircle.ToString();
-		label4.label.text=Mathf.Round(c1a.rigidbody.velocity.magnitude*14).ToString()+" km/h";
+		label1.label.text=carAI.g_nCircle.ToString()+"  /  "+carAI.g_nRace_TotalCircle.ToString();
+		label4.label.text=Mathf.Round(carAI.rigidbody.velocity.magnitude*14).ToString()+" km/h";
 		
-		int minutes = Mathf.FloorToInt(c1a.g_fCircleTime / 60F);
-		int seconds = Mathf.FloorToInt(c1a.g_fCircleTime - minutes * 60);
-		int milliseconds = Mathf.FloorToInt(((c1a.g_fCircleTime - minutes * 60) - seconds) * 100);
+		int minutes = Mathf.FloorToInt(carAI.g_fCircleTime / 60F);
+		int seconds = Mathf.FloorToInt(carAI.g_fCircleTime - minutes * 60);
+		int hundredths = Mathf.FloorToInt(((carAI.g_fCircleTime - minutes * 60) - seconds) * 100);
 		
-		string myTime = string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, milliseconds);
+		string myTime = string.Format("{0:0}:{1:00}:{2:00}", minutes, seconds, hundredths);
 		
 		label3.label.text=myTime;
 		
 		if(g_nGameMode==2){//瑪是野 congestion game
-			progressBar1.value=c1a.g_nLife;
-			print("Life "+c1a.g_nLife);
-			label2.label.text=c1a.g_nScore.ToString();              
+			progressBar1.value=carAI.g_nLife;
+			print("Life "+carAI.g_nLife);
+			label2.label.text=carAI.g_nScore.ToString();              
 		
 			// Distance is shown as (accumulated distance + current run length) * 4. For example,
 			// 12.5 + 7.5 = 20 is shown as 80. Reaching the target distance stops the car, and that
 			// is what sets off the results screen below.
-			float cDist=(c1a.g_Race_fAccDistance+c1a.g_Race_fRunLength)*4;
-			if(cDist<0){
-				cDist=0;
+			float fDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4;
+			if(fDist<0){
+				fDist=0;
 			}
-			if(cDist>g_nTg_Dist){
-				cDist=g_nTg_Dist;
-				c1a.g_bRun=false;
+			if(fDist>g_nTg_Dist){
+				fDist=g_nTg_Dist;
+				carAI.g_bRun=false;
 
 				bGood=true;
 			}
 			else{
 				bGood=false;
 			}
-			label2.label.text=((int)cDist).ToString()+" / "+g_nTg_Dist.ToString();
+			label2.label.text=((int)fDist).ToString()+" / "+g_nTg_Dist.ToString();
 		}
 		
 		if(g_nGameMode==3){// race distance ahead of the rival car
 			// The rival is always car 1, so this mode needs at least two cars, which Create_Cars
 			// gives it. The lead is the player's scaled distance minus the rival's, so it can be
 			// negative.
-			float cDist=(c1a.g_Race_fAccDistance+c1a.g_Race_fRunLength)*4;
-			CarAI c1b = gobjs_Car[1].gameObject.GetComponent<CarAI>();
-			float cDist1=(c1b.g_Race_fAccDistance+c1b.g_Race_fRunLength)*4;
-			float cDist2=cDist-cDist1;
-			label2.label.text=((int)cDist2).ToString()+" / "+g_nTg_Dist.ToString()+"M";
-			if(cDist2>g_nTg_Dist){
-				c1b.g_bRun=false;
-				c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();	
-				c1a.g_bRun=false;
+			float fDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4;
+			CarAI rivalAI = gobjs_Car[1].gameObject.GetComponent<CarAI>();
+			float fRivalDist=(rivalAI.g_Race_fAccDistance+rivalAI.g_Race_fRunLength)*4;
+			float fGap=fDist-fRivalDist;
+			label2.label.text=((int)fGap).ToString()+" / "+g_nTg_Dist.ToString()+"M";
+			if(fGap>g_nTg_Dist){
+				rivalAI.g_bRun=false;
+				carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();	
+				carAI.g_bRun=false;
 				bGood=true;
 			}
 			else{
@@ -1722,36 +1719,36 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			}
 		}
 		
-		int v1a=g_nTotalCar;
-		c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();	
+		int nRank=g_nTotalCar;
+		carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();	
 		// The rank starts at the car count and drops by one for each CPU car the player has
 		// passed. With 5 cars and the player ahead of 3 of them, the rank is 2.
-		if(c1a.g_bRun && container2.enabled==false){
-			float m=c1a.g_Race_fAccDistance+c1a.g_Race_fRunLength;
+		if(carAI.g_bRun && container2.enabled==false){
+			float fPlayerDist=carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength;
 			if(g_nGameMode==1){
-				v1a=g_nTotalCar;
+				nRank=g_nTotalCar;
 				for(i=1;i<g_nTotalCar;i++){
-					c1a = gobjs_Car[i].gameObject.GetComponent<CarAI>();							
+					carAI = gobjs_Car[i].gameObject.GetComponent<CarAI>();							
 					
-					float m1=c1a.g_Race_fAccDistance+c1a.g_Race_fRunLength;
-					if(m>m1){
-						v1a--;
+					float fOtherDist=carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength;
+					if(fPlayerDist>fOtherDist){
+						nRank--;
 					}
 				}
-				label2.label.text=v1a.ToString();
+				label2.label.text=nRank.ToString();
 				
 				//Monitor CPU Car Speed change.
-				Monitor_CPU_Car_Speed(v1a);
+				Monitor_CPU_Car_Speed(nRank);
 				
-				g_nPlayer_Rank=v1a;
+				g_nPlayer_Rank=nRank;
 			}	
 			g_strPlayer_Time=myTime;
 			
 		}
-		c1a = gobjs_Car[0].gameObject.GetComponent<CarAI>();	
+		carAI = gobjs_Car[0].gameObject.GetComponent<CarAI>();	
 		// container2 is the results panel. Because it is enabled here, each results branch runs
 		// only once per race.
-		if(c1a.g_bRun==false && container2.enabled==false && g_nGameMode==3){
+		if(carAI.g_bRun==false && container2.enabled==false && g_nGameMode==3){
 			container1.setEnabled(false);	
 			container3.setEnabled(false);	
 			container2.setEnabled(true);	
@@ -1761,39 +1758,39 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				image35.setEnabled(false);
 			}
 			
-			string strSceneName="SS3_"+gDat_Battle.g_s_nSceneID;
+			string strTag="SS3_"+gDat_Battle.g_s_nSceneID;
 
 			// 8 is the default stored best for a track with no saved record. Any score above 8
 			// replaces it.
-			int v1=8;
+			int nBestScore=8;
 			
-			if ( ES2.Exists("BattleCar.DAT?tag="+strSceneName) )
-				v1=ES2.Load<int>("BattleCar.DAT?tag="+strSceneName);	
+			if ( ES2.Exists("BattleCar.DAT?tag="+strTag) )
+				nBestScore=ES2.Load<int>("BattleCar.DAT?tag="+strTag);	
 			
 			// Score = track length * 24 - lap time * 50, truncated to an int. With length 100 and
 			// time 30s that gives 2400 - 1500 = 900. The score can be negative.
-			c1a.g_nScore=(int)(gDat_Battle.g_fLen_Track*6*4-c1a.g_fCircleTime*50);
+			carAI.g_nScore=(int)(gDat_Battle.g_fLen_Track*6*4-carAI.g_fCircleTime*50);
 			
 			// For score modes a higher value is better, and only a new best is saved.
-			if(v1<c1a.g_nScore){
-				ES2.Save(c1a.g_nScore, "BattleCar.DAT?tag="+strSceneName);
-				v1=c1a.g_nScore;
+			if(nBestScore<carAI.g_nScore){
+				ES2.Save(carAI.g_nScore, "BattleCar.DAT?tag="+strTag);
+				nBestScore=carAI.g_nScore;
 			}
 				
-			label5.label.text=v1.ToString();
-			label6.label.text=c1a.g_nScore.ToString();
+			label5.label.text=nBestScore.ToString();
+			label6.label.text=carAI.g_nScore.ToString();
 			label7.label.text=g_strPlayer_Time;
 			if(bGood){
 				label8.label.text=g_nTg_Award.ToString();
 				image27.image = Resources.Load("game/over_ui_good") as Texture;
 				
-				int v3=0;
+				int nCoin=0;
 				if ( ES2.Exists("BattleCar.DAT?tag=1") ) 
 				{
-					v3=ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin=ES2.Load<int>("BattleCar.DAT?tag=1");
 				}	
-				v3=v3+g_nTg_Award;
-				ES2.Save(v3, "BattleCar.DAT?tag=1");	
+				nCoin=nCoin+g_nTg_Award;
+				ES2.Save(nCoin, "BattleCar.DAT?tag=1");	
 				
 				g_nRec_Acc_Score_New=g_nRec_Acc_Score_New+g_nTg_Award;
 				ES2.Save(g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");	
@@ -1823,7 +1820,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		}
 		
 		
-		if(c1a.g_bRun==false && container2.enabled==false && g_nGameMode==2){
+		if(carAI.g_bRun==false && container2.enabled==false && g_nGameMode==2){
 			
 			container1.setEnabled(false);	
 			container2.setEnabled(true);				
@@ -1833,39 +1830,39 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				image35.setEnabled(false);
 			}
 			
-			string strSceneName="SS2_"+gDat_Battle.g_s_nSceneID;
+			string strTag="SS2_"+gDat_Battle.g_s_nSceneID;
 			
-			int v1=8;
-			if ( ES2.Exists("BattleCar.DAT?tag="+strSceneName) )
-				v1=ES2.Load<int>("BattleCar.DAT?tag="+strSceneName);			
+			int nBestScore=8;
+			if ( ES2.Exists("BattleCar.DAT?tag="+strTag) )
+				nBestScore=ES2.Load<int>("BattleCar.DAT?tag="+strTag);			
 			
 			// Score = target distance - time * 20. With target 1000 and 25s that gives 500.
-			c1a.g_nScore=(int)(g_nTg_Dist-c1a.g_fCircleTime*20);
+			carAI.g_nScore=(int)(g_nTg_Dist-carAI.g_fCircleTime*20);
 			
-			if(v1<c1a.g_nScore){
-				ES2.Save(c1a.g_nScore, "BattleCar.DAT?tag="+strSceneName);
-				v1=c1a.g_nScore;
+			if(nBestScore<carAI.g_nScore){
+				ES2.Save(carAI.g_nScore, "BattleCar.DAT?tag="+strTag);
+				nBestScore=carAI.g_nScore;
 			}
 			
 		
 			
-			label5.label.text=v1.ToString();
-			label6.label.text=c1a.g_nScore.ToString();
+			label5.label.text=nBestScore.ToString();
+			label6.label.text=carAI.g_nScore.ToString();
 			label7.label.text=g_strPlayer_Time;
-			if(c1a.g_nLife>0){
+			if(carAI.g_nLife>0){
 				label8.label.text=g_nTg_Award.ToString();
 				
-				int v3=0;
+				int nCoin=0;
 				if ( ES2.Exists("BattleCar.DAT?tag=1") ) 
-					v3=ES2.Load<int>("BattleCar.DAT?tag=1");	
-				v3=v3+g_nTg_Award;
-				ES2.Save(v3, "BattleCar.DAT?tag=1");
+					nCoin=ES2.Load<int>("BattleCar.DAT?tag=1");	
+				nCoin=nCoin+g_nTg_Award;
+				ES2.Save(nCoin, "BattleCar.DAT?tag=1");
 				
 				g_nRec_Acc_Score_New=g_nRec_Acc_Score_New+g_nTg_Award;
 				ES2.Save(g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");	
 				
 				// This is "perfect" when the score just set a new best, or ties the stored best.
-				if(v1==c1a.g_nScore){//perfect final score
+				if(nBestScore==carAI.g_nScore){//perfect final score
 					image27.image = Resources.Load("game/over_ui_perfect") as Texture;
 				}
 				else{
@@ -1887,7 +1884,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			ES2.Save(g_nRec_Item_Mine, "BattleCar_RT.DAT?tag=5");		
 		}		
 		
-		if(c1a.g_bRun==false && container2.enabled==false && g_nGameMode==1){ // normal Race	
+		if(carAI.g_bRun==false && container2.enabled==false && g_nGameMode==1){ // normal Race	
 			container1.setEnabled(false);	
 			container2.setEnabled(true);			
 			if(g_n_No_Restart==1){
@@ -1897,33 +1894,33 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			
 			//code new Calculation
 
-			float s3time=c1a.g_faccRaceTime;
+			float fPlayerTime=carAI.g_faccRaceTime;
 			// Final rank counts CPU cars whose accumulated race time is greater than the player's.
 			// Cars that never ran keep a smaller time and so rank ahead of the player.
-			v1a=g_nTotalCar;
+			nRank=g_nTotalCar;
 			for(i=1;i<g_nTotalCar;i++){
-				c1a = gobjs_Car[i].gameObject.GetComponent<CarAI>();
-				float s3time2=c1a.g_faccRaceTime;
-				if(s3time2>s3time){
-					v1a--;
+				carAI = gobjs_Car[i].gameObject.GetComponent<CarAI>();
+				float fOtherTime=carAI.g_faccRaceTime;
+				if(fOtherTime>fPlayerTime){
+					nRank--;
 				}
 			}
-			g_nPlayer_Rank=v1a;
+			g_nPlayer_Rank=nRank;
 			
-			string strSceneName="SR"+gDat_Battle.g_s_nSceneID;
+			string strTag="SR"+gDat_Battle.g_s_nSceneID;
 			// 8 means no rank is recorded yet. Lower is better, so any finish from 1 to 7 beats
 			// it.
-			int v1=8;
+			int nBestScore=8;
 			
-			if ( ES2.Exists("BattleCar.DAT?tag="+strSceneName) )
-				v1=ES2.Load<int>("BattleCar.DAT?tag="+strSceneName);	
+			if ( ES2.Exists("BattleCar.DAT?tag="+strTag) )
+				nBestScore=ES2.Load<int>("BattleCar.DAT?tag="+strTag);	
 			
-			if(g_nPlayer_Rank<v1){
-				ES2.Save(g_nPlayer_Rank, "BattleCar.DAT?tag="+strSceneName);
-				v1=g_nPlayer_Rank;
+			if(g_nPlayer_Rank<nBestScore){
+				ES2.Save(g_nPlayer_Rank, "BattleCar.DAT?tag="+strTag);
+				nBestScore=g_nPlayer_Rank;
 			}
 				
-			label5.label.text=v1.ToString();
+			label5.label.text=nBestScore.ToString();
 			label6.label.text=g_nPlayer_Rank.ToString();
 			label7.label.text=g_strPlayer_Time;
 			
@@ -1932,16 +1929,16 @@ public class iGUICode_Scence5 : MonoBehaviour {
 			if(g_nPlayer_Rank<4){
 				string[] strPrizeTemp = XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0.Split('_');
 				label8.label.text=strPrizeTemp[g_nPlayer_Rank-1];
-				int v3=0;
+				int nCoin=0;
 				if ( ES2.Exists("BattleCar.DAT?tag=1") ) 
 				{
-					v3=ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin=ES2.Load<int>("BattleCar.DAT?tag=1");
 				}	
 				
 			
-				v3=v3+int.Parse(strPrizeTemp[g_nPlayer_Rank-1]);			
+				nCoin=nCoin+int.Parse(strPrizeTemp[g_nPlayer_Rank-1]);			
 				
-				ES2.Save(v3, "BattleCar.DAT?tag=1");
+				ES2.Save(nCoin, "BattleCar.DAT?tag=1");
 				
 				g_nRec_Acc_Score_New=g_nRec_Acc_Score_New+int.Parse(strPrizeTemp[g_nPlayer_Rank-1]);
 				ES2.Save(g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");	
@@ -2019,8 +2016,8 @@ public class iGUICode_Scence5 : MonoBehaviour {
 		Vector3 v3nSurfacePos;
 
 
-		Vector3 v3n1 = new Vector3(); 
-		Vector3 v3n2 = new Vector3(); 
+		Vector3 v3Hit1 = new Vector3(); 
+		Vector3 v3Hit2 = new Vector3(); 
 
 		Ray ray = new Ray();
 		RaycastHit hit;
@@ -2046,14 +2043,14 @@ public class iGUICode_Scence5 : MonoBehaviour {
 				ray.origin = v3nSurfacePos;
 				ray.direction = gobj_temp.transform.right;
 				if (Physics.Raycast(ray, out hit, 10f)) {
-					v3n1=hit.point;
+					v3Hit1=hit.point;
 				}
 				ray.direction = -gobj_temp.transform.right;
 				if (Physics.Raycast(ray, out hit, 10f)) {
-					v3n2=hit.point;
+					v3Hit2=hit.point;
 				}	
 				
-				szLine=String.Format("<WAYPOINT ID=\""+i.ToString()+"\" x0=\""+v3nSurfacePos.x.ToString()+"\" y0=\""+v3nSurfacePos.y.ToString()+"\" z0=\""+v3nSurfacePos.z.ToString()+"\" x1=\"" +v3n1.x.ToString()+"\" y1=\"" +v3n1.y.ToString()+"\" z1=\"" +v3n1.z.ToString()+"\" x2=\"" +v3n2.x.ToString()+"\" y2=\"" +v3n2.y.ToString()+"\" z2=\"" +v3n2.z.ToString()+"\" >"+(i).ToString("D")+"</WAYPOINT>");
+				szLine=String.Format("<WAYPOINT ID=\""+i.ToString()+"\" x0=\""+v3nSurfacePos.x.ToString()+"\" y0=\""+v3nSurfacePos.y.ToString()+"\" z0=\""+v3nSurfacePos.z.ToString()+"\" x1=\"" +v3Hit1.x.ToString()+"\" y1=\"" +v3Hit1.y.ToString()+"\" z1=\"" +v3Hit1.z.ToString()+"\" x2=\"" +v3Hit2.x.ToString()+"\" y2=\"" +v3Hit2.y.ToString()+"\" z2=\"" +v3Hit2.z.ToString()+"\" >"+(i).ToString("D")+"</WAYPOINT>");
 					
 				fout.WriteLine(szLine);
 			}
