@@ -1238,7 +1238,7 @@ public class iGUICode_Scence5 : MonoBehaviour {
 
 		GameObject gobj_Car_Player = gobjs_Car[0];
 
-		// Speed * 14 is the km/fNeedle figure also used for label4. The needle starts at 60 degrees.
+		// Speed * 14 is the km/h figure also used for label4. The needle starts at 60 degrees.
 		float fSpeed=Mathf.Round(gobj_Car_Player.rigidbody.velocity.magnitude*14);
 		float fNeedle=60+fSpeed;
 		image41.setRotation(fNeedle);	
