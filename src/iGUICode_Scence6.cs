@@ -157,9 +157,9 @@ public class iGUICode_Scence6 : MonoBehaviour {
 	{
 		sSndEffect=new AudioSource[12];
 		
-		string vFilename_Assessibility_XML;
-		vFilename_Assessibility_XML="xml/UI_Snd";
-		TextAsset textRes = (TextAsset)Resources.Load(vFilename_Assessibility_XML,typeof(TextAsset));
+		string strSndFile;
+		strSndFile="xml/UI_Snd";
+		TextAsset textRes = (TextAsset)Resources.Load(strSndFile,typeof(TextAsset));
 		
 		int		nAddCount=0;
 		
@@ -175,8 +175,8 @@ public class iGUICode_Scence6 : MonoBehaviour {
 				entryStream.Attribute("NAME",out strValue);
 				
 				sSndEffect[nAddCount]=(AudioSource)gameObject.AddComponent("AudioSource");
-				AudioClip gunFireSoundClip=(AudioClip)Resources.Load("snd/"+strValue,typeof(AudioClip));
-				sSndEffect[nAddCount].clip=gunFireSoundClip;
+				AudioClip sndClip=(AudioClip)Resources.Load("snd/"+strValue,typeof(AudioClip));
+				sSndEffect[nAddCount].clip=sndClip;
 				sSndEffect[nAddCount].volume=1.0f;
 				nAddCount+=1;
 				
@@ -466,31 +466,31 @@ float g_fMapWidth=100.0f;
 	public void image34_Click (iGUI.iGUIImage caller)
 	{
 		// Track scenes are loaded by build index sceneID + 3, so the next track is at +3 while the
-		// next scene ID is +1. ImageListID_S is saved as the track selection, clamped to the last
+		// next scene ID is +1. nNextSceneID is saved as the track selection, clamped to the last
 		// scene.
-		int ImageListID_T=gDat_Battle.g_s_nSceneID+3;
+		int nNextLevel=gDat_Battle.g_s_nSceneID+3;
 		
-		int ImageListID_S=gDat_Battle.g_s_nSceneID+1;
+		int nNextSceneID=gDat_Battle.g_s_nSceneID+1;
 		
-		if(ImageListID_S>=XML_DB.g_lis_Scene.Count)
-			ImageListID_S=XML_DB.g_lis_Scene.Count-1;
+		if(nNextSceneID>=XML_DB.g_lis_Scene.Count)
+			nNextSceneID=XML_DB.g_lis_Scene.Count-1;
 		
-		ES2.Save(ImageListID_S,"BattleCar_RT.DAT?tag=201");
+		ES2.Save(nNextSceneID,"BattleCar_RT.DAT?tag=201");
 		
-		string datName;
-		datName="SL"+ImageListID_S.ToString();
+		string strTag;
+		strTag="SL"+nNextSceneID.ToString();
 		
 		// A missing unlock key counts as locked (1). A locked next track returns to the selection
 		// level (1).
 		int nLockFlag=1;
-		if(ES2.Exists("BattleCar.DAT?tag="+datName))
+		if(ES2.Exists("BattleCar.DAT?tag="+strTag))
 		{
-			nLockFlag=ES2.Load<int>("BattleCar.DAT?tag="+datName);
+			nLockFlag=ES2.Load<int>("BattleCar.DAT?tag="+strTag);
 		}
 		
 		if(gDat_Battle.g_s_nSceneID+1<XML_DB.g_lis_Scene.Count&&nLockFlag==0)
 		{
-			Application.LoadLevel(ImageListID_T);
+			Application.LoadLevel(nNextLevel);
 		}
 		else
 		{
@@ -872,16 +872,16 @@ float g_fMapWidth=100.0f;
 	int g_nTrackSel;
 	void Create_Cars()
 	{
-		GameObject goCar_obj;
+		GameObject goMarker;
 		
 		int i;
-		string[] tagValues;
+		string[] strEntries;
 		
 		
 		
 		int nSceneID=gDat_Battle.g_s_nSceneID;
 		
-		int	nRandomID=0;
+		int	nEntry=0;
 		int carID=0;
 		
 		
@@ -956,22 +956,21 @@ if(g_nGameMode==1)
 			{
 				// Car i spawns at the object tagged "Pos"+i. Mode 2, and car 1 in mode 3, use
 				// "Pos7" instead.
-				goCar_obj = GameObject.FindWithTag("Pos"+i.ToString());
+				goMarker = GameObject.FindWithTag("Pos"+i.ToString());
 				
 				if(g_nGameMode==2)
-					goCar_obj = GameObject.FindWithTag("Pos7");
+					goMarker = GameObject.FindWithTag("Pos7");
 				
 				if(g_nGameMode==3&&i==1)
-					goCar_obj = GameObject.FindWithTag("Pos7");
+					goMarker = GameObject.FindWithTag("Pos7");
 				
-				Vector3 vCreate=goCar_obj.transform.position;
+				Vector3 vCreate=goMarker.transform.position;
 				
-				Vector3	vRot=new Vector3(0.0f,goCar_obj.transform.eulerAngles.y,0.0f);
 				
-				Vector3 vQua=new Vector3(0.0f,0.0f,0.0f);
+				Vector3 v3Euler=new Vector3(0.0f,0.0f,0.0f);
 				
 				// The spawn rotation is identity, and the heading is applied through Set_Init_Rot.
-				Quaternion qa=Quaternion.Euler(vQua);
+				Quaternion rot=Quaternion.Euler(v3Euler);
 				
 				// Raised slightly so the car is not created intersecting the ground.
 				vCreate.y+=0.13f;
@@ -979,7 +978,7 @@ if(g_nGameMode==1)
 				// NPC_Car and Car_LineID are '_'-separated lists indexed by i - 1, so each needs
 				// at least (car count - 1) integer entries. In mode 3 the rival model is the next
 				// car after the scene index, clamped to the last car.
-				tagValues = XML_DB.g_lis_Scene[nSceneID].NPC_Car.Split( '_');
+				strEntries = XML_DB.g_lis_Scene[nSceneID].NPC_Car.Split( '_');
 				if(i==0)
 					carID=g_nCarSel;
 				else
@@ -987,27 +986,27 @@ if(g_nGameMode==1)
 				
 					
 					
-					string tagValue=tagValues[i-1];
-					nRandomID=int.Parse(tagValue);
+					string strEntry=strEntries[i-1];
+					nEntry=int.Parse(strEntry);
 					
 					if(g_nGameMode==3)
 					{
-						nRandomID=gDat_Battle.g_s_nSceneID+1;
-					if(nRandomID>=XML_DB.g_lis_Car.Count)
-							nRandomID=XML_DB.g_lis_Car.Count-1;
+						nEntry=gDat_Battle.g_s_nSceneID+1;
+					if(nEntry>=XML_DB.g_lis_Car.Count)
+							nEntry=XML_DB.g_lis_Car.Count-1;
 					}
 					
-					carID=nRandomID;
+					carID=nEntry;
 				}
 			
 			
 
 			
-			GameObject go=(GameObject)Resources.Load("PreFab/"+XML_DB.g_lis_Car[carID].PreFabName,typeof(GameObject));
-			gobjs_Car[i]=(GameObject)Instantiate(go,vCreate,qa); 
+			GameObject carPrefab=(GameObject)Resources.Load("PreFab/"+XML_DB.g_lis_Car[carID].PreFabName,typeof(GameObject));
+			gobjs_Car[i]=(GameObject)Instantiate(carPrefab,vCreate,rot); 
 			CarAI carAI = (CarAI)gobjs_Car[i].GetComponent("CarAI");
 			
-			carAI.Set_Init_Rot(goCar_obj.transform.eulerAngles.y);
+			carAI.Set_Init_Rot(goMarker.transform.eulerAngles.y);
 			
 			carAI.nLine=i+1;
 			
@@ -1109,12 +1108,12 @@ if(g_nGameMode==1)
 			if(i>0)
 			{
 				
-				tagValues = XML_DB.g_lis_Scene[nSceneID].Car_LineID.Split( '_');
+				strEntries = XML_DB.g_lis_Scene[nSceneID].Car_LineID.Split( '_');
 				
-				string tagValue=tagValues[i-1];
-				nRandomID=int.Parse(tagValue);
+				string strEntry=strEntries[i-1];
+				nEntry=int.Parse(strEntry);
 				
-				carAI.g_nRaceTrackLineID=nRandomID;
+				carAI.g_nRaceTrackLineID=nEntry;
 				
 				
 				
@@ -1135,8 +1134,8 @@ if(g_nGameMode==1)
 				carAI.g_PlayerControlType=g_nPlayerControlType;	
 			
 				// The camera follows the player car, which must be at index 0.
-				camfollow game =(camfollow)Camera.main.GetComponent(typeof(camfollow));
-				game.target=gobjs_Car[0].transform;
+				camfollow camScript =(camfollow)Camera.main.GetComponent(typeof(camfollow));
+				camScript.target=gobjs_Car[0].transform;
 			}
 		}
 		}
@@ -1251,15 +1250,9 @@ if(g_nGameMode==1)
 		SndEffect_Init_T2();
 		
 		
-		float fScaleWidth;
-		float sizeW=(float)(Screen.width/800.0f);
-		
-		float fTargetScreenWidth;
-		fTargetScreenWidth=90.0f*(Screen.width/800.0f);
-		
 		// Labels scale with the screen width, with 800 px as the base. For example, 1280 px gives
 		// 1 + 0.5 * 480 / 480 = 1.5.
-		fScaleWidth=1.0f+0.5f*(Screen.width-800)/480;
+		float fScaleWidth=1.0f+0.5f*(Screen.width-800)/480;
 		
 		label1.setScale(fScaleWidth);
 		label2.setScale(fScaleWidth);
@@ -1497,15 +1490,15 @@ if(g_nGameMode==1)
 			{
 				PrizeValues = XML_DB.g_lis_Scene[nSceneID].PrizeType1.Split( '_');
 				
-				g_nTg_Dist=(int)(int.Parse(PrizeValues[0]));
-				g_nTg_Award=(int)(int.Parse(PrizeValues[1]));
+				g_nTg_Dist=int.Parse(PrizeValues[0]);
+				g_nTg_Award=int.Parse(PrizeValues[1]);
 			}
 			else if(g_nGameMode==3)
 			{
 				PrizeValues = XML_DB.g_lis_Scene[nSceneID].PrizeType2.Split( '_');
 				
-				g_nTg_Dist=(int)(int.Parse(PrizeValues[0]));
-				g_nTg_Award=(int)(int.Parse(PrizeValues[1]));
+				g_nTg_Dist=int.Parse(PrizeValues[0]);
+				g_nTg_Award=int.Parse(PrizeValues[1]);
 			}
 			
 		}
@@ -1806,9 +1799,9 @@ if(g_nGameMode==1)
 		// 15 and 45, shown as "1:15:45".
 		int minutes = Mathf.FloorToInt(carAI.g_fCircleTime/60.0f); 
         int seconds = Mathf.FloorToInt(carAI.g_fCircleTime -minutes*60);
-        int milliseconds = Mathf.FloorToInt((carAI.g_fCircleTime - minutes*60 - seconds)*100); 
+        int hundredths = Mathf.FloorToInt((carAI.g_fCircleTime - minutes*60 - seconds)*100); 
 		
-		string timeText = string.Format("{0:0}:{1:00}:{2:00}",  minutes,seconds, milliseconds);
+		string timeText = string.Format("{0:0}:{1:00}:{2:00}",  minutes,seconds, hundredths);
 
 		label3.label.text=timeText;
 		
@@ -1821,15 +1814,15 @@ if(g_nGameMode==1)
 			// Mode 2 distance is the car's accumulated distance plus the current run length, times
 			// 4. Going past the target clamps the display to the target, stops the car and flags
 			// the result as a success.
-			float fLenVal=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4.0f;
+			float fPlayerDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4.0f;
 			
-			if(fLenVal<0)
-				fLenVal=0;
+			if(fPlayerDist<0)
+				fPlayerDist=0;
 			
-			if(fLenVal>g_nTg_Dist)
+			if(fPlayerDist>g_nTg_Dist)
 			{
 				
-				fLenVal=g_nTg_Dist;
+				fPlayerDist=g_nTg_Dist;
 				carAI.g_bRun=false;
 				
 				bShowResult=true;
@@ -1840,7 +1833,7 @@ if(g_nGameMode==1)
 				bShowResult=false;
 			}
 			
-			label2.label.text=((int)fLenVal).ToString()+" / "+g_nTg_Dist.ToString();
+			label2.label.text=((int)fPlayerDist).ToString()+" / "+g_nTg_Dist.ToString();
 		}
 		
 		if(g_nGameMode==3)
@@ -1848,18 +1841,18 @@ if(g_nGameMode==1)
 			// Mode 3 shows the player's lead over car 1, using the same distance scale of ×4. For
 			// example, 900 against 700 shows "200 / target M". A lead larger than the target stops
 			// both cars.
-			float fLenVal=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4.0f;
+			float fPlayerDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4.0f;
 		
 			carAI = (CarAI)gobjs_Car[1].GetComponent("CarAI");
 			
-			float fLenVal_R=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4.0f;
+			float fOtherDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength)*4.0f;
 		
-			float fLenDiff=fLenVal-fLenVal_R;
+			float fGap=fPlayerDist-fOtherDist;
 			
-			label2.label.text=((int)fLenDiff).ToString()+" / "+g_nTg_Dist.ToString()+"M";
+			label2.label.text=((int)fGap).ToString()+" / "+g_nTg_Dist.ToString()+"M";
 			
 			
-			if(fLenDiff>g_nTg_Dist)
+			if(fGap>g_nTg_Dist)
 			{	
 				carAI.g_bRun=false;
 				
@@ -1883,7 +1876,7 @@ if(g_nGameMode==1)
 		// closed.
 		if(carAI.g_bRun==true&&container2.enabled==false)
 		{
-			float fLenVal=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength);
+			float fPlayerDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength);
 			
 			if(g_nGameMode==1)
 			{
@@ -1894,8 +1887,8 @@ if(g_nGameMode==1)
 				for(int i=1;i<g_nTotalCar;i++)
 				{
 					carAI = (CarAI)gobjs_Car[i].GetComponent("CarAI");
-					float fLenVal_R=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength);
-					if(fLenVal>fLenVal_R)
+					float fOtherDist=(carAI.g_Race_fAccDistance+carAI.g_Race_fRunLength);
+					if(fPlayerDist>fOtherDist)
 						nPlayerRank--;
 				}
 				
@@ -1931,27 +1924,27 @@ if(g_nGameMode==1)
 			}
 			// A default of 8 applies when no best is stored. Only a higher score replaces the
 			// stored best.
-			int nStage8=8; 
-			string datName;
-			datName="SS3_"+gDat_Battle.g_s_nSceneID;
+			int nBestScore=8; 
+			string strTag;
+			strTag="SS3_"+gDat_Battle.g_s_nSceneID;
 			
 			
-			if(ES2.Exists("BattleCar.DAT?tag="+datName))
+			if(ES2.Exists("BattleCar.DAT?tag="+strTag))
 			{
-				nStage8=ES2.Load<int>("BattleCar.DAT?tag="+datName);
+				nBestScore=ES2.Load<int>("BattleCar.DAT?tag="+strTag);
 			}
 			
 			// The mode 3 score is track length × 24 minus lap time × 50, truncated to int. For
 			// example, length 200 and 30 s give 4800 - 1500 = 3300. The score can be negative.
 			carAI.g_nScore=(int)(gDat_Battle.g_fLen_Track*2.0f*3.0f*4.0f-carAI.g_fCircleTime*50.0f);
 			
-			if(nStage8<carAI.g_nScore)
+			if(nBestScore<carAI.g_nScore)
 			{
-				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag="+datName);
-				nStage8=carAI.g_nScore;
+				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag="+strTag);
+				nBestScore=carAI.g_nScore;
 			}
 			
-			label5.label.text=nStage8.ToString();
+			label5.label.text=nBestScore.ToString();
 			
 			label6.label.text=carAI.g_nScore.ToString();
 			label7.label.text=g_strPlayer_Time;
@@ -1962,15 +1955,15 @@ if(g_nGameMode==1)
 		
 				image27.image=Resources.Load("game/over_ui_good") as Texture;
 				
-				int g_nTotalCash_Stage8=0;
+				int nCoin=0;
 			
 				if(ES2.Exists("BattleCar.DAT?tag=1"))
 				{
-					g_nTotalCash_Stage8=ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin=ES2.Load<int>("BattleCar.DAT?tag=1");
 				}
 		
-				g_nTotalCash_Stage8+=g_nTg_Award;
-				ES2.Save(g_nTotalCash_Stage8,"BattleCar.DAT?tag=1");
+				nCoin+=g_nTg_Award;
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				
 				g_nRec_Acc_Score_New+=g_nTg_Award;
 				ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
@@ -2010,26 +2003,26 @@ if(g_nGameMode==1)
 				image35.setEnabled(false);
 			}
 			
-			int nStage8=8;
-			string datName;
-			datName="SS2_"+gDat_Battle.g_s_nSceneID;
+			int nBestScore=8;
+			string strTag;
+			strTag="SS2_"+gDat_Battle.g_s_nSceneID;
 			
-			if(ES2.Exists("BattleCar.DAT?tag="+datName))
+			if(ES2.Exists("BattleCar.DAT?tag="+strTag))
 			{
-				nStage8=ES2.Load<int>("BattleCar.DAT?tag="+datName);
+				nBestScore=ES2.Load<int>("BattleCar.DAT?tag="+strTag);
 			}
 						
 			// The mode 2 score is the target distance minus lap time × 20. For example, a target
 			// of 1000 and 30 s give 400.
 			carAI.g_nScore=(int)(g_nTg_Dist-carAI.g_fCircleTime*20.0f);
 			
-			if(nStage8<carAI.g_nScore)
+			if(nBestScore<carAI.g_nScore)
 			{
-				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag="+datName);
-				nStage8=carAI.g_nScore;
+				ES2.Save(carAI.g_nScore,"BattleCar.DAT?tag="+strTag);
+				nBestScore=carAI.g_nScore;
 			}
 			
-			label5.label.text=nStage8.ToString();
+			label5.label.text=nBestScore.ToString();
 			
 			label6.label.text=carAI.g_nScore.ToString();
 			label7.label.text=g_strPlayer_Time;
@@ -2040,20 +2033,20 @@ if(g_nGameMode==1)
 			{
 				label8.label.text=g_nTg_Award.ToString();
 				
-				int g_nTotalCash_Stage8=0;
+				int nCoin=0;
 			
 				if(ES2.Exists("BattleCar.DAT?tag=1"))
 				{
-					g_nTotalCash_Stage8=ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin=ES2.Load<int>("BattleCar.DAT?tag=1");
 				}
 		
-				g_nTotalCash_Stage8+=g_nTg_Award;
-				ES2.Save(g_nTotalCash_Stage8,"BattleCar.DAT?tag=1");
+				nCoin+=g_nTg_Award;
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				
 				g_nRec_Acc_Score_New+=g_nTg_Award;
 				ES2.Save(g_nRec_Acc_Score_New,"BattleCar_RT.DAT?tag=10");
 				
-				if(nStage8==carAI.g_nScore)
+				if(nBestScore==carAI.g_nScore)
 				{
 					image27.image=Resources.Load("game/over_ui_perfect") as Texture;
 				}
@@ -2091,14 +2084,14 @@ if(g_nGameMode==1)
 			
 			// The final rank compares accumulated race time. Each rival with a larger total lowers
 			// the player's rank by one.
-			float fLenVal=carAI.g_faccRaceTime;
+			float fPlayerTime=carAI.g_faccRaceTime;
 			nPlayerRank=g_nTotalCar;
 			
 			for(int i=1;i<g_nTotalCar;i++)
 			{
 				carAI = (CarAI)gobjs_Car[i].GetComponent("CarAI");
-				float fLenVal_R=carAI.g_faccRaceTime;
-				if(fLenVal_R>fLenVal)
+				float fOtherTime=carAI.g_faccRaceTime;
+				if(fOtherTime>fPlayerTime)
 					nPlayerRank--;
 			}
 			
@@ -2106,22 +2099,22 @@ if(g_nGameMode==1)
 			g_nPlayer_Rank=nPlayerRank;
 			// The stored best rank defaults to 8, which is worse than any rank possible with at
 			// most 7 cars. Only a lower (better) rank is saved.
-			int nStage8=8;
-			string datName;
-			datName="SR"+gDat_Battle.g_s_nSceneID;
+			int nBestScore=8;
+			string strTag;
+			strTag="SR"+gDat_Battle.g_s_nSceneID;
 			
-			if(ES2.Exists("BattleCar.DAT?tag="+datName))
+			if(ES2.Exists("BattleCar.DAT?tag="+strTag))
 			{
-				nStage8=ES2.Load<int>("BattleCar.DAT?tag="+datName);
+				nBestScore=ES2.Load<int>("BattleCar.DAT?tag="+strTag);
 			}
 						
-			if(g_nPlayer_Rank<nStage8)
+			if(g_nPlayer_Rank<nBestScore)
 			{
-				ES2.Save(g_nPlayer_Rank,"BattleCar.DAT?tag="+datName);
-				nStage8=g_nPlayer_Rank;
+				ES2.Save(g_nPlayer_Rank,"BattleCar.DAT?tag="+strTag);
+				nBestScore=g_nPlayer_Rank;
 			}
 			
-			label5.label.text=nStage8.ToString();
+			label5.label.text=nBestScore.ToString();
 			
 			label6.label.text=g_nPlayer_Rank.ToString();
 			label7.label.text=g_strPlayer_Time;
@@ -2134,15 +2127,15 @@ if(g_nGameMode==1)
 				string[] PrizeValues = XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0.Split( '_');
 				label8.label.text=PrizeValues[g_nPlayer_Rank-1];
 				
-				int g_nTotalCash_Stage8=0;
+				int nCoin=0;
 			
 				if(ES2.Exists("BattleCar.DAT?tag=1"))
 				{
-					g_nTotalCash_Stage8=ES2.Load<int>("BattleCar.DAT?tag=1");
+					nCoin=ES2.Load<int>("BattleCar.DAT?tag=1");
 				}
 		
-				g_nTotalCash_Stage8+=int.Parse(PrizeValues[g_nPlayer_Rank-1]);
-				ES2.Save(g_nTotalCash_Stage8,"BattleCar.DAT?tag=1");
+				nCoin+=int.Parse(PrizeValues[g_nPlayer_Rank-1]);
+				ES2.Save(nCoin,"BattleCar.DAT?tag=1");
 				
 								
 				g_nRec_Acc_Score_New+=int.Parse(PrizeValues[g_nPlayer_Rank-1]);
@@ -2156,25 +2149,25 @@ if(g_nGameMode==1)
 				{
 					image34.setEnabled(true);
 					 
-					int newScene=gDat_Battle.g_s_nSceneID+1;
-					string datName_new;
-					datName_new="SL"+newScene.ToString();
+					int nNextSceneID=gDat_Battle.g_s_nSceneID+1;
+					string strLockTag;
+					strLockTag="SL"+nNextSceneID.ToString();
 					
 					
 					// For the "SL" keys, 1 means locked and 0 means unlocked, and a missing key
 					// counts as locked. image59 appears only on the race that first unlocks the
 					// next track.
-					int nLockStage_Enable=1;
-					if(ES2.Exists("BattleCar.DAT?tag="+datName_new))
+					int nLockFlag=1;
+					if(ES2.Exists("BattleCar.DAT?tag="+strLockTag))
 					{
-						nLockStage_Enable=ES2.Load<int>("BattleCar.DAT?tag="+datName_new);
+						nLockFlag=ES2.Load<int>("BattleCar.DAT?tag="+strLockTag);
 					}
 				
-					if(nLockStage_Enable==1)
+					if(nLockFlag==1)
 					{
 						image59.setEnabled(true);
-						nLockStage_Enable=0;
-						ES2.Save(nLockStage_Enable,"BattleCar.DAT?tag="+datName_new);
+						nLockFlag=0;
+						ES2.Save(nLockFlag,"BattleCar.DAT?tag="+strLockTag);
 						
 					}
 					
@@ -2226,8 +2219,8 @@ if(g_nGameMode==1)
 		System.IO.StreamWriter  sw = null; 
 		sw = System.IO.File.CreateText(@"e:\scene000.TXT"); 
 		
-		string tagValue="aaaa";
-		GameObject goCar_obj;
+		string strLine="aaaa";
+		GameObject goMarker;
 			
 		Vector3 posObj_R=new Vector3();
 		Vector3 posObj_L=new Vector3();
@@ -2240,38 +2233,38 @@ if(g_nGameMode==1)
 			for(int k=0;k<300;k++)
 			{
 				if(k<10)
-					goCar_obj = GameObject.Find("SB_00"+k.ToString());	
+					goMarker = GameObject.Find("SB_00"+k.ToString());	
 				else if(k>=10&&k<100)
-					goCar_obj = GameObject.Find("SB_0"+k.ToString());
+					goMarker = GameObject.Find("SB_0"+k.ToString());
 				else
-					goCar_obj = GameObject.Find("SB_"+k.ToString());
+					goMarker = GameObject.Find("SB_"+k.ToString());
 				
-			if(goCar_obj)
+			if(goMarker)
 			{
 			
-				Vector3 fwd=goCar_obj.transform.position;
+				Vector3 v3Pos=goMarker.transform.position;
 				
-				fwd.y=fwd.y+0.2f;
+				v3Pos.y=v3Pos.y+0.2f;
 				
-				ray.origin=fwd;
+				ray.origin=v3Pos;
 			
-				ray.direction=goCar_obj.transform.right;
+				ray.direction=goMarker.transform.right;
 		 	
 				if (Physics.Raycast (ray, out hit,10.0f)) 
 				{
 					posObj_R=hit.point;
 				}
 				
-				ray.direction=-goCar_obj.transform.right;
+				ray.direction=-goMarker.transform.right;
 		 	
 				if (Physics.Raycast (ray, out hit,10.0f)) 
 				{
 					posObj_L=hit.point;
 				}
 			
-				tagValue="<WAYPOINT ID=\""+k.ToString()+"\" "+"x0=\"" + fwd.x.ToString() + "\" y0=\"" + fwd.y.ToString() + "\" z0=\"" + fwd.z.ToString() + "\" x1=\"" + posObj_R.x.ToString() + "\" y1=\"" + posObj_R.y.ToString() + "\" z1=\"" + posObj_R.z.ToString() + "\" x2=\"" + posObj_L.x.ToString() + "\" y2=\"" + posObj_L.y.ToString() + "\" z2=\"" + posObj_L.z.ToString()+ "\" >"+k.ToString()+"</WAYPOINT>";
+				strLine="<WAYPOINT ID=\""+k.ToString()+"\" "+"x0=\"" + v3Pos.x.ToString() + "\" y0=\"" + v3Pos.y.ToString() + "\" z0=\"" + v3Pos.z.ToString() + "\" x1=\"" + posObj_R.x.ToString() + "\" y1=\"" + posObj_R.y.ToString() + "\" z1=\"" + posObj_R.z.ToString() + "\" x2=\"" + posObj_L.x.ToString() + "\" y2=\"" + posObj_L.y.ToString() + "\" z2=\"" + posObj_L.z.ToString()+ "\" >"+k.ToString()+"</WAYPOINT>";
 				
-				sw.WriteLine(tagValue);
+				sw.WriteLine(strLine);
 
 			}
 		}		
