@@ -357,8 +357,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
             string strSndName1;
             entryStream.Attribute("NAME", out strSndName1);
             sSndEffect[nAddCount] = (AudioSource)gameObject.AddComponent("AudioSource");
-            AudioClip ClipAdd = (AudioClip)Resources.Load("snd/" + strSndName1, typeof(AudioClip));
-            sSndEffect[nAddCount].clip = ClipAdd;
+            AudioClip sndClip = (AudioClip)Resources.Load("snd/" + strSndName1, typeof(AudioClip));
+            sSndEffect[nAddCount].clip = sndClip;
             sSndEffect[nAddCount].volume = 1.0f;
             nAddCount++;
             return;
@@ -374,14 +374,14 @@ public class iGUICode_Scence7 : MonoBehaviour {
         g_fMapWidth = XML_DB.g_lis_Scene[iScene].PosMapSize;
 
 
-        Rect rt = image4.getAbsoluteRect();
-        g_fMap_Mid_X = rt.x + rt.width / 2;
-        g_fMap_Mid_Y = rt.y + rt.height / 2;
+        Rect rcMap = image4.getAbsoluteRect();
+        g_fMap_Mid_X = rcMap.x + rcMap.width / 2;
+        g_fMap_Mid_Y = rcMap.y + rcMap.height / 2;
          
         // Pixels per world unit. The map is square, so both axes divide by the same PosMapSize.
         // Example: a 200 px wide image and a map size of 100 give 2 px per unit.
-        g_fMap_Mid_X_Ratio = rt.width / g_fMapWidth;
-        g_fMap_Mid_Y_Ratio = rt.height / g_fMapWidth;
+        g_fMap_Mid_X_Ratio = rcMap.width / g_fMapWidth;
+        g_fMap_Mid_Y_Ratio = rcMap.height / g_fMapWidth;
 
         // Hides the minimap markers of unused car slots, from g_nTotalCar up to slot 6. Example: 4
         // cars hides slots 4, 5 and 6 (image19, image20, image21). Only slots 2-6 have a case, so
@@ -422,17 +422,17 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
     private void Touch_Disp_Update()
     {
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 
-        Rect btrt1 = button8.getAbsoluteRect();
-        Rect btrt2 = button9.getAbsoluteRect();
-        Vector2 pt1 = new Vector2();
-        pt1.x = btrt1.x;
-        pt1.y = btrt1.y;
+        Rect rc8 = button8.getAbsoluteRect();
+        Rect rc9 = button9.getAbsoluteRect();
+        Vector2 pos8 = new Vector2();
+        pos8.x = rc8.x;
+        pos8.y = rc8.y;
 
-        Vector2 pt2 = new Vector2();
-        pt2.x = btrt2.x;
-        pt2.y = btrt2.y;
+        Vector2 pos9 = new Vector2();
+        pos9.x = rc9.x;
+        pos9.y = rc9.y;
 
         // Tilt mode moves the two brake buttons up and makes them large, nearly transparent touch
         // areas, and hides the steering buttons. Touch mode restores fixed sizes and positions.
@@ -440,19 +440,19 @@ public class iGUICode_Scence7 : MonoBehaviour {
         {
             image37.image = Resources.Load("game/zhongli") as Texture;
 
-            fCPU.g_PlayerControlType = 1;
+            carAI.g_PlayerControlType = 1;
 
-            pt1.x -= Screen.width / 64; ;
-            pt1.y -= Screen.height / 4;
-            button8.setPosition(pt1);
+            pos8.x -= Screen.width / 64;
+            pos8.y -= Screen.height / 4;
+            button8.setPosition(pos8);
             button8.setOpacity(0.1f);
             button8.setScale(1.5f);
 
 
-            pt2.x += Screen.width / 64; ;
-            pt2.y -= Screen.height / 4;
+            pos9.x += Screen.width / 64;
+            pos9.y -= Screen.height / 4;
 
-            button9.setPosition(pt2);
+            button9.setPosition(pos9);
             button9.setOpacity(0.1f);
             button9.setScale(1.5f);
 
@@ -469,23 +469,23 @@ public class iGUICode_Scence7 : MonoBehaviour {
         {
             image37.image = Resources.Load("game/chuping") as Texture;
             
-            fCPU.g_PlayerControlType = 0;
+            carAI.g_PlayerControlType = 0;
 
             button8.setWidth(Screen.width / 7);
             button8.setHeight(Screen.width / 8);
 
-            pt1.x = Screen.width / 35;
-            pt1.y = Screen.height - Screen.width / 8;
-            button8.setPosition(pt1);
+            pos8.x = Screen.width / 35;
+            pos8.y = Screen.height - Screen.width / 8;
+            button8.setPosition(pos8);
             button8.setOpacity(1.0f);
             button8.setScale(1.0f);
 
 
 
-            pt2.x -= Screen.width / 64;
-            pt2.y += Screen.height / 4;
+            pos9.x -= Screen.width / 64;
+            pos9.y += Screen.height / 4;
 
-            button9.setPosition(pt2);
+            button9.setPosition(pos9);
             button9.setOpacity(1.0f);
             button9.setScale(1.0f);
 
@@ -672,29 +672,29 @@ public class iGUICode_Scence7 : MonoBehaviour {
     {
         // Build indices of race scenes are assumed to be the scene ID plus 3. The next selection
         // is clamped to the last track, so the tag 201 save stays within the list.
-        int nSceneID_Next = gDat_Battle.g_s_nSceneID + 3;
+        int nNextLevel = gDat_Battle.g_s_nSceneID + 3;
 
-        int nSceneID_Next_Sel = gDat_Battle.g_s_nSceneID + 1;
-        if (nSceneID_Next_Sel >= XML_DB.g_lis_Scene.Count)
-            nSceneID_Next_Sel = (XML_DB.g_lis_Scene.Count - 1);
+        int nNextSceneID = gDat_Battle.g_s_nSceneID + 1;
+        if (nNextSceneID >= XML_DB.g_lis_Scene.Count)
+            nNextSceneID = (XML_DB.g_lis_Scene.Count - 1);
 
 
-        ES2.Save(nSceneID_Next_Sel, "BattleCar_RT.DAT?tag=201");
-        string strTitle1 = "SL" + nSceneID_Next_Sel.ToString();
+        ES2.Save(nNextSceneID, "BattleCar_RT.DAT?tag=201");
+        string strTag = "SL" + nNextSceneID.ToString();
 
-        int nAddValue = 1;
-	    if(ES2.Exists("BattleCar.DAT?tag=" + strTitle1))
+        int nLockFlag = 1;
+	    if(ES2.Exists("BattleCar.DAT?tag=" + strTag))
         {
-            nAddValue = ES2.Load<int>("BattleCar.DAT?tag=" + strTitle1);
+            nLockFlag = ES2.Load<int>("BattleCar.DAT?tag=" + strTag);
 
         }
 
 
         // The next race loads directly only when its SL flag reads 0 (unlocked). Otherwise, state
         // is handed over through PlayerPrefs and track select (scene 1) is loaded.
-        if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nAddValue == 0)
+        if (gDat_Battle.g_s_nSceneID + 1 < XML_DB.g_lis_Scene.Count && nLockFlag == 0)
         {
-            Application.LoadLevel(nSceneID_Next);
+            Application.LoadLevel(nNextLevel);
         }
         else
         {
@@ -781,16 +781,16 @@ public class iGUICode_Scence7 : MonoBehaviour {
             return;
 
         g_nItemClickTime = 1;
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
         // Boost is used only with stock left. The count is read back afterwards so the button
         // shows the value after use.
-        if (fCPU.g_nItem_Speed > 0)
+        if (carAI.g_nItem_Speed > 0)
         {
-            fCPU.Car_Touch_Ctrl(5);
+            carAI.Car_Touch_Ctrl(5);
             g_nSpeedUpStage = 1;
            
         }
-        g_nRec_Item_Speed = fCPU.g_nItem_Speed;
+        g_nRec_Item_Speed = carAI.g_nItem_Speed;
         button10.label.text = g_nRec_Item_Speed.ToString();
     }
 
@@ -818,12 +818,12 @@ public class iGUICode_Scence7 : MonoBehaviour {
             return;
 
         g_nItemClickTime = 1;
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-        if (fCPU.g_nItem_Gun > 0)
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+        if (carAI.g_nItem_Gun > 0)
         {
-            fCPU.Car_Touch_Ctrl(2);
+            carAI.Car_Touch_Ctrl(2);
         }
-        g_nRec_Item_Gun = fCPU.g_nItem_Gun;
+        g_nRec_Item_Gun = carAI.g_nItem_Gun;
         button11.label.text = g_nRec_Item_Gun.ToString();
     }
 
@@ -867,8 +867,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 button9.setScale(1.8f);
             }
             SndEffect_Play(5);
-            CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-            fCPU.Car_Touch_Ctrl(6);
+            CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+            carAI.Car_Touch_Ctrl(6);
         }
         else
         {
@@ -884,8 +884,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
             }
 
 
-            CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-            fCPU.Car_Touch_Ctrl(7);
+            CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+            carAI.Car_Touch_Ctrl(7);
         }
     }
 
@@ -930,8 +930,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
             SndEffect_Play(5);
 
 
-            CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-            fCPU.Car_Touch_Ctrl(6);
+            CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+            carAI.Car_Touch_Ctrl(6);
         }
         else
         {
@@ -946,8 +946,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 button9.setScale(1.5f);
             }
 
-            CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-            fCPU.Car_Touch_Ctrl(7);
+            CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+            carAI.Car_Touch_Ctrl(7);
         }        
     }
 
@@ -973,12 +973,12 @@ public class iGUICode_Scence7 : MonoBehaviour {
             return;
 
         g_nItemClickTime = 1;
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-        if (fCPU.g_nItem_Missile > 0)
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+        if (carAI.g_nItem_Missile > 0)
         {
-            fCPU.Car_Touch_Ctrl(3);
+            carAI.Car_Touch_Ctrl(3);
         }
-        g_nRec_Item_Missile = fCPU.g_nItem_Missile;
+        g_nRec_Item_Missile = carAI.g_nItem_Missile;
         button12.label.text = g_nRec_Item_Missile.ToString();
     }
 
@@ -1003,12 +1003,12 @@ public class iGUICode_Scence7 : MonoBehaviour {
             return;
 
         g_nItemClickTime = 1;
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
-        if (fCPU.g_nItem_Mine > 0)
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
+        if (carAI.g_nItem_Mine > 0)
         {
-            fCPU.Car_Touch_Ctrl(4);
+            carAI.Car_Touch_Ctrl(4);
         }
-        g_nRec_Item_Mine = fCPU.g_nItem_Mine;
+        g_nRec_Item_Mine = carAI.g_nItem_Mine;
         button13.label.text = g_nRec_Item_Mine.ToString();
     }
 
@@ -1059,10 +1059,10 @@ public class iGUICode_Scence7 : MonoBehaviour {
     private void Create_Cars()
     {
         int nSceneID = gDat_Battle.g_s_nSceneID;
-        int nAdd_Result = 0;
-        int nCarTypeID=0;
+        int nCarID = 0;
+        int nEntry=0;
 
-        GameObject fInst_Car;
+        GameObject goMarker;
 
 
         // The car count depends on mode: 1 for mode 2, 2 for mode 3, 2 in auto-run. Mode 1 then
@@ -1124,146 +1124,145 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
                 // Spawn points are tagged Pos0, Pos1, and so on. In mode 2 the single car starts
                 // at Pos7, and in mode 3 the rival (index 1) starts at Pos7.
-                fInst_Car = GameObject.FindWithTag("Pos" + nAdd);
+                goMarker = GameObject.FindWithTag("Pos" + nAdd);
 
                 if (g_nGameMode == 2)
                 {
-                    fInst_Car = GameObject.FindWithTag("Pos7");
+                    goMarker = GameObject.FindWithTag("Pos7");
                 }
 
                 if (g_nGameMode == 3 && nAdd == 1)
                 {
-                    fInst_Car = GameObject.FindWithTag("Pos7");
+                    goMarker = GameObject.FindWithTag("Pos7");
                 }
 
-                Vector3 pos1 = fInst_Car.transform.position;
-                Vector3 pos2 = new Vector3(0f, fInst_Car.transform.eulerAngles.y, 0f);
-                Vector3 pos3 = new Vector3(0f, 0f, 0f);
-                Quaternion vRotate = Quaternion.Euler(pos3);
+                Vector3 v3Spawn = goMarker.transform.position;
+                Vector3 v3Euler = new Vector3(0f, 0f, 0f);
+                Quaternion rot = Quaternion.Euler(v3Euler);
                 // Lifts the car slightly above the spawn marker so it does not start inside the
                 // ground.
-                pos1.y += 0.13f;
+                v3Spawn.y += 0.13f;
 
                 // NPC_Car is an underscore list of car type IDs for rivals 1 and up, read at nAdd
                 // - 1. It needs at least g_nTotalCar - 1 entries.
-                string[] stringObjName_NPC_Car = XML_DB.g_lis_Scene[nSceneID].NPC_Car.Split('_');
+                string[] strNPC_Cars = XML_DB.g_lis_Scene[nSceneID].NPC_Car.Split('_');
                 if (nAdd == 0)
                 {
-                    nAdd_Result = g_nCarSel;
+                    nCarID = g_nCarSel;
                 }
                 else
                 {
-                    string str = stringObjName_NPC_Car[nAdd - 1];
-                    nCarTypeID = int.Parse(str);
+                    string strEntry = strNPC_Cars[nAdd - 1];
+                    nEntry = int.Parse(strEntry);
 
 
                     if (g_nGameMode == 3)
                     {
                         // In mode 3 the rival is always the car one above the scene ID, clamped to
                         // the last car type.
-                        nCarTypeID = gDat_Battle.g_s_nSceneID + 1;
-                        if (nCarTypeID >= XML_DB.g_lis_Car.Count)
-                            nCarTypeID = (XML_DB.g_lis_Car.Count - 1);
+                        nEntry = gDat_Battle.g_s_nSceneID + 1;
+                        if (nEntry >= XML_DB.g_lis_Car.Count)
+                            nEntry = (XML_DB.g_lis_Car.Count - 1);
                     }
 
-                    nAdd_Result = nCarTypeID;
+                    nCarID = nEntry;
                 }
 
-                GameObject preObj = Resources.Load("PreFab/" + XML_DB.g_lis_Car[nAdd_Result].PreFabName, typeof(GameObject)) as GameObject;
-                gobjs_Car[nAdd] = Instantiate(preObj, pos1, vRotate) as GameObject;
+                GameObject carPrefab = Resources.Load("PreFab/" + XML_DB.g_lis_Car[nCarID].PreFabName, typeof(GameObject)) as GameObject;
+                gobjs_Car[nAdd] = Instantiate(carPrefab, v3Spawn, rot) as GameObject;
 
 
-                CarAI fCPU = gobjs_Car[nAdd].GetComponent<CarAI>();
+                CarAI carAI = gobjs_Car[nAdd].GetComponent<CarAI>();
                 // The prefab is spawned unrotated, and the spawn heading is handed to CarAI
                 // instead.
-                fCPU.Set_Init_Rot(fInst_Car.transform.eulerAngles.y);
-                fCPU.nLine = nAdd + 1;
-                fCPU.g_bPlayerControl = false;
+                carAI.Set_Init_Rot(goMarker.transform.eulerAngles.y);
+                carAI.nLine = nAdd + 1;
+                carAI.g_bPlayerControl = false;
 
 
-                fCPU.g_nSet_SW_Snd = g_nSet_SW_Snd;
+                carAI.g_nSet_SW_Snd = g_nSet_SW_Snd;
 
-                fCPU.g_nSet_SW_Vibra = g_nSet_SW_Vibra;
+                carAI.g_nSet_SW_Vibra = g_nSet_SW_Vibra;
                 
 
                 if (g_nGameMode == 1)
                 {
-                    fCPU.g_nRace_TotalCircle = 3;
+                    carAI.g_nRace_TotalCircle = 3;
                     switch (gDat_Battle.g_s_nSceneID)
                     {
                         case 0:
-                            fCPU.g_nRace_TotalCircle = 1;
+                            carAI.g_nRace_TotalCircle = 1;
                             break;
                         case 1:
-                            fCPU.g_nRace_TotalCircle = 1;
+                            carAI.g_nRace_TotalCircle = 1;
                             break;
                         case 2:
-                            fCPU.g_nRace_TotalCircle = 2;
+                            carAI.g_nRace_TotalCircle = 2;
                             break;
                         case 3:
-                            fCPU.g_nRace_TotalCircle = 2;
+                            carAI.g_nRace_TotalCircle = 2;
                             break;
                         case 4:
-                            fCPU.g_nRace_TotalCircle = 2;
+                            carAI.g_nRace_TotalCircle = 2;
                             break;
                         case 5:
-                            fCPU.g_nRace_TotalCircle = 3;
+                            carAI.g_nRace_TotalCircle = 3;
                             break;
                         case 6:
-                            fCPU.g_nRace_TotalCircle = 3;
+                            carAI.g_nRace_TotalCircle = 3;
                             break;
                         case 7:
-                            fCPU.g_nRace_TotalCircle = 3;
+                            carAI.g_nRace_TotalCircle = 3;
                             break;
 
                     }
                 }
                 else if (g_nGameMode == 2)
                 {
-                    fCPU.g_nRace_TotalCircle = 100;
+                    carAI.g_nRace_TotalCircle = 100;
                 }
                 else if (g_nGameMode == 3)
                 {
-                    fCPU.g_nRace_TotalCircle = 6;
+                    carAI.g_nRace_TotalCircle = 6;
                 }
 
                 if (g_b_AutoRun)
                 {
-                    fCPU.g_nRace_TotalCircle = 1;
+                    carAI.g_nRace_TotalCircle = 1;
                 }
 
 
                 if (nAdd == 0)
                 {
-                    fCPU.nSpeed = XML_DB.g_lis_Car[nAdd_Result].Speed;
+                    carAI.nSpeed = XML_DB.g_lis_Car[nCarID].Speed;
                 }
                 else
                 {
-                    fCPU.nSpeed = XML_DB.g_lis_Car[nAdd_Result].Speed;
+                    carAI.nSpeed = XML_DB.g_lis_Car[nCarID].Speed;
                 }
 
-                fCPU.g_nArmor = XML_DB.g_lis_Car[nAdd_Result].Acc;
-                fCPU.g_nControl = XML_DB.g_lis_Car[nAdd_Result].Control;
+                carAI.g_nArmor = XML_DB.g_lis_Car[nCarID].Acc;
+                carAI.g_nControl = XML_DB.g_lis_Car[nCarID].Control;
 
                 // Rivals get fixed large stocks and 500 life. For the player (nAdd 0), these are
                 // replaced below with the saved item counts.
-                fCPU.g_nItem_Gun = 1000;
-                fCPU.g_nItem_Speed = 100;
-                fCPU.g_nItem_Missile = 100;
-                fCPU.g_nItem_Mine = 100;
-                fCPU.g_nRaceTrackLineID = 0;
-                fCPU.g_nGameMode = g_nGameMode;
-                fCPU.g_nLife = 500;
+                carAI.g_nItem_Gun = 1000;
+                carAI.g_nItem_Speed = 100;
+                carAI.g_nItem_Missile = 100;
+                carAI.g_nItem_Mine = 100;
+                carAI.g_nRaceTrackLineID = 0;
+                carAI.g_nGameMode = g_nGameMode;
+                carAI.g_nLife = 500;
 
                 if (nAdd > 0)
                 {
                     // Car_LineID gives each rival's racing line, in the same underscore layout as
                     // NPC_Car.
-                    string[] stringObjName_NPC_Car_LineID = XML_DB.g_lis_Scene[nSceneID].Car_LineID.Split('_');
+                    string[] strCar_LineIDs = XML_DB.g_lis_Scene[nSceneID].Car_LineID.Split('_');
 
-                    string str1 = stringObjName_NPC_Car_LineID[nAdd - 1];
-                    nCarTypeID = int.Parse(str1);
-                    fCPU.g_nRaceTrackLineID = nCarTypeID;
+                    string strEntry = strCar_LineIDs[nAdd - 1];
+                    nEntry = int.Parse(strEntry);
+                    carAI.g_nRaceTrackLineID = nEntry;
 
                 }
 
@@ -1271,20 +1270,20 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 {
 
 
-                    fCPU.g_nItem_Gun = g_nRec_Item_Gun;
-                    fCPU.g_nItem_Speed = g_nRec_Item_Speed;
-                    fCPU.g_nItem_Missile = g_nRec_Item_Missile;
-                    fCPU.g_nItem_Mine = g_nRec_Item_Mine;
+                    carAI.g_nItem_Gun = g_nRec_Item_Gun;
+                    carAI.g_nItem_Speed = g_nRec_Item_Speed;
+                    carAI.g_nItem_Missile = g_nRec_Item_Missile;
+                    carAI.g_nItem_Mine = g_nRec_Item_Mine;
 
                     if (g_b_AutoRun)
                     {
-                        fCPU.g_bPlayerControl = false;
+                        carAI.g_bPlayerControl = false;
                     }
                     else
                     {
-                        fCPU.g_bPlayerControl = true;
+                        carAI.g_bPlayerControl = true;
                     }
-                    fCPU.g_PlayerControlType = g_nPlayerControlType;
+                    carAI.g_PlayerControlType = g_nPlayerControlType;
                     // The camera follows car 0, which is always the player's car.
                     camfollow targetCamera = Camera.main.GetComponent(typeof(camfollow)) as camfollow;
                     targetCamera.target = gobjs_Car[0].transform;
@@ -1421,10 +1420,6 @@ public class iGUICode_Scence7 : MonoBehaviour {
         SndEffect_Init_T2();
 
 
-        // Integer division here, so fWRatio is a whole number. Example: 1280 wide gives 1.
-        float fWRatio = Screen.width / (800);
-        float fWOpt = (90 * Screen.width / 800);
-
         // Label scale grows with screen width: 800 px gives 1.0, and 1280 px gives 1.5.
         float fScRatio = 1.0f+0.5f*(Screen.width - 800)/480.0f;
 
@@ -1458,12 +1453,12 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
     private void Meter_update()
     {
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 
         // Velocity magnitude * 14 is used as km/h both here and for label4. The needle rests at 60
         // degrees at standstill.
-        float nCarSpeed = Mathf.Round(fCPU.rigidbody.velocity.magnitude * 14);
-        image41.setRotation(60.0f + nCarSpeed);
+        float fCarSpeed = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14);
+        image41.setRotation(60.0f + fCarSpeed);
     }
 
     private void MapPos_update()
@@ -1612,8 +1607,8 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
     private void Monitor_CPU_Car_Speed(int _PlayerRank)
     {
-        bool bResult = false;
-        float fCPU_CAR_SPEED = 0.94f;
+        bool bChange = false;
+        float fCPU_Speed = 0.94f;
         // Rubber-banding with hysteresis. When the player moves into the top 2, rivals speed up to
         // 0.915 + 0.005 * scene (scene 4 gives 0.935). Only when the player drops below 3rd do
         // they slow to 0.85. At exactly 3rd, nothing changes. The g_n_CPU_CAR_Speed flag makes
@@ -1621,22 +1616,22 @@ public class iGUICode_Scence7 : MonoBehaviour {
         if ( (g_n_CPU_CAR_Speed == -1) && (_PlayerRank < 3) )
         {
             g_n_CPU_CAR_Speed = 1;
-            bResult = true;
-            fCPU_CAR_SPEED = 0.915f + 0.005f * gDat_Battle.g_s_nSceneID;
+            bChange = true;
+            fCPU_Speed = 0.915f + 0.005f * gDat_Battle.g_s_nSceneID;
         }
         else if ((g_n_CPU_CAR_Speed == 1) && (_PlayerRank > 3))
         {
             g_n_CPU_CAR_Speed = -1;
-            bResult = true;
-            fCPU_CAR_SPEED = 0.85f;
+            bChange = true;
+            fCPU_Speed = 0.85f;
         }
 
-        if (bResult)
+        if (bChange)
         {
             for (int nAdd = 1; nAdd < g_nTotalCar; nAdd++)
             {
-                CarAI fCPU1 = gobjs_Car[nAdd].GetComponent<CarAI>();
-                fCPU1.g_f_CPU_Car_Speed = fCPU_CAR_SPEED;
+                CarAI otherAI = gobjs_Car[nAdd].GetComponent<CarAI>();
+                otherAI.g_f_CPU_Car_Speed = fCPU_Speed;
             }
         }
     }
@@ -1659,15 +1654,15 @@ public class iGUICode_Scence7 : MonoBehaviour {
             int nSceneID = gDat_Battle.g_s_nSceneID;
             if (g_nGameMode == 2)
             {
-                string[] stringObjName_Prize1 = XML_DB.g_lis_Scene[nSceneID].PrizeType1.Split('_');
-                g_nTg_Dist = int.Parse(stringObjName_Prize1[0]);
-                g_nTg_Award = int.Parse(stringObjName_Prize1[1]);
+                string[] strPrize1 = XML_DB.g_lis_Scene[nSceneID].PrizeType1.Split('_');
+                g_nTg_Dist = int.Parse(strPrize1[0]);
+                g_nTg_Award = int.Parse(strPrize1[1]);
             }
             else if (g_nGameMode == 3)
             {
-                string[] stringObjName_Prize2 = XML_DB.g_lis_Scene[nSceneID].PrizeType2.Split('_');
-                g_nTg_Dist = int.Parse(stringObjName_Prize2[0]);
-                g_nTg_Award = int.Parse(stringObjName_Prize2[1]);
+                string[] strPrize2 = XML_DB.g_lis_Scene[nSceneID].PrizeType2.Split('_');
+                g_nTg_Dist = int.Parse(strPrize2[0]);
+                g_nTg_Award = int.Parse(strPrize2[1]);
             }
 
         }
@@ -1792,9 +1787,9 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
                     for (int nAdd = 0; nAdd < g_nTotalCar; nAdd++)
                     {
-                        CarAI fCPU_Start = gobjs_Car[nAdd].GetComponent<CarAI>();
+                        CarAI startAI = gobjs_Car[nAdd].GetComponent<CarAI>();
 
-                        fCPU_Start.RunStart(1);
+                        startAI.RunStart(1);
 
 
 
@@ -1853,7 +1848,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
 
 
-        CarAI fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        CarAI carAI = gobjs_Car[0].GetComponent<CarAI>();
 
         // The boost flash images only show after the start, while the camera FOV is above its base
         // value of 60.
@@ -1885,10 +1880,10 @@ public class iGUICode_Scence7 : MonoBehaviour {
         // Race time accumulates only for cars that are running and in run stage 1.
         for (int nAdd = 0; nAdd < g_nTotalCar; nAdd++)
         {
-            CarAI fCPU1 = gobjs_Car[nAdd].GetComponent<CarAI>();
-            if (fCPU1.g_bRun && fCPU1.g_nRunStage == 1)
+            CarAI otherAI = gobjs_Car[nAdd].GetComponent<CarAI>();
+            if (otherAI.g_bRun && otherAI.g_nRunStage == 1)
             {
-                fCPU1.g_faccRaceTime += Time.deltaTime;
+                otherAI.g_faccRaceTime += Time.deltaTime;
             }
         }
 
@@ -1900,23 +1895,23 @@ public class iGUICode_Scence7 : MonoBehaviour {
         {
             if (g_nPlayerMoveDir == -1)
             {
-                fCPU = gobjs_Car[0].GetComponent<CarAI>();
-                fCPU.Car_Touch_Ctrl(0);
+                carAI = gobjs_Car[0].GetComponent<CarAI>();
+                carAI.Car_Touch_Ctrl(0);
             }
             if (g_nPlayerMoveDir == 1)
             {
-                fCPU = gobjs_Car[0].GetComponent<CarAI>();
-                fCPU.Car_Touch_Ctrl(1);
+                carAI = gobjs_Car[0].GetComponent<CarAI>();
+                carAI.Car_Touch_Ctrl(1);
             }
 
             if (g_nPlayerMoveDir == 0)
             {
-                fCPU = gobjs_Car[0].GetComponent<CarAI>();
-                fCPU.Car_Touch_Ctrl(-1);
+                carAI = gobjs_Car[0].GetComponent<CarAI>();
+                carAI.Car_Touch_Ctrl(-1);
             }
         }
 
-        label14.label.text = fCPU.g_fRT_SteerAngle.ToString();
+        label14.label.text = carAI.g_fRT_SteerAngle.ToString();
 
 
 
@@ -1931,18 +1926,18 @@ public class iGUICode_Scence7 : MonoBehaviour {
         }
 
         g_nRunCount = 0;
-        fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        carAI = gobjs_Car[0].GetComponent<CarAI>();
 
         // Item counts are copied from CarAI only when it asks for it, so the buttons and the saved
         // stocks follow pickups and use.
-        if (fCPU.g_bReqUIUpdate)
+        if (carAI.g_bReqUIUpdate)
         {
-            fCPU.g_bReqUIUpdate = false;
+            carAI.g_bReqUIUpdate = false;
 
-            g_nRec_Item_Gun = fCPU.g_nItem_Gun;
-            g_nRec_Item_Speed = fCPU.g_nItem_Speed;
-            g_nRec_Item_Missile = fCPU.g_nItem_Missile;
-            g_nRec_Item_Mine = fCPU.g_nItem_Mine;
+            g_nRec_Item_Gun = carAI.g_nItem_Gun;
+            g_nRec_Item_Speed = carAI.g_nItem_Speed;
+            g_nRec_Item_Missile = carAI.g_nItem_Missile;
+            g_nRec_Item_Mine = carAI.g_nItem_Mine;
 
             button10.label.text = g_nRec_Item_Speed.ToString();
             button11.label.text = g_nRec_Item_Gun.ToString();
@@ -1951,36 +1946,36 @@ public class iGUICode_Scence7 : MonoBehaviour {
         
         }
 
-        label1.label.text = fCPU.g_nCircle.ToString() + "  /  " + fCPU.g_nRace_TotalCircle.ToString();
-        label4.label.text = Mathf.Round(fCPU.rigidbody.velocity.magnitude * 14) + " km/h";
+        label1.label.text = carAI.g_nCircle.ToString() + "  /  " + carAI.g_nRace_TotalCircle.ToString();
+        label4.label.text = Mathf.Round(carAI.rigidbody.velocity.magnitude * 14) + " km/h";
 
         // Splits seconds into minutes, seconds and hundredths. Example: 75.37 s gives 1:15:37.
-        int nTimeMin1 = Mathf.FloorToInt(fCPU.g_fCircleTime / 60);
-        int nTimeSec1 = Mathf.FloorToInt((fCPU.g_fCircleTime - nTimeMin1 * 60));
-        int nTimeMs1 = Mathf.FloorToInt((fCPU.g_fCircleTime - nTimeMin1 * 60 - nTimeSec1) * 100);
-        string timeText = string.Format("{0:0}:{1:00}:{2:00}", nTimeMin1, nTimeSec1, nTimeMs1);
+        int nTimeMin1 = Mathf.FloorToInt(carAI.g_fCircleTime / 60);
+        int nTimeSec1 = Mathf.FloorToInt((carAI.g_fCircleTime - nTimeMin1 * 60));
+        int nTimeHundredth1 = Mathf.FloorToInt((carAI.g_fCircleTime - nTimeMin1 * 60 - nTimeSec1) * 100);
+        string timeText = string.Format("{0:0}:{1:00}:{2:00}", nTimeMin1, nTimeSec1, nTimeHundredth1);
 
         label3.label.text = timeText;
 
         if (g_nGameMode == 2)
         {
-            progressBar1.value = fCPU.g_nLife;
-            print("Life " + fCPU.g_nLife);
-            label2.label.text = fCPU.g_nScore.ToString();
+            progressBar1.value = carAI.g_nLife;
+            print("Life " + carAI.g_nLife);
+            label2.label.text = carAI.g_nScore.ToString();
 
             // Distance in metres is taken as 4 times the track units. Reaching the target clamps
             // the shown value, stops the player's car and marks the run as a success. That stop is
             // what opens the mode 2 results.
-            float fTgDist1 = (fCPU.g_Race_fAccDistance + fCPU.g_Race_fRunLength) * 4;
-            if (fTgDist1 < 0)
+            float fPlayerDist = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength) * 4;
+            if (fPlayerDist < 0)
             {
-                fTgDist1 = 0;
+                fPlayerDist = 0;
             }
 
-            if (fTgDist1 > g_nTg_Dist)
+            if (fPlayerDist > g_nTg_Dist)
             {
-                fTgDist1 = g_nTg_Dist;
-                fCPU.g_bRun = false;
+                fPlayerDist = g_nTg_Dist;
+                carAI.g_bRun = false;
 
                 bRaceStatus = true;
             }
@@ -1989,28 +1984,28 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 bRaceStatus = false;
             }
 
-            label2.label.text = ((int)fTgDist1).ToString() + " / " + g_nTg_Dist.ToString();
+            label2.label.text = ((int)fPlayerDist).ToString() + " / " + g_nTg_Dist.ToString();
         }
 
         if (g_nGameMode == 3)
         {
             // Mode 3 is a chase. The goal is the player's lead over car 1. Once the lead exceeds
             // the target, both cars are stopped and the run counts as a success.
-            float fTgDist1 = (fCPU.g_Race_fAccDistance + fCPU.g_Race_fRunLength) * 4;
-            // fCPU now refers to the rival. It is reassigned to the player below before the stop
+            float fPlayerDist = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength) * 4;
+            // carAI now refers to the rival. It is reassigned to the player below before the stop
             // block.
-            fCPU = gobjs_Car[1].GetComponent<CarAI>();
-            float fTgDist2 = (fCPU.g_Race_fAccDistance + fCPU.g_Race_fRunLength) * 4;
+            carAI = gobjs_Car[1].GetComponent<CarAI>();
+            float fRivalDist = (carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength) * 4;
 
-            float fDist1 = fTgDist1 - fTgDist2;
-            label2.label.text = ((int)fDist1).ToString() + " / " + g_nTg_Dist.ToString() + "M";
+            float fGap = fPlayerDist - fRivalDist;
+            label2.label.text = ((int)fGap).ToString() + " / " + g_nTg_Dist.ToString() + "M";
 
 
-            if (fDist1 > g_nTg_Dist)
+            if (fGap > g_nTg_Dist)
             {
-                fCPU.g_bRun = false;
-                fCPU = gobjs_Car[0].GetComponent<CarAI>();
-                fCPU.g_bRun = false;
+                carAI.g_bRun = false;
+                carAI = gobjs_Car[0].GetComponent<CarAI>();
+                carAI.g_bRun = false;
 
                 bRaceStatus = true;
             }
@@ -2023,23 +2018,23 @@ public class iGUICode_Scence7 : MonoBehaviour {
         // Live rank: start at last place and move up one for every rival that has covered less
         // distance. Example: 5 cars with the player ahead of 3 rivals gives rank 2.
         int nPlayerRank = g_nTotalCar;
-        fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        carAI = gobjs_Car[0].GetComponent<CarAI>();
         // Rank and time are tracked only while the player is still running and the results panel
         // is closed. g_strPlayer_Time therefore keeps the last lap-clock value from before the
         // finish.
-        if (fCPU.g_bRun && !container2.enabled)
+        if (carAI.g_bRun && !container2.enabled)
         {
 
-            float fRank01 = fCPU.g_Race_fAccDistance + fCPU.g_Race_fRunLength;
+            float fPlayerProg = carAI.g_Race_fAccDistance + carAI.g_Race_fRunLength;
 
             if (g_nGameMode == 1)
             {
                 nPlayerRank = g_nTotalCar;
                 for (int nAdd = 1; nAdd < g_nTotalCar; nAdd++)
                 {
-                    CarAI fCPU1 = gobjs_Car[nAdd].GetComponent<CarAI>();
-                    float fRank02 = fCPU1.g_Race_fAccDistance + fCPU1.g_Race_fRunLength;
-                    if (fRank01 > fRank02)
+                    CarAI otherAI = gobjs_Car[nAdd].GetComponent<CarAI>();
+                    float fOtherProg = otherAI.g_Race_fAccDistance + otherAI.g_Race_fRunLength;
+                    if (fPlayerProg > fOtherProg)
                     {
                         nPlayerRank--;
                     }
@@ -2057,10 +2052,10 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
 
 
-        fCPU = gobjs_Car[0].GetComponent<CarAI>();
+        carAI = gobjs_Car[0].GetComponent<CarAI>();
         // Mode 3 results open once the player's car stops. The results panel being enabled is what
         // keeps this block from running again.
-        if (!fCPU.g_bRun && !container2.enabled && g_nGameMode == 3)
+        if (!carAI.g_bRun && !container2.enabled && g_nGameMode == 3)
         {
             container1.setEnabled(false);
             container3.setEnabled(false);
@@ -2077,26 +2072,26 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
             // 8 is the default when no best is stored. In score modes a result must beat 8 to be
             // saved.
-            int nHightScore = 8;
+            int nBestScore = 8;
             if (ES2.Exists("BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID))
             {
-                nHightScore = ES2.Load<int>("BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
+                nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
 
             }
 
 
             // Mode 3 score is track length * 24 minus 50 points per second of circle time.
             // Example: a length of 100 and 20 s give 2400 - 1000 = 1400.
-            fCPU.g_nScore = (int)(gDat_Battle.g_fLen_Track * 6 * 4 - fCPU.g_fCircleTime * 50);
-            if (nHightScore < fCPU.g_nScore)
+            carAI.g_nScore = (int)(gDat_Battle.g_fLen_Track * 6 * 4 - carAI.g_fCircleTime * 50);
+            if (nBestScore < carAI.g_nScore)
             {
-                ES2.Save(fCPU.g_nScore, "BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
-                nHightScore = fCPU.g_nScore;
+                ES2.Save(carAI.g_nScore, "BattleCar.DAT?tag=SS3_" + gDat_Battle.g_s_nSceneID);
+                nBestScore = carAI.g_nScore;
             }
 
 
-            label5.label.text = nHightScore.ToString();
-            label6.label.text = fCPU.g_nScore.ToString();
+            label5.label.text = nBestScore.ToString();
+            label6.label.text = carAI.g_nScore.ToString();
             label7.label.text = g_strPlayer_Time;
 
             if (bRaceStatus)
@@ -2104,14 +2099,14 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 label8.label.text = g_nTg_Award.ToString();
                 image27.image = Resources.Load("game/over_ui_good") as Texture;
 
-                int nTatolScore = 0;
+                int nCoin = 0;
                 if (ES2.Exists("BattleCar.DAT?tag=1"))
                 {
-                    nTatolScore = ES2.Load<int>("BattleCar.DAT?tag=1");
+                    nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
                 }
 
-                nTatolScore += (g_nTg_Award);
-                ES2.Save(nTatolScore, "BattleCar.DAT?tag=1");
+                nCoin += (g_nTg_Award);
+                ES2.Save(nCoin, "BattleCar.DAT?tag=1");
                 g_nRec_Acc_Score_New += g_nTg_Award;
                 ES2.Save(g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");
 
@@ -2146,7 +2141,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
         // The mode 2 outcome depends on remaining life: above 0 is a success with the award,
         // otherwise failure.
-        if (!fCPU.g_bRun && !container2.enabled && g_nGameMode == 2)
+        if (!carAI.g_bRun && !container2.enabled && g_nGameMode == 2)
         {
             container1.setEnabled(false);
             container2.setEnabled(true);
@@ -2158,47 +2153,47 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 image35.setEnabled(false);
             }
 
-            int nHightScore = 8;
+            int nBestScore = 8;
             if (ES2.Exists("BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID))
             {
-                nHightScore = ES2.Load<int>("BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
+                nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
 
             }
 
             // Mode 2 score is the target distance minus 20 points per second. Example: 1000 m in
             // 30 s gives 400.
-            fCPU.g_nScore = (int)(g_nTg_Dist - fCPU.g_fCircleTime * 20);
-            if (nHightScore < fCPU.g_nScore)
+            carAI.g_nScore = (int)(g_nTg_Dist - carAI.g_fCircleTime * 20);
+            if (nBestScore < carAI.g_nScore)
             {
-                ES2.Save(fCPU.g_nScore, "BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
-                nHightScore = fCPU.g_nScore;
+                ES2.Save(carAI.g_nScore, "BattleCar.DAT?tag=SS2_" + gDat_Battle.g_s_nSceneID);
+                nBestScore = carAI.g_nScore;
             }
 
 
-            label5.label.text = nHightScore.ToString();
-            label6.label.text = fCPU.g_nScore.ToString();
+            label5.label.text = nBestScore.ToString();
+            label6.label.text = carAI.g_nScore.ToString();
             label7.label.text = g_strPlayer_Time;
 
 
-            if (fCPU.g_nLife > 0)
+            if (carAI.g_nLife > 0)
             {
                 label8.label.text = g_nTg_Award.ToString();
 
-                int nTatolScore = 0;
+                int nCoin = 0;
                 if (ES2.Exists("BattleCar.DAT?tag=1"))
                 {
-                    nTatolScore = ES2.Load<int>("BattleCar.DAT?tag=1");
+                    nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
                 }
 
-                nTatolScore += (g_nTg_Award);
-                ES2.Save(nTatolScore, "BattleCar.DAT?tag=1");
+                nCoin += (g_nTg_Award);
+                ES2.Save(nCoin, "BattleCar.DAT?tag=1");
                 g_nRec_Acc_Score_New += g_nTg_Award;
                 ES2.Save(g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");
 
                 
 
                 // "Perfect" is shown when this run set or matched the stored best.
-                if (nHightScore == fCPU.g_nScore )
+                if (nBestScore == carAI.g_nScore )
                 {
                     image27.image = Resources.Load("game/over_ui_perfect") as Texture;
                 }
@@ -2227,7 +2222,7 @@ public class iGUICode_Scence7 : MonoBehaviour {
         }
 
 
-        if (!fCPU.g_bRun && !container2.enabled && g_nGameMode == 1)
+        if (!carAI.g_bRun && !container2.enabled && g_nGameMode == 1)
         {
             container1.setEnabled(false);
             container2.setEnabled(true);
@@ -2238,15 +2233,15 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 image35.setEnabled(false);
             }
 
-            float fRunTime1 = fCPU.g_faccRaceTime;
+            float fPlayerTime = carAI.g_faccRaceTime;
             // The final rank is based on accumulated race time instead of distance. Each rival
             // whose time is greater than the player's counts as behind.
             nPlayerRank = g_nTotalCar;
             for (int nAdd = 1; nAdd < g_nTotalCar; nAdd++)
             {
-                CarAI fCPU1 = gobjs_Car[nAdd].GetComponent<CarAI>();
-                float fRunTime2 = fCPU1.g_faccRaceTime;
-                if (fRunTime2 > fRunTime1)
+                CarAI otherAI = gobjs_Car[nAdd].GetComponent<CarAI>();
+                float fOtherTime = otherAI.g_faccRaceTime;
+                if (fOtherTime > fPlayerTime)
                 {
                     nPlayerRank--;
                 }
@@ -2257,20 +2252,20 @@ public class iGUICode_Scence7 : MonoBehaviour {
 
             // Best rank defaults to 8, worse than any possible place with at most 7 cars, so the
             // first finish is always stored. A lower rank is better here.
-            int nHightScore = 8;
+            int nBestScore = 8;
             if (ES2.Exists("BattleCar.DAT?tag=SR" + gDat_Battle.g_s_nSceneID))
             {
-                nHightScore = ES2.Load<int>("BattleCar.DAT?tag=SR" + gDat_Battle.g_s_nSceneID);
+                nBestScore = ES2.Load<int>("BattleCar.DAT?tag=SR" + gDat_Battle.g_s_nSceneID);
 
             }
-            if (g_nPlayer_Rank < nHightScore)
+            if (g_nPlayer_Rank < nBestScore)
             {
                 ES2.Save(g_nPlayer_Rank, "BattleCar.DAT?tag=SR" + gDat_Battle.g_s_nSceneID);
-                nHightScore = g_nPlayer_Rank;
+                nBestScore = g_nPlayer_Rank;
             }
 
 
-            label5.label.text = nHightScore.ToString();
+            label5.label.text = nBestScore.ToString();
             label6.label.text = g_nPlayer_Rank.ToString();
             label7.label.text = g_strPlayer_Time;
 
@@ -2279,18 +2274,18 @@ public class iGUICode_Scence7 : MonoBehaviour {
             if (nPlayerRank < 4)
             {
 
-                string[] stringObjName_Prize0 = XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0.Split('_');
-                label8.label.text = stringObjName_Prize0[nPlayerRank - 1];
-                int nTatolScore = 0;
+                string[] strPrize0 = XML_DB.g_lis_Scene[gDat_Battle.g_s_nSceneID].PrizeType0.Split('_');
+                label8.label.text = strPrize0[nPlayerRank - 1];
+                int nCoin = 0;
                 // The award is added both to the lifetime total (tag 1) and to the session score
                 // (tag 10), which is also handed back through PlayerPrefs on exit.
                 if (ES2.Exists("BattleCar.DAT?tag=1"))
                 {
-                    nTatolScore = ES2.Load<int>("BattleCar.DAT?tag=1");
+                    nCoin = ES2.Load<int>("BattleCar.DAT?tag=1");
                 }
-                nTatolScore = nTatolScore + int.Parse(stringObjName_Prize0[nPlayerRank - 1]);
-                ES2.Save(nTatolScore, "BattleCar.DAT?tag=1");
-                g_nRec_Acc_Score_New += int.Parse(stringObjName_Prize0[nPlayerRank - 1]);
+                nCoin = nCoin + int.Parse(strPrize0[nPlayerRank - 1]);
+                ES2.Save(nCoin, "BattleCar.DAT?tag=1");
+                g_nRec_Acc_Score_New += int.Parse(strPrize0[nPlayerRank - 1]);
                 ES2.Save(g_nRec_Acc_Score_New, "BattleCar_RT.DAT?tag=10");
 
                 image34.setEnabled(false);
@@ -2299,23 +2294,23 @@ public class iGUICode_Scence7 : MonoBehaviour {
                 {
                     image34.setEnabled(true);
 
-                    int nSceneID_Next_Sel = gDat_Battle.g_s_nSceneID + 1;
-                    string strTitle1 = "SL" + nSceneID_Next_Sel.ToString();
+                    int nNextSceneID = gDat_Battle.g_s_nSceneID + 1;
+                    string strTag = "SL" + nNextSceneID.ToString();
 
-                    int nAddValue = 1;
-                    if (ES2.Exists("BattleCar.DAT?tag=" + strTitle1))
+                    int nLockFlag = 1;
+                    if (ES2.Exists("BattleCar.DAT?tag=" + strTag))
                     {
-                        nAddValue = ES2.Load<int>("BattleCar.DAT?tag=" + strTitle1);
+                        nLockFlag = ES2.Load<int>("BattleCar.DAT?tag=" + strTag);
 
                     }
                     // A missing SL flag, or a value of 1, means the next track has not been
                     // unlocked yet. It is set to 0 and the unlock image is shown only on that
                     // first unlock. image34_Click treats 0 as "next track playable".
-                    if (nAddValue == 1)
+                    if (nLockFlag == 1)
                     {
                         image59.setEnabled(true);
-                        nAddValue = 0;
-                        ES2.Save(nAddValue, "BattleCar.DAT?tag=" + strTitle1);
+                        nLockFlag = 0;
+                        ES2.Save(nLockFlag, "BattleCar.DAT?tag=" + strTag);
                     }
                 }
 
@@ -2363,9 +2358,9 @@ public class iGUICode_Scence7 : MonoBehaviour {
         StreamWriter sw = null;
         sw = File.CreateText("e:\\scene000.TXT");
 
-        string strVal = "aaaa";
+        string strLine = "aaaa";
 
-        GameObject fGObj;
+        GameObject goMarker;
 
         Vector3 v3Tg_L = new Vector3();
         Vector3 v3Tg_R = new Vector3();
@@ -2377,49 +2372,49 @@ public class iGUICode_Scence7 : MonoBehaviour {
         {
             if (nIdx < 10)
             {
-                fGObj = GameObject.Find("SB_00" + nIdx.ToString());
+                goMarker = GameObject.Find("SB_00" + nIdx.ToString());
             }
             else if (nIdx >= 10 && nIdx < 100)
             {
-                fGObj = GameObject.Find("SB_0" + nIdx.ToString());
+                goMarker = GameObject.Find("SB_0" + nIdx.ToString());
             }
             else
             {
-                fGObj = GameObject.Find("SB_" + nIdx.ToString());
+                goMarker = GameObject.Find("SB_" + nIdx.ToString());
             }
 
-            if (fGObj)
+            if (goMarker)
             {
-                Vector3 vGObj = fGObj.transform.position;
+                Vector3 v3Pos = goMarker.transform.position;
                 // From 0.2 above each waypoint, rays of up to 10 units are cast to its right and
                 // left to find the road edges. When a ray hits nothing, the edge from the previous
                 // waypoint is written again.
-                vGObj.y += 0.2f;
-                ray.origin = vGObj;
+                v3Pos.y += 0.2f;
+                ray.origin = v3Pos;
 
 
 
                 RaycastHit hit;
 
-                ray.direction = fGObj.transform.right;
+                ray.direction = goMarker.transform.right;
                 if (Physics.Raycast(ray,out hit,10))
                 {
                     v3Tg_L = hit.point;
                 }
 
-                ray.direction = -fGObj.transform.right;
+                ray.direction = -goMarker.transform.right;
                 if (Physics.Raycast(ray,out hit,10))
                 {
                     v3Tg_R = hit.point;
                 }
 
-                strVal = string.Format("<WAYPOINT ID=\"" + nIdx.ToString() + "\" x0=\"" + vGObj.x.ToString() + "\" y0=\"" + vGObj.y.ToString() + "\" z0=\"" + vGObj.z.ToString() +
+                strLine = string.Format("<WAYPOINT ID=\"" + nIdx.ToString() + "\" x0=\"" + v3Pos.x.ToString() + "\" y0=\"" + v3Pos.y.ToString() + "\" z0=\"" + v3Pos.z.ToString() +
                     "\" x1=\"" + v3Tg_L.x.ToString() + "\" y1=\"" + v3Tg_L.y.ToString() + "\" z1=\"" + v3Tg_L.z.ToString() +
                     "\" x2=\"" + v3Tg_R.x.ToString() + "\" y2=\"" + v3Tg_R.y.ToString() + "\" z2=\"" + v3Tg_R.z.ToString()
                     ) + "\" >" + nIdx.ToString() + "</WAYPOINT>";
 
 
-                sw.WriteLine(strVal);
+                sw.WriteLine(strLine);
 
             }
         }
